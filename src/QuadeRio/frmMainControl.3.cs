@@ -1,0 +1,586 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using System.Windows.Forms;
+using System.Windows.Forms.Layout;
+using QuadeRio.DispatchEmial;
+using QuadeRio.SyveTra;
+using QuadeRio.WMC;
+using QuadeRio.WMC.Domino;
+
+namespace QuadeRio
+{
+    /// <summary>
+    /// Form class provides basic UI for ConvertMail application
+    /// </summary>
+    public partial class frmMainControl : Form
+    {
+        /// <summary>
+        /// Writes every file and subfolder under dir into zip_file_path as an uncompressed ZIP64
+        /// archive. The order is local headers with their data, then a central directory, then a
+        /// ZIP64 end record, its locator and a classic end record. dir must not end with a
+        /// separator, because each entry name is cut at dir.Length + 1.
+        /// </summary>
+        private void CreateApkFileCurrent(string dir, string zip_file_path)
+        {
+            try
+            {
+                // Holds the offset of each local header, in files order. The second loop reads
+                // these back by count1a1, so both loops must walk the same array in the same
+                // order.
+                List<long> oo = new List<long>();
+
+                string Fileout = string.Empty;
+
+                string[] files = Directory.GetFileSystemEntries(dir, "*.*", SearchOption.AllDirectories);
+
+                FileStream oFileStream = File.Create(zip_file_path);
+
+                // Local header start: signature, version needed 45 (the ZIP64 minimum), flag
+                // 0x0800 marking UTF-8 names, and method 0 (stored). Nothing is compressed, so the
+                // compressed and uncompressed sizes are always equal.
+                byte[] FileHeader = {
+                    (byte)0x50, (byte)0x4b, (byte)0x03, (byte)0x04,
+                                                 (byte)0x2d,(byte)0x00,(byte)0x00,(byte)0x08,
+                                                 (byte)0x00,(byte)0x00 
+                };
+
+                int iii = 0;
+
+                foreach (string file1 in files)
+                {
+                    try
+                    {
+                        FileInfo info1 = new FileInfo(file1);
+
+                        string XName1 = string.Empty;
+
+                        string temp1 = file1;
+
+                        // Strips the folder prefix and its separator. For dir "C:\in", the entry
+                        // "C:\in\a\b.txt" becomes "a\b.txt" here and "a/b.txt" on the next line,
+                        // because ZIP names use forward slashes.
+                        XName1 = temp1.Remove(0, dir.Length + 1);
+
+                        XName1 = XName1.Replace("\\", "/");
+
+                        #region bug fixin
+
+                        if (info1.Attributes == FileAttributes.Directory)
+                        {
+                            // A trailing slash is what marks a folder entry in ZIP. Folders carry
+                            // no data, a zero CRC and a zero size.
+                            XName1 = XName1 + "/";
+                        }
+
+                        #endregion
+
+                        iii = iii + 1;
+
+                        long off1 = oFileStream.Position;
+
+                        oo.Add(off1);
+
+                        oFileStream.Write(FileHeader, 0, 10);
+
+                        try
+                        {
+
+                            // Fixed DOS modification time and date, the same for every entry. The
+                            // central header repeats the same four bytes.
+                            byte[] file_Stam_time = {
+                                               (byte)0x23, (byte)0x3e, (byte)0xa7, (byte)0x4c
+                                           };
+
+
+                            oFileStream.Write(file_Stam_time, 0, 4);
+
+                        }
+                        catch (Exception ex)
+                        {
+                            var centered3 =
+                                MessageBox.Show(ex.Message);
+
+                        }
+
+                        string filedata = string.Empty;
+
+                        int lllll = 0;
+
+                        try
+                        {
+                            if (info1.Attributes != FileAttributes.Directory)
+                            {
+                                string filename = file1;
+
+                                var oo1 = File.ReadAllBytes(filename);
+
+                                uint crc3 = CRC32.Crc32(oo1);
+
+
+                                byte[] lcrs = new byte[4];
+
+                                // The CRC is stored little-endian, so 0x12345678 is written as 78
+                                // 56 34 12.
+                                lcrs[3] = (byte)((crc3 >> 24) & 0xFF);
+                                lcrs[2] = (byte)((crc3 >> 16) & 0xFF);
+                                lcrs[1] = (byte)((crc3 >> 8) & 0xFF);
+                                lcrs[0] = (byte)((crc3) & 0xFF);
+
+                                oFileStream.Write(lcrs, 0, 4);
+
+                                lllll = oo1.Length;
+
+                                filedata = ASCIIEncoding.UTF8.GetString(oo1);
+
+
+                            }
+                            else
+                            {
+                                byte[] file_zero_crc3 = {
+                                                   (byte)0x00, (byte)0x00, (byte)0x00, (byte)0x00
+                                               };
+
+                                oFileStream.Write(file_zero_crc3, 0, 4);
+                            }
+                        }
+                        catch
+                        {
+                        }
+
+                        // Both 32-bit size fields are 0xFFFFFFFF, which tells readers to take the
+                        // real sizes from the ZIP64 extra field below.
+                        byte[] lz_cm_time = {
+                                           (byte)0xff, (byte)0xff,
+                                           (byte)0xff, (byte)0xff,
+                                           (byte)0xff, (byte)0xff,
+                                           (byte)0xff, (byte)0xff
+                                       };
+
+                        oFileStream.Write(lz_cm_time, 0, 8);
+
+                        string FileName1 = XName1;
+
+                        // Name length, written as two little-endian bytes.
+                        short filesize1 = (short)(FileName1.Length);
+
+                        byte filesize2 = (byte)(filesize1);
+
+                        oFileStream.WriteByte(filesize2);
+                        byte filezerosize1 = (byte)(filesize1 >> 8);
+
+                        oFileStream.WriteByte(filezerosize1);
+
+                        // Extra field length 20: a 4-byte ZIP64 header plus two 8-byte sizes.
+                        byte[] win_aaa3 = {
+
+                                     (byte)0x14,(byte)0x00
+
+                                 };
+
+                        oFileStream.Write(win_aaa3, 0, 2);
+
+
+                        byte[] file_name1 = ASCIIEncoding.UTF8.GetBytes(FileName1);
+
+                        oFileStream.Write(file_name1, 0, file_name1.Length);
+
+                        // ZIP64 extra field with id 1 and 16 data bytes: the uncompressed size
+                        // first, then the compressed size.
+                        byte[] iiiii_size = {
+                                          (byte)0x01,(byte)0x00,(byte)0x10,(byte)0x00
+                                      };
+
+                        oFileStream.Write(iiiii_size, 0, 4);
+
+                        // Low 4 bytes of each 8-byte size, little-endian. A 70000-byte file gives
+                        // 70 11 01 00, followed by four zero bytes as the high half.
+                        byte[] first_file_size = new byte[4];
+
+                        first_file_size[3] = (byte)((lllll >> 24) & 0xFF);
+                        first_file_size[2] = (byte)((lllll >> 16) & 0xFF);
+                        first_file_size[1] = (byte)((lllll >> 8) & 0xFF);
+                        first_file_size[0] = (byte)((lllll & 0xFF));
+
+                        oFileStream.Write(first_file_size, 0, 4);
+
+                        byte[] first_zero = {
+                                          (byte)0x00, (byte)0x00,
+                                          (byte)0x00, (byte)0x00
+                                        };
+
+                        oFileStream.Write(first_zero, 0, 4);
+
+                        oFileStream.Write(first_file_size, 0, 4);
+
+                        oFileStream.Write(first_zero, 0, 4);
+
+                        // File data follows the extra field directly, uncompressed. The file is
+                        // read again here, after its CRC was taken above.
+                        if (info1.Attributes != FileAttributes.Directory)
+                        {
+                            string filename = file1;
+
+                            byte[] oList = File.ReadAllBytes(filename);
+
+                            oFileStream.Write(oList, 0, oList.Length);
+
+                        }
+                    }
+                    catch
+                    {
+                    }
+                }
+
+                // Start of the central directory, which the end records below need.
+                long xoff1 = oFileStream.Position;
+
+                // Central header start: signature, made by version 45, needs version 10, the UTF-8
+                // name flag and the stored method.
+                byte[] file_stamp = {
+                                 (byte)0x50, (byte)0x4b, (byte)0x01, (byte)0x02,
+                                 (byte)0x2d,(byte)0x00,(byte)0x0a,(byte)0x00,
+                                 (byte)0x00,(byte)0x08,(byte)0x00,(byte)0x00 
+                             };
+
+                int count1a1 = 0;
+                iii = 0;
+
+                foreach (string file1 in files)
+                {
+                    try
+                    {
+                        FileInfo info1 = new FileInfo(file1);
+
+
+
+                        string XName1 = string.Empty;
+
+                        string temp1 = file1;
+
+                        XName1 = temp1.Remove(0, dir.Length + 1);
+
+                        XName1 = XName1.Replace("\\", "/");
+
+                        if (info1.Attributes == FileAttributes.Directory)
+                            XName1 = XName1 + "/";
+
+                        iii = iii + 1;
+
+                        oFileStream.Write(file_stamp, 0, 12);
+
+                        try
+                        {
+                            byte[] oFinish = {
+                                               (byte)0x23, (byte)0x3e, (byte)0xa7, (byte)0x4c
+                                           };
+
+
+                            oFileStream.Write(oFinish, 0, 4);
+
+                        }
+                        catch (Exception ex)
+                        {
+                            MessageBox.Show(ex.Message);
+                        }
+
+                        string filedata = string.Empty;
+
+                        int lllll = 0;
+
+                        try
+                        {
+                            if (info1.Attributes != FileAttributes.Directory)
+                            {
+                                string filename = file1;
+
+                                var oo1 = File.ReadAllBytes(filename);
+
+                                uint crc3 = CRC32.Crc32(oo1);
+
+
+                                byte[] lcrs = new byte[4];
+
+                                lcrs[3] = (byte)((crc3 >> 24) & 0xFF);
+                                lcrs[2] = (byte)((crc3 >> 16) & 0xFF);
+                                lcrs[1] = (byte)((crc3 >> 8) & 0xFF);
+                                lcrs[0] = (byte)((crc3) & 0xFF);
+
+                                oFileStream.Write(lcrs, 0, 4);
+
+                                lllll = oo1.Length;
+
+                                filedata = ASCIIEncoding.UTF8.GetString(oo1);
+
+
+                            }
+                            else
+                            {
+                                byte[] file_zero_crc3 = {
+                                                   (byte)0x00, (byte)0x00, (byte)0x00, (byte)0x00
+                                               };
+
+                                oFileStream.Write(file_zero_crc3, 0, 4);
+                            }
+                        }
+                        catch
+                        {
+                        }
+
+                        byte[] lz_cm_time = {
+                                           (byte)0xff, (byte)0xff,
+                                           (byte)0xff, (byte)0xff,
+                                           (byte)0xff, (byte)0xff,
+                                           (byte)0xff, (byte)0xff
+                                       };
+
+                        oFileStream.Write(lz_cm_time, 0, 8);
+
+                        string FileName1 = XName1;
+
+                        short filesize1 = (short)(FileName1.Length);
+
+                        byte filesize2 = (byte)(filesize1);
+
+                        oFileStream.WriteByte(filesize2);
+                        byte filezerosize1 = (byte)(filesize1 >> 8);
+
+                        oFileStream.WriteByte(filezerosize1);
+
+                        // Extra length 28: a 4-byte ZIP64 header plus the uncompressed size,
+                        // compressed size and local header offset, 8 bytes each.
+                        byte[] win_aaa3 = {
+                                     (byte)0x1C,(byte)0x00
+                                  };
+
+                        oFileStream.Write(win_aaa3, 0, 2);
+
+                        // Comment length, disk number start and internal attributes, all zero,
+                        // then the first two bytes of the external attributes.
+                        byte[] extra_time_stamp = {
+                                                (byte)0x00,(byte)0x00,
+                                                (byte)0x00,(byte)0x00,
+                                                (byte)0x00,(byte)0x00,
+                                                (byte)0x00,(byte)0x00
+                                            };
+
+                        oFileStream.Write(extra_time_stamp, 0, 8);
+
+                        // The last two bytes of the external attributes, then a 0xFFFFFFFF local
+                        // header offset that sends readers to the ZIP64 extra field.
+                        byte[] aes_extra = {
+                                               (byte)0xED,(byte)0x41,(byte)0xFF,
+                                               (byte)0xFF,(byte)0xFF,(byte)0xFF
+                                           };
+
+                        oFileStream.Write(aes_extra, 0, 6);
+
+                        byte[] file_name1 = ASCIIEncoding.UTF8.GetBytes(FileName1);
+
+                        oFileStream.Write(file_name1, 0, file_name1.Length);
+
+                        // ZIP64 extra field with id 1 and 24 data bytes. The fields must follow in
+                        // this order: uncompressed size, compressed size, offset.
+                        byte[] iiiii_size = {
+                                          (byte)0x01,(byte)0x00,
+                                          (byte)0x18,(byte)0x00
+                                      };
+
+                        oFileStream.Write(iiiii_size, 0, 4);
+
+                        byte[] first_file_size = new byte[4];
+
+                        first_file_size[3] = (byte)((lllll >> 24) & 0xFF);
+                        first_file_size[2] = (byte)((lllll >> 16) & 0xFF);
+                        first_file_size[1] = (byte)((lllll >> 8) & 0xFF);
+                        first_file_size[0] = (byte)((lllll & 0xFF));
+
+                        oFileStream.Write(first_file_size, 0, 4);
+
+                        byte[] first_zero = {
+                                          (byte)0x00, (byte)0x00,
+                                          (byte)0x00, (byte)0x00
+                                      };
+
+                        oFileStream.Write(first_zero, 0, 4);
+
+                        oFileStream.Write(first_file_size, 0, 4);
+
+                        oFileStream.Write(first_zero, 0, 4);
+
+                        // Offset of this entry's local header, recorded in the first loop, written
+                        // as 8 bytes little-endian.
+                        byte[] f_design = new byte[8];
+
+                        f_design[7] = (byte)((oo[count1a1] >> 56) & 0xFF);
+                        f_design[6] = (byte)((oo[count1a1] >> 48) & 0xFF);
+                        f_design[5] = (byte)((oo[count1a1] >> 40) & 0xFF);
+                        f_design[4] = (byte)((oo[count1a1] >> 32) & 0xFF);
+                        f_design[3] = (byte)((oo[count1a1] >> 24) & 0xFF);
+                        f_design[2] = (byte)((oo[count1a1] >> 16) & 0xFF);
+                        f_design[1] = (byte)((oo[count1a1] >> 8) & 0xFF);
+                        f_design[0] = (byte)((oo[count1a1] & 0xFF));
+
+                        oFileStream.Write(f_design, 0, 8);
+
+                        count1a1 = count1a1 + 1;
+                    }
+                    catch
+                    {
+                    }
+                }
+
+                // Start of the ZIP64 end record. The locator below points here, and xoff2 - xoff1
+                // is the size of the central directory.
+                long xoff2 = oFileStream.Position;
+
+                        // ZIP64 end record: signature, record size 44 (the bytes after this
+                        // 12-byte lead-in), made by 45, needs 10.
+                        byte[] manual_stamp228 = {
+                            (byte)0x50,
+                            (byte)0x4b,
+                            (byte)0x06,
+                            (byte)0x06,
+                            (byte)0x2C,(byte)0x00,(byte)0x00,
+                            (byte)0x00,(byte)0x00,(byte)0x00,(byte)0x00,
+                            (byte)0x00,(byte)0x2D,(byte)0x00,
+                            (byte)0x0A,(byte)0x00,
+
+                        };
+
+                        try
+                        {
+                            oFileStream.Write(manual_stamp228, 0, manual_stamp228.Length);
+                        }
+                        catch
+                        {
+                        }
+
+                        byte[] zz_step_zeroX = {
+                                (byte)0x00,
+                                (byte)0x00,
+                                (byte)0x00,
+                                (byte)0x00,
+                                (byte)0x00,
+                                (byte)0x00,
+                                (byte)0x00,
+                                (byte)0x00
+                            };
+
+                        // Number of this disk and of the disk holding the central directory, both
+                        // zero.
+                        oFileStream.Write(zz_step_zeroX, 0, 8);
+
+                        byte[] z_table_of_len = new byte[4];
+
+                        // Entry count, taken as one per recorded local header. It is written as 4
+                        // bytes plus 4 zero bytes, once for this disk and once for the total.
+                        z_table_of_len[3] = (byte)((oo.Count >> 24) & 0xFF);
+                        z_table_of_len[2] = (byte)((oo.Count >> 16) & 0xFF);
+                        z_table_of_len[1] = (byte)((oo.Count >> 8) & 0xFF);
+                        z_table_of_len[0] = (byte)((oo.Count) & 0xFF);
+
+                        oFileStream.Write(z_table_of_len, 0, 4);
+                        oFileStream.Write(zz_step_zeroX, 0, 4);
+                        oFileStream.Write(z_table_of_len, 0, 4);
+                        oFileStream.Write(zz_step_zeroX, 0, 4);
+
+                        // Central directory size in bytes, written as 8 bytes little-endian.
+                        byte[] z_table_of_size = new byte[8];
+
+                        z_table_of_size[7] = (byte)(((xoff2 - xoff1) >> 56) & 0xFF);
+                        z_table_of_size[6] = (byte)(((xoff2 - xoff1) >> 48) & 0xFF);
+                        z_table_of_size[5] = (byte)(((xoff2 - xoff1) >> 40) & 0xFF);
+                        z_table_of_size[4] = (byte)(((xoff2 - xoff1) >> 32) & 0xFF);
+                        z_table_of_size[3] = (byte)(((xoff2 - xoff1) >> 24) & 0xFF);
+                        z_table_of_size[2] = (byte)(((xoff2 - xoff1) >> 16) & 0xFF);
+                        z_table_of_size[1] = (byte)(((xoff2 - xoff1) >> 8) & 0xFF);
+                        z_table_of_size[0] = (byte)(((xoff2 - xoff1) & 0xFF));
+
+                        oFileStream.Write(z_table_of_size, 0, 8);
+
+                        // Offset of the central directory.
+                        byte[] xoff1_stamp = new byte[8];
+
+                        xoff1_stamp[7] = (byte)((xoff1 >> 56) & 0xFF);
+                        xoff1_stamp[6] = (byte)((xoff1 >> 48) & 0xFF);
+                        xoff1_stamp[5] = (byte)((xoff1 >> 40) & 0xFF);
+                        xoff1_stamp[4] = (byte)((xoff1 >> 32) & 0xFF);
+                        xoff1_stamp[3] = (byte)((xoff1 >> 24) & 0xFF);
+                        xoff1_stamp[2] = (byte)((xoff1 >> 16) & 0xFF);
+                        xoff1_stamp[1] = (byte)((xoff1 >> 8) & 0xFF);
+                        xoff1_stamp[0] = (byte)((xoff1 & 0xFF));
+
+                        oFileStream.Write(xoff1_stamp, 0, 8);
+
+                        // ZIP64 end locator: signature, then the disk holding the ZIP64 end record
+                        // (zero), its offset xoff2, and a total disk count of 1.
+                        byte[] fragregal_it = {
+                                          (byte)0x50, (byte)0x4B,
+                                          (byte)0x06, (byte)0x07
+                                      };
+
+                        try
+                        {
+                            oFileStream.Write(fragregal_it, 0, fragregal_it.Length);
+                        }
+                        catch
+                        {
+                        }
+
+                        oFileStream.Write(zz_step_zeroX, 0, 4);
+
+                        xoff1_stamp[7] = (byte)((xoff2 >> 56) & 0xFF);
+                        xoff1_stamp[6] = (byte)((xoff2 >> 48) & 0xFF);
+                        xoff1_stamp[5] = (byte)((xoff2 >> 40) & 0xFF);
+                        xoff1_stamp[4] = (byte)((xoff2 >> 32) & 0xFF);
+                        xoff1_stamp[3] = (byte)((xoff2 >> 24) & 0xFF);
+                        xoff1_stamp[2] = (byte)((xoff2 >> 16) & 0xFF);
+                        xoff1_stamp[1] = (byte)((xoff2 >> 8) & 0xFF);
+                        xoff1_stamp[0] = (byte)((xoff2 & 0xFF));
+
+                        oFileStream.Write(xoff1_stamp, 0, 8);
+
+                        oFileStream.Write(new byte[] { 0x01 }, 0, 1);
+
+                        oFileStream.Write(zz_step_zeroX, 0, 3);
+
+                        // Classic end record. Every count, size and offset field is 0xFFFF or
+                        // 0xFFFFFFFF so readers use the ZIP64 values, and the last two zero bytes
+                        // are the comment length.
+                        byte[] fragregal_it1 = {
+                                          (byte)0x50, (byte)0x4B,
+                                          (byte)0x05, (byte)0x06
+                                      };
+
+                        try
+                        {
+                            oFileStream.Write(fragregal_it1, 0, fragregal_it1.Length);
+                        }
+                        catch
+                        {
+                        }
+
+                        byte[] qer1234 = new byte[] {
+                                       0xFF, 0xFF, 0xFF, 0xFF, 0xFF, 0xFF, 0xFF, 0xFF, 0xFF, 0xFF, 0xFF,
+                                       0xFF, 0xFF, 0xFF, 0xFF, 0xFF,
+                                       0x00, 0x00
+                                   };
+
+                        try
+                        {
+                            oFileStream.Write(qer1234, 0, qer1234.Length);
+                        }
+                        catch
+                        {
+                        }
+
+                oFileStream.Close();
+            }
+            catch
+            {
+            }
+        }
+    }
+}

@@ -1,0 +1,560 @@
+using Aspose.Email.Clients.Exchange.WebService;
+using System;
+using System.ComponentModel;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using System.Windows.Forms;
+using Aspose.Email.Mapi;
+
+
+namespace QuadeRio
+{
+    public partial class frmMainControl : System.Windows.Forms.Form
+    {
+        /// <summary>
+        /// Reports UpdateProgressBar Position
+        /// </summary>
+        /// <param name="iPos"></param>
+        private void UpdateProgressBar(int iPos)
+        {
+            // Update the progress bar's value by calculating the percentage of files done
+            if (!this.lblProcess.InvokeRequired)
+            {
+
+                pbSrcFile.Visible = true;
+                if (iPos != 0)
+                    this.lblProcess.Text = strProcess + " " + iPos.ToString();
+                else
+                    this.lblProcess.Text = strProcess;
+                // Only positive values reach the bar, so 0 leaves its position unchanged.
+                // ProgressBar.Value throws outside Minimum..Maximum, and nothing in this method
+                // catches it.
+                if (iPos > 0)
+                {
+                    this.pbSrcFile.Value = iPos;
+                }
+            }
+            else
+            {
+                // It's on a different thread, so use Invoke.
+                UpdateProgressDelegate update = new UpdateProgressDelegate(UpdateProgressBar);
+                // Invoke blocks until the UI thread has run this method, where InvokeRequired is
+                // false.
+                object[] args = { iPos };
+                this.Invoke(update, args);
+            }
+        }
+
+        private void ReportAmountOfFiles(int iPos)
+        {
+            try
+            {
+                if (!lblFilesFound.InvokeRequired)
+                {
+                    lblFilesFound.Text = strSourceFoundMessage + iPos.ToString();
+                    pbProcess.Visible = true;
+                    lblPercent.Visible = true;
+                    try
+                    {
+                        // The assignment has its own try, so an out-of-range count drops only the
+                        // bar update and keeps the label text already set.
+                        if (iPos > 0)
+                            pbProcess.Value = iPos;
+                    }
+                    catch { }
+
+                }
+                else
+                {
+                    // It's on a different thread, 
+                    ReportAmountOfFilesDelegate update = new ReportAmountOfFilesDelegate(ReportAmountOfFiles);
+                    object[] args = { iPos };
+                    this.Invoke(update, args);
+                }
+            }
+            catch { }
+
+            try
+            {
+                if (lblPercent.InvokeRequired)
+                {
+                    ReportAmountOfFilesDelegate update = new ReportAmountOfFilesDelegate(ReportAmountOfFiles);
+                    object[] args = { iPos };
+                    Object outval = this.Invoke(update, args);
+                }
+                else
+                {
+                    // Status codes: -1 means no source files, 0 scanning, 1 scan finished, -2
+                    // leaves the label text as it is, and any other value is shown as a file
+                    // count.
+                    if (iPos == -1)
+                    {
+                        lblPercent.Visible = true;
+                        lblPercent.Text = strNoSourceFiles;
+                    }
+                    else if (iPos == 0)
+                    {
+                        lblPercent.Visible = true;
+                        lblPercent.Text = strSourceFilesScanning;
+                    }
+                    else if (iPos == 1)
+                    {
+                        lblPercent.Visible = true;
+                        lblPercent.Text = strSourceFilesScanned;
+                    }
+                    else if (iPos != -2)
+                    {
+                        lblPercent.Visible = true;
+                        string strtemp = string.Empty;
+                        strtemp += strtemp + sourceFoundFiles + " " + iPos.ToString() + ")";
+                        lblPercent.Text = strtemp;
+                    }
+                }
+            }
+            catch { }
+        }
+
+        /// <summary>
+        /// Helps to Prepare Progress for PST scan
+        /// </summary>
+        /// <param name="iPos"></param>
+
+        private void PrepareProgressBarForPSTs(int iPos)
+        {
+            try
+            {
+                if (!lblFilesFound.InvokeRequired)
+                {
+                    // -1 and -2 hide pbProcess. -2 picks the contacts message for cbIndex 11 and
+                    // the e-mails message for every other index.
+                    if (iPos == -1)
+                    {
+                        lblPercent.Visible = true;
+                        lblPercent.Text = strNoSourceFiles;
+                        pbProcess.Visible = false;
+                    }
+                    else if (iPos == -2)
+                    {
+                        lblPercent.Visible = true;
+                        if (cbIndex == 11)
+                            lblPercent.Text = strNoMBOXFileContactsErrors;
+                        else
+                            lblPercent.Text = strNoMBOXFileEmailsErrors;
+                        pbProcess.Visible = false;
+                    }
+                    else
+                    {
+                        // Any value other than -1 and -2 is shown as a scan count, and only
+                        // positive values move the bar.
+                        lblFilesFound.Text = strScanningMessage + iPos.ToString();
+                        pbProcess.Visible = true;
+                        lblPercent.Visible = true;
+                        if (iPos > 0)
+                            pbProcess.Value = iPos;
+                    }
+                }
+                else
+                {
+                    // ReportAmountOfFilesDelegate is reused here because it has the same int
+                    // signature.
+                    ReportAmountOfFilesDelegate update = new ReportAmountOfFilesDelegate(PrepareProgressBarForPSTs);
+                    object[] args = { iPos };
+                    Object outval = this.Invoke(update, args);
+                }
+            }
+            catch { }
+
+            try
+            {
+                if (lblPercent.InvokeRequired)
+                {
+                    ReportAmountOfFilesDelegate update = new ReportAmountOfFilesDelegate(PrepareProgressBarForPSTs);
+                    object[] args = { iPos };
+                    Object outval = this.Invoke(update, args);
+                }
+                else
+                {
+                    if (iPos == -1)
+                    {
+                        lblPercent.Visible = true;
+                        lblPercent.Text = strNoSourceFiles;
+                        pbProcess.Visible = false;
+                    }
+                    else if (iPos == -2)
+                    {
+                        lblPercent.Visible = true;
+                        if (cbIndex == 11)
+                            lblPercent.Text = strNoMBOXFileContactsErrors;
+                        else
+                            lblPercent.Text = strNoMBOXFileEmailsErrors;
+                        pbProcess.Visible = false;
+                    }
+                    else if (iPos == 0)
+                    {
+                        lblPercent.Visible = true;
+                        lblPercent.Text = strSourceFilesScanning;
+                    }
+                    else if (iPos == 1)
+                    {
+                        lblPercent.Visible = true;
+                        string strtemp = string.Empty;
+                        strtemp = strtemp + strOneFileFound + strOneFileFoundClose;
+                        lblPercent.Text = strtemp;
+                    }
+                    else if (iPos > 1)
+                    {
+                        lblPercent.Visible = true;
+                        string strtemp = string.Empty;
+                        // Scan count text is wrapped in the opening and closing scanning strings.
+                        // The value 1 uses its own single-file wording instead.
+                        strtemp = strtemp + toolScanningpercentage + iPos.ToString() + toolScanningpercentageclose;
+                        lblPercent.Text = strtemp;
+                    }
+
+                }
+            }
+            catch { }
+
+        }
+
+        /// <summary>
+        /// Sets the Aspose.Email licence from the embedded licence text
+        /// </summary>
+        private void SetAsposeEmaiLicence()
+        {
+            try
+            {
+                // Any failure, including malformed Base64, is swallowed, and the form carries on
+                // without a licence being set.
+                string strLicense = "<ASPOSE_EMAIL_LICENSE_BASE64>";
+                byte[] licenseBytes = Convert.FromBase64String(strLicense);
+                string strLicenseText = Encoding.UTF8.GetString(licenseBytes);
+                byte[] data = Encoding.UTF8.GetBytes(strLicenseText);
+                MemoryStream stream = new MemoryStream(data);
+                new Aspose.Email.License().SetLicense(stream);
+            }
+            catch { }
+        }
+
+        public byte[] GetBytes(byte[] szData, int iValue)
+        {
+            // Set the temp value Holder to the size of Input
+            byte[] data = new byte[szData.Length];
+            // Convert.ToByte throws OverflowException when the result leaves 0..255, so iValue
+            // must be within 0..255. Example: 0x41 ^ 0x20 = 0x61, and XOR with the same value
+            // again gives back 0x41. Empty input returns an empty array.
+            for (int i = 0; i < szData.Length; i++)
+                data[i] = Convert.ToByte(szData[i] ^ iValue); // XOR each byte with the given value
+
+            return data;
+        }
+
+        /// <summary>
+        /// Resets the controls once a conversion has ended
+        /// </summary>
+        private void controlEnabledConvertUpload()
+        {
+            try
+            {
+                if (!txtSourcePath.InvokeRequired)
+                {
+                    btnStart.Enabled = true;
+                    srcFileList.Clear();
+                    lblStatus.Focus();
+                    txtSourcePath.Text = string.Empty;
+                    txtTargetPath.Text = string.Empty;
+                    pbSrcFile.Value = 0;
+                    pbSrcFile.Visible = false;
+                    lblFolderInfo.Visible = false;
+                    pbProcess.Visible = false;
+                    lblPercent.Visible = false;
+                    lblProcess.Text = string.Empty;
+                    lblStatus.Text = string.Empty;
+                    lblFilesFound.Text = string.Empty;
+                    btnStart.Text = strStart;
+                    // bAbort is reset so the next run does not start out aborted.
+                    bAbort = false;
+                    cbConvertType.Enabled = true;
+                    // Indexes 0, 5, 11 and 14 have no target options to choose from.
+                    if (cbIndex == 0 || cbIndex == 5 || cbIndex == 11 || cbIndex == 14)
+                        cbTargetOptions.Enabled = false;
+                    else
+                        cbTargetOptions.Enabled = true;
+
+                    // Index 12 drops Client and shows the server URI and user fields in place of
+                    // the destination folder controls.
+                    if (cbIndex == 12)
+                    {
+                        Client = null;
+                        straction = strConverting;
+                        cbTargetOptions.Enabled = false;
+                        lblDestinationPath.Visible = false;
+                        txtTargetPath.Visible = false;
+                        btnBrowseDestination.Visible = false;
+                        lblDestinationServerPath.Visible = true;
+                        txtTargetUri.Visible = true;
+                        label6.Visible = true;
+                        txtTargetUser.Visible = true;
+                        txtTargetUri.Enabled = true;
+                        txtTargetUser.Enabled = true;
+                    }
+                    txtTargetPath.Enabled = true;
+                    btnBrowseDestination.Enabled = true;
+                }
+                else
+                {
+                    ControlEnabledConvertUploadDelegate update = new ControlEnabledConvertUploadDelegate(controlEnabledConvertUpload);
+                    // The delegate takes no arguments, so an empty argument array is passed.
+                    this.Invoke(update, new object[0]);
+                }
+            }
+            catch { }
+        }
+
+        /// <summary>
+        /// getExtension
+        /// </summary>
+        /// <param name="strfilename"></param>
+        /// <returns>sfilename</returns>
+        private string getExtension(string strfilename)
+        {
+            // Returns the text after the last dot. A name with no dot is returned whole, not as an
+            // empty string. Example: "a.b.msg" gives "msg", and "file." gives "".
+            int index = strfilename.LastIndexOf(".");
+            if (index != -1)
+            {
+                string sfilename = strfilename.Substring(index + 1, strfilename.Length - index - 1);
+                return sfilename;
+            }
+            else
+                return strfilename;
+        }
+
+        /// <summary>
+        /// Returns the file name without its extension
+        /// </summary>
+        /// <returns></returns>
+        private string setupBrowseSourceOutlook(string strfilename)
+        {
+
+            // Cuts at the last dot only. Example: "a.b.msg" gives "a.b", and a name with no dot is
+            // returned unchanged.
+            int index = strfilename.LastIndexOf(".");
+            return index != -1 ? strfilename.Substring(0, index) : strfilename;
+        }
+
+        /// <summary>
+        /// ConvertToTitleCase converts a string to title case
+        /// </summary>
+        /// <returns></returns>
+        private string ConvertToTitleCase(string sMyString)
+        {
+            // The text is lowercased first because ToTitleCase leaves all-uppercase words as they
+            // are. Example: "JOHN smith" gives "John Smith".
+            return System.Globalization.CultureInfo.CurrentCulture.TextInfo.ToTitleCase(sMyString.ToLower());
+        }
+
+
+        /// <summary>
+        /// frm_FormClosing Which is invoked when the form is closing
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void frm_FormClosing_YesOrNo(object sender, System.Windows.Forms.FormClosingEventArgs e)
+        {
+            DialogResult result;
+            result = MessageBox.Show(strAbortMessage, strMessageBoxCaption,
+         MessageBoxButtons.YesNo, MessageBoxIcon.Question);
+            // Only Yes lets the form close; any other answer cancels the close.
+            if (result == DialogResult.Yes)
+            {
+                e.Cancel = false;
+            }
+            else
+            {
+                e.Cancel = true;
+            }
+        }
+
+        private void frm_FormClosing(object sender, System.ComponentModel.CancelEventArgs e)
+        {
+
+        }
+
+        private void btnBrowseDestination_Click(System.Object sender, System.EventArgs e)
+        {
+
+            string sdate, umngdir;
+            if (cbIndex != 0 && cbIndex != 12)
+            {
+                // The path is cleared first, so cancelling the dialog leaves the destination
+                // empty.
+                txtTargetPath.Text = string.Empty;
+                folderBrowserDestination.SelectedPath = string.Empty;
+                if (folderBrowserDestination.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+                {
+                    return;
+                }
+                // hh is the 12-hour clock and the format has no AM/PM marker.
+                sdate = DateTime.Now.ToString("MMM-dd-yyyy-hh-mm-ss");
+                umngdir = folderBrowserDestination.SelectedPath;
+                umngdir = umngdir + @"\Emilnvt_Conversion_" + sdate;
+                // The dated subfolder is created as soon as a folder is picked, even if no
+                // conversion is started afterwards.
+                System.IO.DirectoryInfo di = System.IO.Directory.CreateDirectory(umngdir);
+                txtTargetPath.Text = umngdir;
+                straction = strConverting;
+            }
+            else if (cbIndex == 0)
+            {
+                txtTargetPath.Text = string.Empty;
+                DateTime dt = DateTime.Now;
+                String sDate = dt.ToString("MMM-dd-yyyy-hh-mm-ss");
+                string strfilename = strNewPrefix + sDate;
+                saveFileDialogPstFile.FileName = strfilename;
+                if (saveFileDialogPstFile.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                {
+                    txtTargetPath.Text = saveFileDialogPstFile.FileName;
+                    straction = strUploading;
+                }
+            }
+        }
+
+        private void btnStart_Click(System.Object sender, System.EventArgs e)
+        {
+            try
+            {
+
+                // The button caption doubles as the run state: while a worker runs it reads
+                // strCancel, and controlEnabledConvertUpload puts strStart back.
+                if (btnStart.Text == strCancel)
+                {
+                    // The worker is held while the question is open and resumed whatever the
+                    // answer; choosing No clears bAbort again.
+                    if (t != null)
+                        t.Suspend();
+                    DialogResult result = MessageBox.Show(strAbortMessage, strMessageBoxCaption,
+             MessageBoxButtons.YesNo, MessageBoxIcon.Question);
+                    if (result == DialogResult.Yes)
+                        bAbort = true;
+                    else
+                        bAbort = false;
+                    if (t != null)
+                        t.Resume();
+                }
+                else
+                {
+                    // Maximum is set before the empty check, so it is also 0 when no source files
+                    // were found.
+                    pbProcess.Maximum = srcMboxFiles.Count;
+                    if (srcMboxFiles.Count == 0)
+                    {
+
+                        string strError1 = strFilesNotFound;
+                        MessageBoxButtons button1 = MessageBoxButtons.OK;
+                        System.Windows.Forms.DialogResult result = MessageBox.Show(strError1, strMessageBoxCaption, button1, MessageBoxIcon.Exclamation);
+                        return;
+                    }
+                    // A path of only spaces counts as no destination.
+                    if (txtTargetPath.Text.Trim() != string.Empty)
+                    {
+                        if (straction == strConverting)
+                        {
+
+                            // Each source type index maps to its own worker method.
+                            if (cbIndex == 2 || cbIndex == 3)
+                                t = new System.Threading.Thread(new ThreadStart(ProcessAllWin));
+                            else if (cbIndex == 1)
+                                t = new System.Threading.Thread(new ThreadStart(ProcessAllDbx));
+                            else if (cbIndex == 4)
+                                t = new System.Threading.Thread(new ThreadStart(ProcessAllIncrediMail));
+                            else if (cbIndex == 5)
+                                t = new System.Threading.Thread(new ThreadStart(ProcessAllTextNotes));
+                            else if (cbIndex == 6 || cbIndex == 7)
+                                t = new System.Threading.Thread(new ThreadStart(ProcessAllMixDbx));
+                            else if (cbIndex == 8)
+                                t = new System.Threading.Thread(new ThreadStart(ProcessPst));
+                            else if (cbIndex == 9)
+                                t = new System.Threading.Thread(new ThreadStart(ProcessConvertWinmailToEmbeddedAttachements));
+                            else if (cbIndex == 10)
+                                t = new System.Threading.Thread(new ThreadStart(ProcessDominoDatabase));
+
+                            // These controls stay locked until controlEnabledConvertUpload enables
+                            // them again.
+                            if (t != null)
+                            {
+                                btnStart.Text = strCancel;
+                                txtTargetPath.Enabled = false;
+                                btnBrowseDestination.Enabled = false;
+                                cbTargetOptions.Enabled = false;
+                                cbConvertType.Enabled = false;
+                            }
+
+                            t.Start();
+                        }
+                        else if (straction == strUploading)
+                        {
+                            t = new System.Threading.Thread(new ThreadStart(ProcessUpload));
+                            if (t != null)
+                            {
+                                btnStart.Text = strCancel;
+                                txtTargetPath.Enabled = false;
+                                btnBrowseDestination.Enabled = false;
+                                cbTargetOptions.Enabled = false;
+                                cbConvertType.Enabled = false;
+                            }
+
+                            t.Start();
+                        }
+                    }
+                    else
+                    {
+                        string strError = strDestinationErrMessage;
+                        MessageBoxButtons button = MessageBoxButtons.OK;
+                        System.Windows.Forms.DialogResult result = MessageBox.Show(strError, strMessageBoxCaption, button, MessageBoxIcon.Exclamation);
+                        return;
+                    }
+
+                }
+            }
+            catch (Exception ex)
+            {
+                // Any exception while starting is shown in full through ToString.
+                System.Windows.Forms.DialogResult result = MessageBox.Show(ex.ToString());
+            }
+
+        }
+
+        private void btnCancel_Click(System.Object sender, System.EventArgs e)
+        {
+            if (btnStart.Text == strCancel)
+            {
+                // Same confirm step as the Cancel caption in btnStart_Click. It does nothing
+                // unless a run is in progress.
+                if (t != null)
+                    t.Suspend();
+                DialogResult result = MessageBox.Show(strAbortMessage, strMessageBoxCaption,
+         MessageBoxButtons.YesNo, MessageBoxIcon.Question);
+                if (result == DialogResult.Yes)
+                    bAbort = true;
+                else
+                    bAbort = false;
+                if (t != null)
+                    t.Resume();
+            }
+        }
+
+        /// <summary>
+        /// Stores the index of the selected target option
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void WebIndexChanged(System.Object sender, System.EventArgs e)
+        {
+            webIndex = cbTargetOptions.SelectedIndex;
+        }
+    }
+}
