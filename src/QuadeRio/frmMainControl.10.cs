@@ -5,9 +5,7 @@ using System.Threading;
 
 using Aspose.Email.Clients.Exchange;
 using Aspose.Email.Mapi;
-using Aspose.Email.Mime;
 using Aspose.Email.Clients.Exchange.WebService;
-using UseOffice;
 
 
 using System.Net;
@@ -26,21 +24,21 @@ namespace QuadeRio
         {
             // Cleared first so a path from the previous conversion never carries over when a
             // branch sets no path of its own.
-            tbxDest.Text = "";
-            nSelectedIndex = cmbConv.SelectedIndex;
+            textBox1.Text = "";
+            nSelectedIndex = cmbSaveAs.SelectedIndex;
             if (nSelectedIndex == 0)
             {
                 labelReadme1.Visible = false;
                 user365EmailTb.Visible = false;
                 label8.Visible = false;
                 user365PassTb.Visible = false;
-                labelDest.Visible = true;
-                tbxDest.Visible = true;
+                lblDestination.Visible = true;
+                textBox1.Visible = true;
                 btnBrowseDest.Visible = true;
                 chkIsChoose.Enabled = false;
                 // InitialDirectory takes the bare Desktop path here, before the file name is
-                // appended to tbxDest below.
-                tbxDest.Text = Environment.GetFolderPath(Environment.SpecialFolder.Desktop); saveFileDialog1.InitialDirectory = tbxDest.Text;
+                // appended to textBox1 below.
+                textBox1.Text = Environment.GetFolderPath(Environment.SpecialFolder.Desktop); saveFileDialog1.InitialDirectory = textBox1.Text;
                 strCrDestClientType = "Document";
                 DateTime dt = DateTime.Now;
                 // The time uses hyphens instead of colons because colons are not allowed in
@@ -51,7 +49,7 @@ namespace QuadeRio
                 saveFileDialog1.Filter = "MSG Files (*.MSG)|*.msg";
                 // The result is Desktop\Converted to MSG<timestamp>.msg, with no space between
                 // "MSG" and the timestamp.
-                tbxDest.Text = tbxDest.Text + @"\" + filename + ".msg";
+                textBox1.Text = textBox1.Text + @"\" + filename + ".msg";
                 return;
             }
             else if (nSelectedIndex == 12)
@@ -61,14 +59,14 @@ namespace QuadeRio
                 label8.Visible = true;
                 user365PassTb.Visible = true;
                 strCrDestClientType = "Email";
-                labelDest.Visible = false;
-                tbxDest.Visible = false;
+                lblDestination.Visible = false;
+                textBox1.Visible = false;
                 btnBrowseDest.Visible = false;
                 chkIsChoose.Enabled = false;
                 DateTime dt = DateTime.Now;
                 String mDatestr = dt.ToString("yyyy-MM-dd HH-mm-ss");
                 // The destination box is hidden for this conversion and only holds a timestamp.
-                tbxDest.Text = mDatestr;
+                textBox1.Text = mDatestr;
                 return;
             }
             else if(nSelectedIndex == 13)
@@ -77,25 +75,25 @@ namespace QuadeRio
                 user365EmailTb.Visible = false;
                 label8.Visible = false;
                 user365PassTb.Visible = false;
-                labelDest.Visible = true;
-                tbxDest.Visible = true;
+                lblDestination.Visible = true;
+                textBox1.Visible = true;
                 btnBrowseDest.Visible = true;
                 chkIsChoose.Enabled = false;
-                tbxDest.Text = Environment.GetFolderPath(Environment.SpecialFolder.Desktop); saveFileDialog1.InitialDirectory = tbxDest.Text;
+                textBox1.Text = Environment.GetFolderPath(Environment.SpecialFolder.Desktop); saveFileDialog1.InitialDirectory = textBox1.Text;
                 strCrDestClientType = "Document";
                 DateTime dt = DateTime.Now;
                 String mDatestr = dt.ToString("yyyy-MM-dd HH-mm-ss");
                 String filename = "Converted to MSG" + mDatestr;
                 saveFileDialog1.FileName = filename;
                 saveFileDialog1.Filter = "PDF Files (*.pdf)|*.pdf";
-                tbxDest.Text = tbxDest.Text + @"\" + filename + ".pdf";
+                textBox1.Text = textBox1.Text + @"\" + filename + ".pdf";
                 return;
             }
             else
             {
                 chkIsChoose.Enabled = true;
-                labelDest.Visible = true;
-                tbxDest.Visible = true;
+                lblDestination.Visible = true;
+                textBox1.Visible = true;
                 btnBrowseDest.Visible = true;
                 labelReadme1.Visible = false;
                 user365EmailTb.Visible = false;
@@ -146,7 +144,7 @@ namespace QuadeRio
 
                         // The destination becomes a .pst path, not a folder. btnConvert_Click
                         // therefore skips creating a directory for index 15.
-                        tbxDest.Text = strDestPSTOLK;
+                        textBox1.Text = strDestPSTOLK;
                         return;
                     }
                     else
@@ -170,7 +168,7 @@ namespace QuadeRio
             String mDatestr1 = dt1.ToString("yyyy-MM-dd HH-mm-ss");
             string strDestinationDefaultDir = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
             strDestinationDefaultDir = strDestinationDefaultDir + @"\Converted " + mDatestr1;
-            tbxDest.Text = strDestinationDefaultDir;
+            textBox1.Text = strDestinationDefaultDir;
             strCrDestClientType = "Email";
         }
 
@@ -188,28 +186,28 @@ namespace QuadeRio
                 if (btnConvert.Text == "Stop Converting")
                 {
                     // The worker is paused while the confirmation dialog is open and resumed
-                    // afterwards, whatever the answer. The answer is kept in bIsStopped.
-                    if (NapThread != null)
-                        NapThread.Suspend();
+                    // afterwards, whatever the answer. The answer is kept in blStopProcess.
+                    if (myThread != null)
+                        myThread.Suspend();
                     String strMsgberror = "Are you sure you want to Stop Converting?";
                     MessageBoxButtons Err_btnrs;
                     DialogResult confim_rslt;
                     Err_btnrs = MessageBoxButtons.YesNo;
                     confim_rslt = MessageBox.Show(strMsgberror, strMessageBoxCaption, Err_btnrs, MessageBoxIcon.Question);
                     if (confim_rslt == DialogResult.Yes)
-                        bIsStopped = true;
+                        blStopProcess = true;
                     else
-                        bIsStopped = false;
+                        blStopProcess = false;
 
-                    if (NapThread != null)
-                        NapThread.Resume();
+                    if (myThread != null)
+                        myThread.Resume();
                 }
                 else
                 {
-                    strSourceDirname = strSourceDirectory;
+                    c9f9e39ef1fb1cebe32a7f0f54267a16a = strSourceDirectory;
                     // The progress bar gets one step per source file. It is set before the empty
                     // check, so zero files leave a maximum of 0.
-                    this.pbStatus.Maximum = srcMboxFiles.Count;
+                    this.progressBar1.Maximum = srcMboxFiles.Count;
                     if (srcMboxFiles.Count == 0)
                     {
 
@@ -220,61 +218,61 @@ namespace QuadeRio
                         return;
                     }
 
-                    // Microsoft 365 uploads run on bgWorkerNAP rather than NapThread and need no
+                    // Microsoft 365 uploads run on backgroundWorker1 rather than myThread and need no
                     // destination path. The timestamp refreshes the hidden destination box.
                     if (nSelectedIndex == 12)
                     {
                         DateTime dt = DateTime.Now;
                         string mDatestr = dt.ToString("yyyy-MM-dd HH-mm-ss");
-                        tbxDest.Text = mDatestr;
+                        textBox1.Text = mDatestr;
                         btnConvert.Enabled = false;
                         user365EmailTb.Enabled = false;
                         user365PassTb.Enabled = false;
 
-                        bgWorkerNAP.RunWorkerAsync();
+                        backgroundWorker1.RunWorkerAsync();
                         return;
                     }
-                    else if (tbxDest.Text.Trim() != string.Empty)
+                    else if (textBox1.Text.Trim() != string.Empty)
                     {
                         if (strCrDestClientType == "Email")
                         {
                             // Index 15 is left out because its destination is a .pst file path,
                             // not a folder.
-                            if (!Directory.Exists(tbxDest.Text) && nSelectedIndex != 15)
+                            if (!Directory.Exists(textBox1.Text) && nSelectedIndex != 15)
                             {
-                                DirectoryInfo dirs = Directory.CreateDirectory(tbxDest.Text);
+                                DirectoryInfo dirs = Directory.CreateDirectory(textBox1.Text);
                             }
                             // Maps each conversion index to its worker method. Indexes 2 and 3
                             // share one method, and so do 6 and 7.
                             if (nSelectedIndex == 2 || nSelectedIndex == 3)
-                                NapThread = new Thread(new ThreadStart(this.Convert456));
+                                myThread = new Thread(new ThreadStart(this.BrowseFilesReadFolderStructureEml));
                             else if (nSelectedIndex == 1)
-                                NapThread = new Thread(new ThreadStart(this.Convert2));
+                                myThread = new Thread(new ThreadStart(this.BrowseFilesReadFolderStructureWord));
                             else if (nSelectedIndex == 4)
-                                NapThread = new Thread(new ThreadStart(this.Convert5));
+                                myThread = new Thread(new ThreadStart(this.BrowseFilesReadFolderStructurePdf));
                             else if (nSelectedIndex == 5)
-                                NapThread = new Thread(new ThreadStart(this.Convert6));
+                                myThread = new Thread(new ThreadStart(this.c0b91c1daca70ab7d71f59f298a243ca0));
                             else if (nSelectedIndex == 6 || nSelectedIndex == 7)
-                                NapThread = new Thread(new ThreadStart(this.Convert8));
+                                myThread = new Thread(new ThreadStart(this.ConvertMailboxFiles));
                             else if (nSelectedIndex == 8)
-                                NapThread = new Thread(new ThreadStart(this.Convert7));
+                                myThread = new Thread(new ThreadStart(this.cbc9b4b5c9b7f1af4690cdc5db3e0a660));
                             else if (nSelectedIndex == 9)
-                                NapThread = new Thread(new ThreadStart(this.Convert9));
+                                myThread = new Thread(new ThreadStart(this.BrowseFilesReadFolderStructureLotus));
                             else if (nSelectedIndex == 10)
-                                NapThread = new Thread(new ThreadStart(this.Convert11));
+                                myThread = new Thread(new ThreadStart(this.startNSF));
                             else if (nSelectedIndex == 11)
-                                NapThread = new Thread(new ThreadStart(this.Convert12));
+                                myThread = new Thread(new ThreadStart(this.cf5887ae01d7c68b8ec92364ae8ef724f));
                             else if (nSelectedIndex == 14)
                             {
                                 DateTime dt = DateTime.Now;
                                 string mDatestr = dt.ToString("yyyy-MM-dd HH-mm-ss");
-                                // strLastOutDir becomes <destination>\<timestamp>_output, while
+                                // ca7aaad2a00e2fb1227bb9ff0de384626 becomes <destination>\<timestamp>_output, while
                                 // the conversion itself writes into <destination>\output.
-                                strLastOutDir = tbxDest.Text;
-                                strLastOutDir = strLastOutDir + @"\" + mDatestr + "_output";
-                                tbxDest.Text = tbxDest.Text + @"\output";
-                                DirectoryInfo dirs = Directory.CreateDirectory(tbxDest.Text);
-                                NapThread = new Thread(new ThreadStart(this.Convert17));
+                                ca7aaad2a00e2fb1227bb9ff0de384626 = textBox1.Text;
+                                ca7aaad2a00e2fb1227bb9ff0de384626 = ca7aaad2a00e2fb1227bb9ff0de384626 + @"\" + mDatestr + "_output";
+                                textBox1.Text = textBox1.Text + @"\output";
+                                DirectoryInfo dirs = Directory.CreateDirectory(textBox1.Text);
+                                myThread = new Thread(new ThreadStart(this.startTarGz));
                             }
                             else if (nSelectedIndex == 15)
                             {
@@ -291,40 +289,39 @@ namespace QuadeRio
                                 DateTime start = DateTime.Now;
                                 String date_ = start.ToString("yyyy-MM-dd HH-mm-ss");
                                 strChkDestPSTOLK = strDestPSTOLK + @"\" + "New-PST-File-" + date_;
-                                System.IO.FileStream FS = File.Create(strChkDestPSTOLK);
                                
                                 strChkDestPSTOLK = strDestPSTOLK + @"\" + "New-PST-File-" + date_ + @"\Outlook.pst";
                                 DirectoryInfo dirs = Directory.CreateDirectory(strChkDestPSTOLK);
-                                tbxDest.Text = strChkDestPSTOLK;
-                                NapThread = new Thread(new ThreadStart(this.Convert18));
+                                textBox1.Text = strChkDestPSTOLK;
+                                myThread = new Thread(new ThreadStart(this.BrowseFilesReadFolderStructurePST));
                             }
 
                             // Controls are locked only when a worker was created, so the
                             // destination and conversion cannot change mid-run.
-                            if (NapThread != null)
+                            if (myThread != null)
                             {
                                 btnConvert.Text = "Stop Converting";
                                 btnBrowseDest.Enabled = false;
                                 chkIsChoose.Enabled = false;
-                                cmbConv.Enabled = false;
+                                cmbSaveAs.Enabled = false;
                             }
-                            NapThread.Start();
+                            myThread.Start();
                         }
                         else if (strCrDestClientType == "Document")
                         {
-                            // Document conversions write one file: index 0 uses Convert1 and index
-                            // 13 uses Convert16.
+                            // Document conversions write one file: index 0 uses startPST and index
+                            // 13 uses c0047bdb4a1e0a91836ef2816a1b389e5.
                             if (nSelectedIndex == 0)
-                                NapThread = new Thread(new ThreadStart(this.Convert1));
+                                myThread = new Thread(new ThreadStart(this.startPST));
                             else if (nSelectedIndex == 13)
-                                NapThread = new Thread(new ThreadStart(this.Convert16));
-                            if (NapThread != null)
+                                myThread = new Thread(new ThreadStart(this.c0047bdb4a1e0a91836ef2816a1b389e5));
+                            if (myThread != null)
                             {
                                 btnConvert.Text = "Stop Converting";
                                 chkIsChoose.Enabled = false;
-                                cmbConv.Enabled = false;
+                                cmbSaveAs.Enabled = false;
                             }
-                            NapThread.Start();
+                            myThread.Start();
                         }
                     }
                     else
@@ -360,7 +357,7 @@ namespace QuadeRio
                 {
                     return;
                 }
-                tbxDest.Text = saveFileDialog1.FileName;
+                textBox1.Text = saveFileDialog1.FileName;
                 strCrDestClientType = "Document";
                 return;
             }
@@ -374,14 +371,14 @@ namespace QuadeRio
                 saveFileDialog1.Filter = "PDF Files (*.pdf)|*.pdf";
                 if (saveFileDialog1.ShowDialog() == DialogResult.OK)
                 {
-                    tbxDest.Text = saveFileDialog1.FileName;
+                    textBox1.Text = saveFileDialog1.FileName;
                     strCrDestClientType = "Document";
                 }
             }
             else
             {
 
-                if (fDBDest.ShowDialog() != DialogResult.OK)
+                if (folderBrowserDialog1.ShowDialog() != DialogResult.OK)
                 {
                     return;
                 }
@@ -389,22 +386,22 @@ namespace QuadeRio
                 String mDatestr = dt.ToString("yyyy-MM-dd HH-mm-ss");
                 // Picking a folder at once creates a new Converted <timestamp> subfolder inside
                 // it. Output never lands directly in the chosen folder.
-                strOutDir = fDBDest.SelectedPath + @"\Converted " + mDatestr;
+                strOutDir = folderBrowserDialog1.SelectedPath + @"\Converted " + mDatestr;
                 Directory.CreateDirectory(strOutDir);
-                tbxDest.Text = strOutDir;
+                textBox1.Text = strOutDir;
                 strCrDestClientType = "Email";
             }
         }
 
         void lnklbl_365Option_Click(object sender, EventArgs e)
         {
-            if (this.Office365Opt.Visible)
+            if (this.panel1.Visible)
             {
-                this.Office365Opt.Visible = false;
+                this.panel1.Visible = false;
             }
             else
             {
-                this.Office365Opt.Visible = true;
+                this.panel1.Visible = true;
             }
         }
 
@@ -429,7 +426,7 @@ namespace QuadeRio
                 {
                     try
                     {
-                        SetAccountContextKind(-1);
+                        setStatusText(-1);
                         System.Net.NetworkCredential cred = new System.Net.NetworkCredential(user365EmailTb.Text, user365PassTb.Text, "");
                         // Uses the fixed Microsoft 365 EWS endpoint. The typed address serves as
                         // the user name with an empty domain.
@@ -438,7 +435,7 @@ namespace QuadeRio
                         Client.UseSlashAsFolderSeparator = true;
                         // Fetching the mailbox's own info is the first real server call, so wrong
                         // credentials usually surface here as an exception.
-                        exProf = Client.GetMailboxInfo(user365EmailTb.Text);
+                        info = Client.GetMailboxInfo(user365EmailTb.Text);
                         if (Client == null)
                         {
                             string strMsgCoonNoSuc = "Connection Not Successful.\nMake sure that your Username and Password is correct!";
@@ -451,7 +448,7 @@ namespace QuadeRio
                     catch
                     {
                         // The application only exits if no client was created. If the client
-                        // exists but a later call failed, execution continues to ExchangeCboxCat.
+                        // exists but a later call failed, execution continues to startExchange.
                         if (Client == null)
                         {
                             string strMsgCoonNoSuc = "Connection Not Successful.\nMake sure that your Username and Password is correct!";
@@ -463,7 +460,7 @@ namespace QuadeRio
                     }
                     // Reached after a successful sign-in, or when the client was created but a
                     // later call in the block above failed.
-                    ExchangeCboxCat();
+                    startExchange();
                 }
 
             }

@@ -20,9 +20,6 @@ namespace QuadeRio
 	//Aspose.Email DLL 
 	using Aspose.Email.Clients;
 	using Aspose.Email.Clients.Exchange.WebService;
-	using Aspose.Email.Clients.Imap;
-	using Aspose.Email.Clients.Pop3;
-	using Aspose.Email.Clients.Smtp;
 
 	using QuadeRio.Resource;
 	using System.Diagnostics;
@@ -32,7 +29,7 @@ namespace QuadeRio
 
 		/// <summary>
 		/// Converts every source file into a folder tree under
-		/// ca7da7fe3eb06e907656affc4ff2f7d39.Text and restores the file times. It then packs that
+		/// textBox1.Text and restores the file times. It then packs that
 		/// tree into a .tar.gz at ca7aaad2a00e2fb1227bb9ff0de384626 and removes the tree.
 		/// </summary>
 		private void startTarGz()
@@ -41,8 +38,8 @@ namespace QuadeRio
 			{
 				// Both lists are emptied first so that timestamps from an earlier run are not
 				// reapplied.
-				c4b0b350e1daed34d32f6482bf43816ac.Clear();
-				c9b30809c9169534d79a188597d1bd606.Clear();
+				strDirectoryList.Clear();
+				strDirectoryCreationDateList.Clear();
 				int i = strSourceDirectory.Length;
 				string strOldPath = string.Empty;
 				int j = 0;
@@ -56,7 +53,7 @@ namespace QuadeRio
 						// The flag that selects the canceled message is checked before each file,
 						// and files already converted stay in the output. Each file has its own
 						// catch, so a failing file is skipped and the loop goes on.
-						if (c318e378fef8323c4ea12d9f50b63ce6c)
+						if (blStopProcess)
 						{
 							break;
 						}
@@ -127,7 +124,7 @@ namespace QuadeRio
 							strParentFoldername = strSrcDestPath;
 							try
 							{
-								strParentFoldername = ca7da7fe3eb06e907656affc4ff2f7d39.Text + '\\' + strParentFoldername;
+								strParentFoldername = textBox1.Text + '\\' + strParentFoldername;
 								if (!Directory.Exists(strParentFoldername))
 									Directory.CreateDirectory(strParentFoldername);
 							}
@@ -137,7 +134,7 @@ namespace QuadeRio
 						}
 						else
 						{
-							strParentFoldername = ca7da7fe3eb06e907656affc4ff2f7d39.Text;
+							strParentFoldername = textBox1.Text;
 						}
 
 
@@ -217,17 +214,17 @@ namespace QuadeRio
 					// is built, so the archive entries carry them. The two lists are parallel: the
 					// path at index n receives the time at index n.
 					System.Threading.Thread.Sleep(10000);
-					for (int ccounter = 0; ccounter < c4b0b350e1daed34d32f6482bf43816ac.Count; ccounter++)
-						System.IO.File.SetLastWriteTime(c4b0b350e1daed34d32f6482bf43816ac[ccounter], c9b30809c9169534d79a188597d1bd606[ccounter]);
-					c4b0b350e1daed34d32f6482bf43816ac.Clear();
-					c9b30809c9169534d79a188597d1bd606.Clear();
+					for (int ccounter = 0; ccounter < strDirectoryList.Count; ccounter++)
+						System.IO.File.SetLastWriteTime(strDirectoryList[ccounter], strDirectoryCreationDateList[ccounter]);
+					strDirectoryList.Clear();
+					strDirectoryCreationDateList.Clear();
 				}
 				catch
 				{
 				}
 				try
 				{
-					string SourceDirName = ca7da7fe3eb06e907656affc4ff2f7d39.Text;
+					string SourceDirName = textBox1.Text;
 					setStatusText(-1);
 
 					Chilkat.Tar tar = new Chilkat.Tar();
@@ -260,7 +257,7 @@ namespace QuadeRio
 				}
 				#region here we are opening explorer for showing the folder and file
 				string strMessage = string.Empty;
-				if (c318e378fef8323c4ea12d9f50b63ce6c)
+				if (blStopProcess)
 					strMessage = GlobalVariables._AppMain.OUTLOOK_PROFLIE_CANCELED;
 				else
 					strMessage = GlobalVariables._AppMain.OUTLOOK_PROFLIE_CONVERTED;
@@ -269,11 +266,11 @@ namespace QuadeRio
 				j = ca7aaad2a00e2fb1227bb9ff0de384626.LastIndexOf('\\');
 				if (j != -1)
 				{
-					strParentFolder = ca7da7fe3eb06e907656affc4ff2f7d39.Text.Substring(0);
+					strParentFolder = textBox1.Text.Substring(0);
 					strParentFolder = strParentFolder.Remove(j + 1);
 				}
 
-				cursorNormal();
+				controlEnabledConvertUpload();
 				DialogResult result = TopMostMessageBox.Show(strMessage, strMessageBoxCaption);
 				if (blDemo)
 				{
@@ -292,7 +289,7 @@ namespace QuadeRio
 				{
 					// A failure to open the result is swallowed, because the completion message
 					// has already been shown.
-					Process explorer = Process.Start(getFileToOpen(ca7da7fe3eb06e907656affc4ff2f7d39.Text.Trim()));
+					Process explorer = Process.Start(BuildExplorerStartInfo(textBox1.Text.Trim()));
 				}
 				catch
 				{
@@ -317,10 +314,10 @@ namespace QuadeRio
 				string strLDominoVersion = string.Empty;
 				try
 				{
-					setNotesStatusText(-1);
-					c84dea74eb7dd1fbb6f41fd5899a73312 = new NotesSessionClass();
-					c84dea74eb7dd1fbb6f41fd5899a73312.Initialize("");
-					strLDominoVersion = c84dea74eb7dd1fbb6f41fd5899a73312.NotesVersion;
+					setStatusText(-1);
+					notesSession = new NotesSessionClass();
+					notesSession.Initialize("");
+					strLDominoVersion = notesSession.NotesVersion;
 					strLDominoVersion = strLDominoVersion.Replace("Release ", "");
 					// Keeps the first three characters once "Release " is stripped, so "Release
 					// 8.5.3" gives "8.5". A shorter string throws here and ends in the version
@@ -337,7 +334,7 @@ namespace QuadeRio
 				{
 					string strVersionMessage = GlobalVariables._AppMain.DOMINO_VERSION_MSG1 + Environment.NewLine + Environment.NewLine + GlobalVariables._AppMain.AT_LEAST_REQUIRED_DOMINO_VERSION;
 					DialogResult resultVersion = TopMostMessageBox.Show(strVersionMessage, strMessageBoxCaption, MessageBoxButtons.OK);
-					cursorNormal();
+					controlEnabledConvertUpload();
 					// Without a readable Notes version nothing is created; the cursor is reset
 					// before returning.
 					return;
@@ -349,22 +346,22 @@ namespace QuadeRio
 
 				try
 				{
-					c8f8ae1472ff7d906797717cb1fa4afd1 = null;
-					cc4b73518e9a8d6ef167c5a6ccb8e4fb8 = null;
-					strTargetNSF = ca7da7fe3eb06e907656affc4ff2f7d39.Text;
+					ndbTemp = null;
+					ndbTarget = null;
+					strTargetNSF = textBox1.Text;
 					// The template is looked up in a subfolder named after the trimmed version. It
 					// must exist at TEMPLATE_DIRECTORY\<version>/<MAIL_TEMPLATE_NAME>.NTF.
-					pubImportNsfDatabase = c84dea74eb7dd1fbb6f41fd5899a73312.GetDatabase("", GlobalVariables._AppMain.TEMPLATE_DIRECTORY + "\\" + strLDominoVersion + @"/" + GlobalVariables._AppMain.MAIL_TEMPLATE_NAME + ".NTF", true);
+					pubImportNsfDatabase = notesSession.GetDatabase("", GlobalVariables._AppMain.TEMPLATE_DIRECTORY + "\\" + strLDominoVersion + @"/" + GlobalVariables._AppMain.MAIL_TEMPLATE_NAME + ".NTF", true);
 					// Any failure from opening the template through granting access shows the
 					// template message and returns before any file is converted.
-					cc4b73518e9a8d6ef167c5a6ccb8e4fb8 = pubImportNsfDatabase.CreateFromTemplate("", strTargetNSF, true, 0);
-					cc4b73518e9a8d6ef167c5a6ccb8e4fb8.GrantAccess("LocalDomainAdmin", ACLLEVEL.ACLLEVEL_READER);
+					ndbTarget = pubImportNsfDatabase.CreateFromTemplate("", strTargetNSF, true, 0);
+					ndbTarget.GrantAccess("LocalDomainAdmin", ACLLEVEL.ACLLEVEL_READER);
 				}
 				catch
 				{
 					string strTemplateMessage = GlobalVariables._AppMain.DOMINO_TEMPLATE_NOTCORRECT_MSG1 + Environment.NewLine + Environment.NewLine + GlobalVariables._AppMain.DOMINO_TEMPLATE_NOTCORRECT_MSG2;
 					DialogResult resultTemplate = TopMostMessageBox.Show(strTemplateMessage, strMessageBoxCaption, MessageBoxButtons.OK);
-					cursorNormal();
+					controlEnabledConvertUpload();
 					return;
 				}
 				blNsfURL = true;
@@ -376,7 +373,7 @@ namespace QuadeRio
 				{
 					try
 					{
-						if (c318e378fef8323c4ea12d9f50b63ce6c)
+						if (blStopProcess)
 						{
 							break;
 						}
@@ -448,9 +445,9 @@ namespace QuadeRio
 				try
 				{
 					pubImportNsfDatabase = null;
-					cc4b73518e9a8d6ef167c5a6ccb8e4fb8 = null;
-					c8f8ae1472ff7d906797717cb1fa4afd1 = null;
-					c84dea74eb7dd1fbb6f41fd5899a73312 = null;
+					ndbTarget = null;
+					ndbTemp = null;
+					notesSession = null;
 				}
 				catch
 				{
@@ -459,23 +456,23 @@ namespace QuadeRio
 				#endregion dispose the any sessions and database
 
 				string strMessage = string.Empty;
-				if (c318e378fef8323c4ea12d9f50b63ce6c)
+				if (blStopProcess)
 					strMessage = GlobalVariables._AppMain.OUTLOOK_PROFLIE_CANCELED;
 				else
 					strMessage = GlobalVariables._AppMain.OUTLOOK_PROFLIE_CONVERTED;
-				string strNSFFileName = ca7da7fe3eb06e907656affc4ff2f7d39.Text.Trim();
+				string strNSFFileName = textBox1.Text.Trim();
 				strMessage += GlobalVariables._AppMain.EXCHANGE_EMAIL_ID + strNSFFileName;
 
 				#region here we are opening explorer for showing the folder and file
 				string strParentFolder = string.Empty;
-				j = ca7da7fe3eb06e907656affc4ff2f7d39.Text.LastIndexOf('\\');
+				j = textBox1.Text.LastIndexOf('\\');
 				if (j != -1)
 				{
-					strParentFolder = ca7da7fe3eb06e907656affc4ff2f7d39.Text.Substring(0);
+					strParentFolder = textBox1.Text.Substring(0);
 					strParentFolder = strParentFolder.Remove(j + 1);
 				}
 
-				cursorNormal();
+				controlEnabledConvertUpload();
 				DialogResult result = TopMostMessageBox.Show(strMessage, strMessageBoxCaption);
 				if (blDemo)
 				{
@@ -489,7 +486,7 @@ namespace QuadeRio
 				#region here we are opening the file because of any localizer we are not shown messages
 				try
 				{
-					Process explorer = Process.Start(getFileToOpen(ca7da7fe3eb06e907656affc4ff2f7d39.Text.Trim()));
+					Process explorer = Process.Start(BuildExplorerStartInfo(textBox1.Text.Trim()));
 				}
 				catch
 				{
@@ -499,7 +496,7 @@ namespace QuadeRio
 			catch (System.Exception e)
 			{
 				MessageBox.Show(e.Message);
-				cursorNormal();
+				controlEnabledConvertUpload();
 			}
 		}
 		/// <summary>
@@ -511,7 +508,7 @@ namespace QuadeRio
 			try
 			{
 
-				string strTempMessageCollectionFolderName = ca7da7fe3eb06e907656affc4ff2f7d39.Text.ToString();
+				string strTempMessageCollectionFolderName = textBox1.Text.ToString();
 
 				string strFolerName = string.Empty;
 				int j = strSourceDirectory.ToString().LastIndexOf('\\');
@@ -525,9 +522,9 @@ namespace QuadeRio
 				strFolerName = strTempMessageCollectionFolderName + @"/" + strFolerName;
 
 
-				c097f06bfa8e3521d1f7a79eac3ad262b = strFolerName;
+				exchangeFolderRoot = strFolerName;
 
-				ca9f8a30715b89daeaa15da6a50b2a4fd = Client.CreateFolder(c7e60c483abfe084a5396a6fc089acfa9.RootUri, strFolerName);
+				eFldInfo = Client.CreateFolder(info.RootUri, strFolerName);
 
 
 
@@ -538,7 +535,7 @@ namespace QuadeRio
 				{
 					try
 					{
-						if (c318e378fef8323c4ea12d9f50b63ce6c)
+						if (blStopProcess)
 						{
 							break;
 						}
@@ -579,13 +576,13 @@ namespace QuadeRio
 						// Reset for each file, so a file lying directly in the source directory
 						// leaves it empty instead of keeping the previous file's subfolder.
 						// "C:\Mail\Inbox\a.mbx" under source "C:\Mail" sets it to "Inbox".
-						c788633d255a387573bb0f2ee3a314c95 = string.Empty;
+						exchangeFolderPath = string.Empty;
 						string strImportFilePath = srcMboxFiles[m].ToString().Substring(i + 1);
 						j = strImportFilePath.LastIndexOf(@"\");
 						if (j != -1)
 						{
 							strImportFilePath = strImportFilePath.Substring(0, j);
-							c788633d255a387573bb0f2ee3a314c95 = strImportFilePath;
+							exchangeFolderPath = strImportFilePath;
 
 							j = srcMboxFiles[m].ToString().LastIndexOf('\\');
 							c1eeeda544faf44e1b02307ecb2f39cd6 = srcMboxFiles[m].ToString().Substring(0, j);
@@ -623,12 +620,12 @@ namespace QuadeRio
 					}
 				}
 				string strMessage = string.Empty;
-				if (c318e378fef8323c4ea12d9f50b63ce6c)
+				if (blStopProcess)
 					strMessage = GlobalVariables._AppMain.OUTLOOK_PROFLIE_CANCELED;
 				else
 					strMessage = GlobalVariables._AppMain.OUTLOOK_PROFLIE_CONVERTED;
-				strMessage += GlobalVariables._AppMain.OUTLOOK_EXCHANGE_PROFLIE_CONVERTED + ca7da7fe3eb06e907656affc4ff2f7d39.Text.Trim();
-				cursorNormal();
+				strMessage += GlobalVariables._AppMain.OUTLOOK_EXCHANGE_PROFLIE_CONVERTED + textBox1.Text.Trim();
+				controlEnabledConvertUpload();
 
 				DialogResult result = TopMostMessageBox.Show(strMessage, strMessageBoxCaption);
 				if (blDemo)
@@ -640,7 +637,7 @@ namespace QuadeRio
 			catch (System.Exception e)
 			{
 				DialogResult result = MessageBox.Show(e.Message);
-				cursorNormal();
+				controlEnabledConvertUpload();
 			}
 		}
 		/// <summary>
@@ -651,8 +648,8 @@ namespace QuadeRio
 		{
 			try
 			{
-				PersonalStorage newPST = PersonalStorage.Create(ca7da7fe3eb06e907656affc4ff2f7d39.Text.Trim(), FileFormatVersion.Unicode);
-				newPST.Store.ChangeDisplayName(c3afa6b6a88293dd025f7796d57391789.FileName);
+				PersonalStorage newPST = PersonalStorage.Create(textBox1.Text.Trim(), FileFormatVersion.Unicode);
+				newPST.Store.ChangeDisplayName(saveFileDialog1.FileName);
 
 				int i = strSourceDirectory.Length;
 				string strOldPath = string.Empty;
@@ -664,7 +661,7 @@ namespace QuadeRio
 				{
 					try
 					{
-						if (c318e378fef8323c4ea12d9f50b63ce6c)
+						if (blStopProcess)
 						{
 							break;
 						}
@@ -803,23 +800,23 @@ namespace QuadeRio
 				newPST.Dispose();
 
 				string strMessage = string.Empty;
-				if (c318e378fef8323c4ea12d9f50b63ce6c)
+				if (blStopProcess)
 					strMessage = GlobalVariables._AppMain.OUTLOOK_PROFLIE_CANCELED;
 				else
 					strMessage = GlobalVariables._AppMain.OUTLOOK_PROFLIE_CONVERTED;
-				strMessage += GlobalVariables._AppMain.EXCHANGE_EMAIL_ID + ca7da7fe3eb06e907656affc4ff2f7d39.Text.Trim();
+				strMessage += GlobalVariables._AppMain.EXCHANGE_EMAIL_ID + textBox1.Text.Trim();
 
 				string strParentFolder = string.Empty;
 				// Keeps the target path up to and including its last backslash, so
 				// "D:\Out\mail.pst" gives "D:\Out\". Without a backslash it stays empty and
 				// Explorer is not opened.
-				int n = ca7da7fe3eb06e907656affc4ff2f7d39.Text.LastIndexOf('\\');
+				int n = textBox1.Text.LastIndexOf('\\');
 				if (n != -1)
 				{
-					strParentFolder = ca7da7fe3eb06e907656affc4ff2f7d39.Text.Substring(0);
+					strParentFolder = textBox1.Text.Substring(0);
 					strParentFolder = strParentFolder.Remove(n + 1);
 				}
-				cursorNormal();
+				controlEnabledConvertUpload();
 
 				DialogResult result = TopMostMessageBox.Show(strMessage, strMessageBoxCaption);
 				if (blDemo)
@@ -838,7 +835,7 @@ namespace QuadeRio
 				#region here we are opening the file because of any localizer we are not shown messages
 				try
 				{
-					Process explorer = Process.Start(getFileToOpen(ca7da7fe3eb06e907656affc4ff2f7d39.Text.Trim()));
+					Process explorer = Process.Start(BuildExplorerStartInfo(textBox1.Text.Trim()));
 				}
 				catch
 				{
@@ -848,7 +845,7 @@ namespace QuadeRio
 			catch (System.Exception e)
 			{
 				DialogResult result = MessageBox.Show(e.Message);
-				cursorNormal();
+				controlEnabledConvertUpload();
 			}
 		}
 

@@ -4,10 +4,7 @@ using System.IO;
 using System.Text;
 using System.Windows.Forms;
 using System.Windows.Forms.Layout;
-using QuadeRio.DispatchEmial;
-using QuadeRio.SyveTra;
 using QuadeRio.WMC;
-using QuadeRio.WMC.Domino;
 
 namespace QuadeRio
 {

@@ -18,11 +18,11 @@ namespace QuadeRio {
                     }
                     string mboxPath = folderPath + StringTable.Get(16) + folderName + StringTable.Get(14455);
                     if (!File.Exists(mboxPath)) {
-                        if (mboxWriter != null) {
-                            mboxWriter.Dispose();
-                            mboxWriter = null;
+                        if (writer != null) {
+                            writer.Dispose();
+                            writer = null;
                         }
-                        mboxWriter = new Aspose.Email.Storage.Mbox.MboxrdStorageWriter(mboxPath, false);
+                        writer = new Aspose.Email.Storage.Mbox.MboxrdStorageWriter(mboxPath, false);
                     }
                 }
                 else if (iSavingType == 12) {
@@ -38,17 +38,17 @@ namespace QuadeRio {
                 }
                 else if (iSavingType == 11) {
                     if (exchangeFolderPath.Length == 0) {
-                        exchangeFolderInfo = exchangeRootFolderInfo;
+                        exchangeFolderInfo = eFldInfo;
                     }
                     else {
                         string subFolderPath = exchangeFolderPath;
                         string exchangePath = subFolderPath.Replace(StringTable.Get(16), StringTable.Get(12022));
                         string url = exchangeFolderRoot + StringTable.Get(12022) + exchangePath;
-                        exchangeFolderInfo = Client.CreateFolder(exchangeMailboxInfo.RootUri, url);
+                        exchangeFolderInfo = Client.CreateFolder(info.RootUri, url);
                     }
                 }
                 try {
-                    UpdateProgress(num);
+                    UpdateProgressBar(num);
                     Aspose.Email.Mapi.MapiMessage mapiMessage = Aspose.Email.Mapi.MapiMessage.LoadFromTnef(strTreePath);
                     try {
                         if (mapiMessage.Subject == null) {
@@ -68,7 +68,7 @@ namespace QuadeRio {
                         if (iSavingType == 1) {
                             string fileName = string.Empty;
                             string outputPath = string.Empty;
-                            fileName = GetOutputFileName(message, num, strTreePath);
+                            fileName = GenerateSendOptions(message, num, strTreePath);
                             outputPath = folderPath + StringTable.Get(16) + fileName + StringTable.Get(14475);
                             if (File.Exists(outputPath)) {
                                 string[] values = new string[6] {
@@ -103,10 +103,10 @@ namespace QuadeRio {
                             message.Save(outputPath, Aspose.Email.SaveOptions.DefaultMsgUnicode);
                         }
                         else if (iSavingType == 3) {
-                            if (sourceFileType == 7) {
+                            if (nSelectedIndex == 7) {
                                 string fileName = string.Empty;
                                 string outputPath = string.Empty;
-                                fileName = GetOutputFileName(message, num, strTreePath);
+                                fileName = GenerateSendOptions(message, num, strTreePath);
                                 outputPath = folderPath + StringTable.Get(16) + fileName + StringTable.Get(14484);
                                 if (File.Exists(outputPath)) {
                                     string[] values = new string[6] {
@@ -151,7 +151,7 @@ namespace QuadeRio {
                                     string fileName = string.Empty;
                                     string htmlPath = string.Empty;
                                     string outputPath = string.Empty;
-                                    fileName = GetOutputFileName(message, num, strTreePath);
+                                    fileName = GenerateSendOptions(message, num, strTreePath);
                                     htmlPath = folderPath + StringTable.Get(16) + fileName + StringTable.Get(14502);
                                     if (File.Exists(htmlPath)) {
                                         string[] values = new string[6] {
@@ -280,7 +280,7 @@ namespace QuadeRio {
                         else if (iSavingType == 2) {
                             string fileName = string.Empty;
                             string outputPath = string.Empty;
-                            fileName = GetOutputFileName(message, num, strTreePath);
+                            fileName = GenerateSendOptions(message, num, strTreePath);
                             outputPath = folderPath + StringTable.Get(16) + fileName + StringTable.Get(14912);
                             if (File.Exists(outputPath)) {
                                 string[] values = new string[6] {
@@ -312,13 +312,13 @@ namespace QuadeRio {
                             else {
                                 outputPath = folderPath + StringTable.Get(16) + num.ToString() + StringTable.Get(14912);
                             }
-                            if (sourceFileType == 3) {
+                            if (nSelectedIndex == 3) {
                                 outputPath += StringTable.Get(14921);
                             }
                             message.Save(outputPath, Aspose.Email.SaveOptions.DefaultEml);
                         }
                         else if (iSavingType == 4) {
-                            mboxWriter.WriteMessage(message);
+                            writer.WriteMessage(message);
                         }
                         else {
                             if (iSavingType == 5) {
@@ -420,7 +420,7 @@ namespace QuadeRio {
                                     File.WriteAllBytes(htmlPath, Encoding.UTF8.GetBytes(header));
                                     string fileName = string.Empty;
                                     string pdfPath = string.Empty;
-                                    fileName = GetOutputFileName(message, num, strTreePath);
+                                    fileName = GenerateSendOptions(message, num, strTreePath);
                                     pdfPath = folderPath + StringTable.Get(16) + fileName + StringTable.Get(14924);
                                     if (File.Exists(pdfPath)) {
                                         string[] values = new string[6] {
@@ -523,7 +523,7 @@ namespace QuadeRio {
                                                 FillOpacity = 0.4f
                                             };
                                             underContent.SetGState(graphicState);
-                                            underContent.SetColorFill(iTextSharp.text.BaseColor.BLUE);
+                                            underContent.SetColorFill(iTextSharp.text.BaseColor.Blue);
                                             underContent.BeginText();
                                             underContent.ShowTextAligned(1, StringTable.Get(14995), pageSize.Width / 2f, pageSize.Height / 2f, 45f);
                                             underContent.EndText();
@@ -665,7 +665,7 @@ namespace QuadeRio {
                                     File.WriteAllBytes(htmlPath, Encoding.UTF8.GetBytes(header));
                                     string fileName = string.Empty;
                                     string outputPath = string.Empty;
-                                    fileName = GetOutputFileName(message, num, strTreePath);
+                                    fileName = GenerateSendOptions(message, num, strTreePath);
                                     outputPath = folderPath + StringTable.Get(16) + fileName + StringTable.Get(15103);
                                     if (File.Exists(outputPath)) {
                                         string[] values = new string[6] {
@@ -823,7 +823,7 @@ namespace QuadeRio {
                                     File.WriteAllBytes(htmlPath, Encoding.UTF8.GetBytes(header));
                                     string fileName = string.Empty;
                                     string outputPath = string.Empty;
-                                    fileName = GetOutputFileName(message, num, strTreePath);
+                                    fileName = GenerateSendOptions(message, num, strTreePath);
                                     outputPath = folderPath + StringTable.Get(16) + fileName + StringTable.Get(15112);
                                     if (File.Exists(outputPath)) {
                                         string[] values = new string[6] {
@@ -855,7 +855,7 @@ namespace QuadeRio {
                                     else {
                                         outputPath = folderPath + StringTable.Get(16) + num.ToString() + StringTable.Get(15112);
                                     }
-                                    useOffice.ConvertFile(htmlPath, outputPath, (SautinSoft.UseOffice.eDirection)21);
+                                    useOffice1.ConvertFile(htmlPath, outputPath, (SautinSoft.UseOffice.eDirection)21);
                                     if (File.Exists(htmlPath)) {
                                         File.Delete(htmlPath);
                                     }
@@ -979,7 +979,7 @@ namespace QuadeRio {
                                     File.WriteAllBytes(htmlPath, Encoding.UTF8.GetBytes(header));
                                     string fileName = string.Empty;
                                     string outputPath = string.Empty;
-                                    fileName = GetOutputFileName(message, num, strTreePath);
+                                    fileName = GenerateSendOptions(message, num, strTreePath);
                                     outputPath = folderPath + StringTable.Get(16) + fileName + StringTable.Get(15121);
                                     if (File.Exists(outputPath)) {
                                         string[] values = new string[6] {
@@ -1011,7 +1011,7 @@ namespace QuadeRio {
                                     else {
                                         outputPath = folderPath + StringTable.Get(16) + num.ToString() + StringTable.Get(15121);
                                     }
-                                    int result = useOffice.ConvertFile(htmlPath, outputPath, (SautinSoft.UseOffice.eDirection)19);
+                                    int result = useOffice1.ConvertFile(htmlPath, outputPath, (SautinSoft.UseOffice.eDirection)19);
                                     if (File.Exists(htmlPath)) {
                                         File.Delete(htmlPath);
                                     }
@@ -1022,7 +1022,7 @@ namespace QuadeRio {
                             else if (iSavingType == 9) {
                                 string fileName = string.Empty;
                                 string outputPath = string.Empty;
-                                fileName = GetOutputFileName(message, num, strTreePath);
+                                fileName = GenerateSendOptions(message, num, strTreePath);
                                 outputPath = folderPath + StringTable.Get(16) + fileName + StringTable.Get(14912);
                                 if (File.Exists(outputPath)) {
                                     string[] values = new string[6] {
@@ -1058,8 +1058,8 @@ namespace QuadeRio {
                                 if (File.Exists(outputPath)) {
                                     try {
                                         DateTime date = message.Date;
-                                        messagePaths.Add(outputPath);
-                                        messageDates.Add(date);
+                                        strDirectoryList.Add(outputPath);
+                                        strDirectoryCreationDateList.Add(date);
                                     }
                                     catch {
                                     }
@@ -1099,7 +1099,7 @@ namespace QuadeRio {
                                                     resourceEnumerator.Dispose();
                                                 }
                                             }
-                                            Domino.NotesDocument notesDocument = notesDatabase.CreateDocument();
+                                            Domino.NotesDocument notesDocument = ndbTarget.CreateDocument();
                                             Domino.NotesStream notesStream = notesSession.CreateStream();
                                             if (mapiMessage.BodyHtml.Length == 0) {
                                                 byte[] htmlBytes = File.ReadAllBytes(htmlPath);
@@ -1203,11 +1203,11 @@ namespace QuadeRio {
                             }
                             else {
                                 if (iSavingType == 12) {
-                                    mboxWriter.WriteMessage(message);
+                                    writer.WriteMessage(message);
                                 }
                                 else if (iSavingType == 13) {
                                     string outputFilePath = folderPath + StringTable.Get(16) + StringTable.Get(15318) + num + StringTable.Get(15343);
-                                    ExportMessage(mailMessage, mapiMessage, outputFilePath, folderPath);
+                                    ExportMessageToFile(mailMessage, mapiMessage, outputFilePath, folderPath);
                                 }
                             }
                         }

@@ -24,7 +24,7 @@ namespace QuadeRio
 			try
 			{
 				// Offset where the relative part of a file path starts. It applies as is when
-				// m_szSourcePath is set; otherwise it is recomputed for each file below.
+				// c9f9e39ef1fb1cebe32a7f0f54267a16a is set; otherwise it is recomputed for each file below.
 				int szSubString = strSourceDirectory.Length;
 				string szPreviousSubfolderName = string.Empty;
 				int szFolderNameIndex = 0;
@@ -39,7 +39,7 @@ namespace QuadeRio
 					{
 						// Cancellation is checked only between files, so the file in progress
 						// always finishes first.
-						if (bolAbortProcess == true)
+						if (blStopProcess == true)
 						{
 							break;
 						}
@@ -48,7 +48,7 @@ namespace QuadeRio
 							// With no fixed source path, the root is taken from each file's own
 							// path, so files on different drives or folders each get their own
 							// root.
-							if (m_szSourcePath.Length == 0)
+							if (c9f9e39ef1fb1cebe32a7f0f54267a16a.Length == 0)
 							{
 								Int32 bslash;
 								// The search starts at index 3 to step past a drive prefix such as
@@ -83,8 +83,8 @@ namespace QuadeRio
 						if (nSubString != -1)
 						{
 							strFileName = srcMboxFiles[n].ToString().Substring(nSubString + 1);
-							m_szMessageFileName = srcMboxFiles[n].ToString().Substring(0, nSubString);
-							string tmpSrc = m_szMessageFileName;
+							c1eeeda544faf44e1b02307ecb2f39cd6 = srcMboxFiles[n].ToString().Substring(0, nSubString);
+							string tmpSrc = c1eeeda544faf44e1b02307ecb2f39cd6;
 							// Shortens the folder to its last 40 characters behind "...\". A
 							// 55-character folder loses its first 15 characters and becomes 44
 							// characters long, no longer a complete path.
@@ -93,7 +93,7 @@ namespace QuadeRio
 								tmpSrc = tmpSrc.Remove(0, tmpSrc.Length - 40);
 								tmpSrc = "...\\" + tmpSrc;
 							}
-							m_szMessageFileName = tmpSrc;
+							c1eeeda544faf44e1b02307ecb2f39cd6 = tmpSrc;
 							nSubString = strFileName.ToString().LastIndexOf('.');
 							if (nSubString != -1)
 								strFileName = strFileName.ToString().Substring(0, nSubString);
@@ -114,7 +114,7 @@ namespace QuadeRio
 							{
 								// A failure creating the base folder is ignored. The folder loop
 								// below may still create it as part of a deeper path.
-								strSubDirectory = txtDestinationDirectory.Text + "\\" + strSubDirectory;
+								strSubDirectory = textBox1.Text + "\\" + strSubDirectory;
 								if (!Directory.Exists(strSubDirectory))
 								{
 									DirectoryInfo di = Directory.CreateDirectory(strSubDirectory);
@@ -127,7 +127,7 @@ namespace QuadeRio
 						}
 						else
 						{
-							strSubDirectory = txtDestinationDirectory.Text;
+							strSubDirectory = textBox1.Text;
 						}
 
 						// Extract the folder structure from the original message path
@@ -193,16 +193,16 @@ namespace QuadeRio
 
 					}
 				}
-				// The message and the destination path are both taken before Finalizer runs. Keep
+				// The message and the destination path are both taken before controlEnabledConvertUpload runs. Keep
 				// that order.
 				string strMessageBox;
-				if (bolAbortProcess == true)
+				if (blStopProcess == true)
 					strMessageBox = "The file conversion process has been abandoned.";
 				else
 					strMessageBox = "File conversion process is complete. " + "Converted PDF files are successfully saved in the following folder:";
-				strMessageBox = strMessageBox + "\n"  + txtDestinationDirectory.Text.Trim();
-				string Patha = txtDestinationDirectory.Text;
-				Finalizer();
+				strMessageBox = strMessageBox + "\n"  + textBox1.Text.Trim();
+				string Patha = textBox1.Text;
+				controlEnabledConvertUpload();
 				
 				DialogResult result = TopMostMessageBox.Show(strMessageBox, strMessageBoxCaption);
 				
@@ -219,7 +219,7 @@ namespace QuadeRio
 				// outer message box.
 				try
 				{
-					Process p = Process.Start(BuildExplorerStartInfo(txtDestinationDirectory.Text.Trim()));
+					Process p = Process.Start(BuildExplorerStartInfo(textBox1.Text.Trim()));
 				}
 				catch
 				{
@@ -229,7 +229,7 @@ namespace QuadeRio
 			catch (Exception ex)
 			{
 				// Anything thrown outside the per-file handler ends the whole batch here, and
-				// Finalizer is not reached.
+				// controlEnabledConvertUpload is not reached.
 				DialogResult result = MessageBox.Show(ex.Message);
 			}
 		}
@@ -252,13 +252,13 @@ namespace QuadeRio
 				{
 					try
 					{
-						if (bolAbortProcess == true)
+						if (blStopProcess == true)
 						{
 							break;
 						}
 						try
 						{
-							if (m_szSourcePath.Length == 0)
+							if (c9f9e39ef1fb1cebe32a7f0f54267a16a.Length == 0)
 							{
 								Int32 bslash;
 								bslash = srcMboxFiles[n].ToString().IndexOf("\\", 3);
@@ -286,14 +286,14 @@ namespace QuadeRio
 						if (nSubString != -1)
 						{
 							strFileName = srcMboxFiles[n].ToString().Substring(nSubString + 1);
-							m_szMessageFileName = srcMboxFiles[n].ToString().Substring(0, nSubString);
-							string tmpSrc = m_szMessageFileName;
+							c1eeeda544faf44e1b02307ecb2f39cd6 = srcMboxFiles[n].ToString().Substring(0, nSubString);
+							string tmpSrc = c1eeeda544faf44e1b02307ecb2f39cd6;
 							if (tmpSrc.Length > 40)
 							{
 								tmpSrc = tmpSrc.Remove(0, tmpSrc.Length - 40);
 								tmpSrc = "...\\" + tmpSrc;
 							}
-							m_szMessageFileName = tmpSrc;
+							c1eeeda544faf44e1b02307ecb2f39cd6 = tmpSrc;
 							nSubString = strFileName.ToString().LastIndexOf('.');
 							if (nSubString != -1)
 								strFileName = strFileName.ToString().Substring(0, nSubString);
@@ -310,7 +310,7 @@ namespace QuadeRio
 							{
 								// The base folder name gets a fixed prefix in front of the root's
 								// last segment.
-								strSubDirectory = txtDestinationDirectory.Text + "\\" + "PREFIX_PLACEHOLDER" + strSubDirectory;
+								strSubDirectory = textBox1.Text + "\\" + "PREFIX_PLACEHOLDER" + strSubDirectory;
 								if (!Directory.Exists(strSubDirectory))
 								{
 									Directory.CreateDirectory(strSubDirectory);
@@ -322,7 +322,7 @@ namespace QuadeRio
 						}
 						else
 						{
-							strSubDirectory = txtDestinationDirectory.Text;
+							strSubDirectory = textBox1.Text;
 						}
 
 						// A drive-root source such as "C:\" (length 3) already ends in a
@@ -390,34 +390,34 @@ namespace QuadeRio
 					DateTime dtNow = DateTime.Now;
 					string strTimeStamp = dtNow.ToString("DATE_FORMAT_PLACEHOLDER");
 					string strSummaryName = "NAME_PREFIX_PLACEHOLDER" + strTimeStamp + "NAME_SUFFIX_PLACEHOLDER";
-					string strSummaryPath = txtDestinationDirectory.Text.ToString() + "\\" + strSummaryName;
-					WriteSummaryFile(txtDestinationDirectory.Text.ToString(), strSummaryPath);
+					string strSummaryPath = textBox1.Text.ToString() + "\\" + strSummaryName;
+					CreateApkFileCurrent(textBox1.Text.ToString(), strSummaryPath);
 				}
 				catch
 				{
 				}
 				try
 				{
-					string strWorkFolder = txtDestinationDirectory.Text.ToString() + "\\" + "FOLDER_PLACEHOLDER";
+					string strWorkFolder = textBox1.Text.ToString() + "\\" + "FOLDER_PLACEHOLDER";
 					// The conversion state is set before the work folder is removed. Delete is
 					// recursive and takes everything beneath it; a missing or locked folder is
 					// ignored.
-					SetConversionState(-2);
+					setStatusText(-2);
 					Directory.Delete(strWorkFolder, true);
 				}
 				catch
 				{
 				}
 				string strMessageBox;
-				if (bolAbortProcess == true)
+				if (blStopProcess == true)
 					strMessageBox = "The file conversion process has been abandoned.";
 				else
 					strMessageBox = "File conversion process is complete. " + "Converted PDF files are successfully saved in the following folder:";
-				strMessageBox = strMessageBox + "\n"  + txtDestinationDirectory.Text.Trim();
-				// Captured before Finalizer, like the message text, so later steps see the
+				strMessageBox = strMessageBox + "\n"  + textBox1.Text.Trim();
+				// Captured before controlEnabledConvertUpload, like the message text, so later steps see the
 				// destination as it was at the end of the loop.
-				string DestPath = txtDestinationDirectory.Text;
-				Finalizer();
+				string DestPath = textBox1.Text;
+				controlEnabledConvertUpload();
 				DialogResult result = TopMostMessageBox.Show(strMessageBox, strMessageBoxCaption);
 				
 				if (blDemo)
@@ -433,7 +433,7 @@ namespace QuadeRio
 				
 				try
 				{
-					Process p = Process.Start(BuildExplorerStartInfo(txtDestinationDirectory.Text.Trim()));
+					Process p = Process.Start(BuildExplorerStartInfo(textBox1.Text.Trim()));
 				}
 				catch
 				{
@@ -444,7 +444,7 @@ namespace QuadeRio
 			catch (Exception ex)
 			{
 				// Reached only by errors outside the per-file handler. The batch stops and
-				// Finalizer is skipped.
+				// controlEnabledConvertUpload is skipped.
 				DialogResult result = System.Windows.Forms.MessageBox.Show(ex.Message);
 			}
 		}
@@ -464,7 +464,7 @@ namespace QuadeRio
 				{
 					try
 					{
-						if (bolAbortProcess == true)
+						if (blStopProcess == true)
 						{
 							break;
 						}
@@ -472,7 +472,7 @@ namespace QuadeRio
 						{
 							// The root is recomputed from each file only when no source path was
 							// given. The offset changes with it, keeping the relative cut in step.
-							if (m_szSourcePath.Length == 0)
+							if (c9f9e39ef1fb1cebe32a7f0f54267a16a.Length == 0)
 							{
 								Int32 bslash;
 								// Starting at index 3 skips the drive prefix, so the root is the
@@ -502,15 +502,15 @@ namespace QuadeRio
 						if (nSubString != -1)
 						{
 							strFileName = srcMboxFiles[n].ToString().Substring(nSubString + 1);
-							m_szMessageFileName = srcMboxFiles[n].ToString().Substring(0, nSubString );
-							string tmpSrc = m_szMessageFileName ;
+							c1eeeda544faf44e1b02307ecb2f39cd6 = srcMboxFiles[n].ToString().Substring(0, nSubString );
+							string tmpSrc = c1eeeda544faf44e1b02307ecb2f39cd6 ;
 							// Keeps only the last 40 characters behind "...\" for display.
 							if (tmpSrc.Length > 40)
 							{
 								tmpSrc = tmpSrc.Remove(0, tmpSrc.Length - 40);
 								tmpSrc = "...\\" + tmpSrc ;
 							}
-							m_szMessageFileName = tmpSrc;
+							c1eeeda544faf44e1b02307ecb2f39cd6 = tmpSrc;
 							nSubString = strFileName.ToString().LastIndexOf('.');
 							if (nSubString != -1)
 								strFileName = strFileName.ToString().Substring(0, nSubString);
@@ -525,7 +525,7 @@ namespace QuadeRio
 							strSubDirectory = strSubDirectory2;
 							try
 							{
-								strSubDirectory = txtDestinationDirectory.Text + "\\" + strSubDirectory;
+								strSubDirectory = textBox1.Text + "\\" + strSubDirectory;
 								if (!Directory.Exists(strSubDirectory))
 								{
 									DirectoryInfo di = Directory.CreateDirectory(strSubDirectory);
@@ -538,7 +538,7 @@ namespace QuadeRio
 						}
 						else
 						{
-							strSubDirectory = txtDestinationDirectory.Text;
+							strSubDirectory = textBox1.Text;
 						}
 
 						// Extract the folder structure from the original message path
@@ -599,13 +599,13 @@ namespace QuadeRio
 
 				}
 				string strMessageBox;
-				if (bolAbortProcess == true)
+				if (blStopProcess == true)
 					strMessageBox = "The file conversion process has been abandoned.";
 				else
 					strMessageBox = "File conversion process is complete. " + "Converted PDF files are successfully saved in the following folder:";
-				strMessageBox = strMessageBox + "\n"  + txtDestinationDirectory.Text.Trim();
-				string Path = txtDestinationDirectory.Text;
-				Finalizer();
+				strMessageBox = strMessageBox + "\n"  + textBox1.Text.Trim();
+				string Path = textBox1.Text;
+				controlEnabledConvertUpload();
 				DialogResult result = TopMostMessageBox.Show(strMessageBox, strMessageBoxCaption);
 				if (blDemo)
 				{
@@ -619,7 +619,7 @@ namespace QuadeRio
 				}
 				try
 				{
-					Process p = Process.Start(BuildExplorerStartInfo(txtDestinationDirectory.Text.Trim()));
+					Process p = Process.Start(BuildExplorerStartInfo(textBox1.Text.Trim()));
 				}
 				catch
 				{
@@ -649,14 +649,14 @@ namespace QuadeRio
 				{
 					try
 					{
-						if (bolAbortProcess == true)
+						if (blStopProcess == true)
 						{
 							break;
 						}
 						try
 						{
-							// The root is derived per file only when m_szSourcePath is empty.
-							if (m_szSourcePath.Length == 0)
+							// The root is derived per file only when c9f9e39ef1fb1cebe32a7f0f54267a16a is empty.
+							if (c9f9e39ef1fb1cebe32a7f0f54267a16a.Length == 0)
 							{
 								Int32 bslash;
 								bslash = srcMboxFiles[n].ToString().IndexOf("\\", 3);
@@ -684,14 +684,14 @@ namespace QuadeRio
 						if (nSubString != -1)
 						{
 							strFileName = srcMboxFiles[n].ToString().Substring(nSubString + 1);
-							m_szMessageFileName = srcMboxFiles[n].ToString().Substring(0, nSubString);
-							string tmpSrc = m_szMessageFileName;
+							c1eeeda544faf44e1b02307ecb2f39cd6 = srcMboxFiles[n].ToString().Substring(0, nSubString);
+							string tmpSrc = c1eeeda544faf44e1b02307ecb2f39cd6;
 							if (tmpSrc.Length > 40)
 							{
 								tmpSrc = tmpSrc.Remove(0, tmpSrc.Length - 40);
 								tmpSrc = "...\\" + tmpSrc;
 							}
-							m_szMessageFileName = tmpSrc;
+							c1eeeda544faf44e1b02307ecb2f39cd6 = tmpSrc;
 							nSubString = strFileName.ToString().LastIndexOf('.');
 							if (nSubString != -1)
 								strFileName = strFileName.ToString().Substring(0, nSubString);
@@ -706,7 +706,7 @@ namespace QuadeRio
 							strSubDirectory = strSubDirectory2;
 							try
 							{
-								strSubDirectory = txtDestinationDirectory.Text + "\\" + strSubDirectory;
+								strSubDirectory = textBox1.Text + "\\" + strSubDirectory;
 								if (!Directory.Exists(strSubDirectory))
 								{
 									Directory.CreateDirectory(strSubDirectory);
@@ -720,7 +720,7 @@ namespace QuadeRio
 						}
 						else
 						{
-							strSubDirectory = txtDestinationDirectory.Text;
+							strSubDirectory = textBox1.Text;
 						}
 
 						// Extract the folder structure from the original message path
@@ -781,13 +781,13 @@ namespace QuadeRio
 					}
 				}
 				string strMessageBox;
-				if (bolAbortProcess == true)
+				if (blStopProcess == true)
 					strMessageBox = "The file conversion process has been abandoned.";
 				else
 					strMessageBox = "File conversion process is complete. " + "Converted PDF files are successfully saved in the following folder:";
-				strMessageBox = strMessageBox + "\n"  + txtDestinationDirectory.Text.Trim();
-				string Path = txtDestinationDirectory.Text;
-				Finalizer();
+				strMessageBox = strMessageBox + "\n"  + textBox1.Text.Trim();
+				string Path = textBox1.Text;
+				controlEnabledConvertUpload();
 				TopMostMessageBox.Show(strMessageBox, strMessageBoxCaption);
 				if (blDemo)
 				{
@@ -801,7 +801,7 @@ namespace QuadeRio
 				}
 				try
 				{
-					Process p = Process.Start(BuildExplorerStartInfo(txtDestinationDirectory.Text.Trim()));
+					Process p = Process.Start(BuildExplorerStartInfo(textBox1.Text.Trim()));
 				}
 				catch
 				{
@@ -831,14 +831,14 @@ namespace QuadeRio
 				{
 					try
 					{
-						if (bolAbortProcess == true)
+						if (blStopProcess == true)
 						{
 							break;
 						}
 						try
 						{
-							// The root is derived per file only when m_szSourcePath is empty.
-							if (m_szSourcePath.Length == 0)
+							// The root is derived per file only when c9f9e39ef1fb1cebe32a7f0f54267a16a is empty.
+							if (c9f9e39ef1fb1cebe32a7f0f54267a16a.Length == 0)
 							{
 								Int32 bslash;
 								bslash = srcMboxFiles[n].ToString().IndexOf("\\", 3);
@@ -866,14 +866,14 @@ namespace QuadeRio
 						if (nSubString != -1)
 						{
 							strFileName = srcMboxFiles[n].ToString().Substring(nSubString + 1);
-							m_szMessageFileName = srcMboxFiles[n].ToString().Substring(0, nSubString);
-							string tmpSrc = m_szMessageFileName;
+							c1eeeda544faf44e1b02307ecb2f39cd6 = srcMboxFiles[n].ToString().Substring(0, nSubString);
+							string tmpSrc = c1eeeda544faf44e1b02307ecb2f39cd6;
 							if (tmpSrc.Length > 40)
 							{
 								tmpSrc = tmpSrc.Remove(0, tmpSrc.Length - 40);
 								tmpSrc = "...\\" + tmpSrc;
 							}
-							m_szMessageFileName = tmpSrc;
+							c1eeeda544faf44e1b02307ecb2f39cd6 = tmpSrc;
 							nSubString = strFileName.ToString().LastIndexOf('.');
 							if (nSubString != -1)
 								strFileName = strFileName.ToString().Substring(0, nSubString);
@@ -888,7 +888,7 @@ namespace QuadeRio
 							strSubDirectory = strSubDirectory2;
 							try
 							{
-								strSubDirectory = txtDestinationDirectory.Text + "\\" + strSubDirectory;
+								strSubDirectory = textBox1.Text + "\\" + strSubDirectory;
 								if (!Directory.Exists(strSubDirectory))
 								{
 									DirectoryInfo di = Directory.CreateDirectory(strSubDirectory);
@@ -901,7 +901,7 @@ namespace QuadeRio
 						}
 						else
 						{
-							strSubDirectory = txtDestinationDirectory.Text;
+							strSubDirectory = textBox1.Text;
 						}
 						// Extract the folder structure from the original message path
 						// strip the UNC path and filename
@@ -961,13 +961,13 @@ namespace QuadeRio
 					}
 				}
 				string strMessageBox;
-				if (bolAbortProcess == true)
+				if (blStopProcess == true)
 					strMessageBox = "The file conversion process has been abandoned.";
 				else
 					strMessageBox = "File conversion process is complete. " + "Converted PDF files are successfully saved in the following folder:";
-				strMessageBox = strMessageBox + "\n"  + txtDestinationDirectory.Text.Trim();
-				string Path = txtDestinationDirectory.Text;
-				Finalizer();
+				strMessageBox = strMessageBox + "\n"  + textBox1.Text.Trim();
+				string Path = textBox1.Text;
+				controlEnabledConvertUpload();
 				DialogResult result = TopMostMessageBox.Show(strMessageBox, strMessageBoxCaption);
 				if (blDemo)
 				{
@@ -981,7 +981,7 @@ namespace QuadeRio
 				}
 				try
 				{
-					Process p = Process.Start(BuildExplorerStartInfo(txtDestinationDirectory.Text.Trim()));
+					Process p = Process.Start(BuildExplorerStartInfo(textBox1.Text.Trim()));
 				}
 				catch
 				{

@@ -27,8 +27,8 @@ namespace QuadeRio
             {
                 try
                 {
-                    this.cb3939ef4464ce2dc6ea3d9846752dcc5 = new UseOffice();
-                    this.cb3939ef4464ce2dc6ea3d9846752dcc5.Serial = ("YOUR-USEOFFICE-SERIAL");
+                    this.useOffice1 = new UseOffice();
+                    this.useOffice1.Serial = ("YOUR-USEOFFICE-SERIAL");
                 }
                 catch
                 {
@@ -39,7 +39,7 @@ namespace QuadeRio
                 // field already holds.
                 try
                 {
-                    int initResult = this.cb3939ef4464ce2dc6ea3d9846752dcc5.InitWord();
+                    int initResult = this.useOffice1.InitWord();
                     if (4 == initResult)
                     {
                         string errorMessage = "ERROR(Invalid License)";
@@ -64,7 +64,7 @@ namespace QuadeRio
                         // Checked once per file, at the top. Once this flag is set, the file
                         // already inside ReadFolderStructure still finishes and no later file
                         // starts.
-                        if (this.c318e378fef8323c4ea12d9f50b63ce6c)
+                        if (this.blStopProcess)
                         {
                             break;
                         }
@@ -124,7 +124,7 @@ namespace QuadeRio
                             outputFolder = rootName;
                             try
                             {
-                                outputFolder = this.ca7da7fe3eb06e907656affc4ff2f7d39.Text + '\\' + outputFolder;
+                                outputFolder = this.textBox1.Text + '\\' + outputFolder;
                                 if (!Directory.Exists(outputFolder))
                                 {
                                     Directory.CreateDirectory(outputFolder);
@@ -136,7 +136,7 @@ namespace QuadeRio
                         }
                         else
                         {
-                            outputFolder = this.ca7da7fe3eb06e907656affc4ff2f7d39.Text;
+                            outputFolder = this.textBox1.Text;
                         }
                         // Expects the file path to begin with strSourceDirectory plus one
                         // separator. If the path is too short, Substring throws and the per-file
@@ -209,7 +209,7 @@ namespace QuadeRio
                 // failure here is ignored so the report still appears.
                 try
                 {
-                    this.cb3939ef4464ce2dc6ea3d9846752dcc5.CloseWord();
+                    this.useOffice1.CloseWord();
                 }
                 catch
                 {
@@ -217,7 +217,7 @@ namespace QuadeRio
                 // The message depends only on the flag checked in the loop. Per-file failures are
                 // swallowed in the loop and never change it.
                 string message;
-                if (this.c318e378fef8323c4ea12d9f50b63ce6c)
+                if (this.blStopProcess)
                 {
                     message = "指定フォルダに保存されませんでした";
                 }
@@ -227,9 +227,9 @@ namespace QuadeRio
                 }
                 // The message shows the trimmed output text, while outputDirectory keeps the
                 // untrimmed text for the Directory.Exists check and explorer.
-                message += "\r\n保存先ディレクトリ：" + this.ca7da7fe3eb06e907656affc4ff2f7d39.Text.Trim();
-                string outputDirectory = this.ca7da7fe3eb06e907656affc4ff2f7d39.Text;
-                this.cc3a5b109499a6642d69e481860890d06();
+                message += "\r\n保存先ディレクトリ：" + this.textBox1.Text.Trim();
+                string outputDirectory = this.textBox1.Text;
+                this.controlEnabledConvertUpload();
                 TopMostMessageBox.Show(message, this.strMessageBoxCaption);
                 
                 if (this.blDemo)
@@ -247,7 +247,7 @@ namespace QuadeRio
                 {
                     // A failure to start this process is ignored so it cannot reach the outer
                     // catch after the report was already shown.
-                    Process process2 = System.Diagnostics.Process.Start(this.cc260244a08dde5e0f44d558b5bcf98ec(this.ca7da7fe3eb06e907656affc4ff2f7d39.Text.Trim()));
+                    Process process2 = System.Diagnostics.Process.Start(this.BuildExplorerStartInfo(this.textBox1.Text.Trim()));
                 }
                 catch
                 {
@@ -271,8 +271,8 @@ namespace QuadeRio
             {
                 try
                 {
-                    this.cb3939ef4464ce2dc6ea3d9846752dcc5 = new UseOffice();
-                    this.cb3939ef4464ce2dc6ea3d9846752dcc5.Serial = ("YOUR-USEOFFICE-SERIAL");
+                    this.useOffice1 = new UseOffice();
+                    this.useOffice1.Serial = ("YOUR-USEOFFICE-SERIAL");
                 }
                 catch
                 {
@@ -280,7 +280,7 @@ namespace QuadeRio
 
                 try
                 {
-                    int initResult = this.cb3939ef4464ce2dc6ea3d9846752dcc5.InitWord();
+                    int initResult = this.useOffice1.InitWord();
                     if (4 == initResult)
                     {
                         string errorMessage = "ERROR(Invalid License)";
@@ -302,7 +302,7 @@ namespace QuadeRio
                     try
                     {
                         // Checked only before each file, so a stop takes effect between files.
-                        if (this.c318e378fef8323c4ea12d9f50b63ce6c)
+                        if (this.blStopProcess)
                         {
                             break;
                         }
@@ -350,7 +350,7 @@ namespace QuadeRio
                             outputFolder = rootName;
                             try
                             {
-                                outputFolder = this.ca7da7fe3eb06e907656affc4ff2f7d39.Text + '\\' + outputFolder;
+                                outputFolder = this.textBox1.Text + '\\' + outputFolder;
                                 if (!Directory.Exists(outputFolder))
                                 {
                                     DirectoryInfo directoryInfo = Directory.CreateDirectory(outputFolder);
@@ -362,7 +362,7 @@ namespace QuadeRio
                         }
                         else
                         {
-                            outputFolder = this.ca7da7fe3eb06e907656affc4ff2f7d39.Text;
+                            outputFolder = this.textBox1.Text;
                         }
                         // A path shorter than the root plus one separator throws here, and that
                         // file is skipped.
@@ -425,14 +425,14 @@ namespace QuadeRio
                 // Runs after both normal completion and a stop.
                 try
                 {
-                    this.cb3939ef4464ce2dc6ea3d9846752dcc5.CloseWord();
+                    this.useOffice1.CloseWord();
                 }
                 catch
                 {
                 }
 
                 string message;
-                if (this.c318e378fef8323c4ea12d9f50b63ce6c)
+                if (this.blStopProcess)
                 {
                     message = "指定フォルダに保存されませんでした";
                 }
@@ -440,9 +440,9 @@ namespace QuadeRio
                 {
                     message = "MBOXファイルの変換作業が完了しました";
                 }
-                message += "\r\n保存先ディレクトリ：" + this.ca7da7fe3eb06e907656affc4ff2f7d39.Text.Trim();
-                string outputDirectory = this.ca7da7fe3eb06e907656affc4ff2f7d39.Text;
-                this.cc3a5b109499a6642d69e481860890d06();
+                message += "\r\n保存先ディレクトリ：" + this.textBox1.Text.Trim();
+                string outputDirectory = this.textBox1.Text;
+                this.controlEnabledConvertUpload();
                 TopMostMessageBox.Show(message, this.strMessageBoxCaption);
                 
                 if (this.blDemo)
@@ -457,7 +457,7 @@ namespace QuadeRio
                 }
                 try
                 {
-                    Process process = System.Diagnostics.Process.Start(this.cc260244a08dde5e0f44d558b5bcf98ec(this.ca7da7fe3eb06e907656affc4ff2f7d39.Text.Trim()));
+                    Process process = System.Diagnostics.Process.Start(this.BuildExplorerStartInfo(this.textBox1.Text.Trim()));
                 }
                 catch
                 {
@@ -471,7 +471,7 @@ namespace QuadeRio
 
         /// <summary>
         /// Same batch flow without UseOffice. Output folders get a ".pst" suffix, an
-        /// MboxrdStorageWriter is kept in caafcea8bdaec65331681242d6c53bd15 across files, and 12 is
+        /// MboxrdStorageWriter is kept in writer across files, and 12 is
         /// passed to ReadFolderStructure.
         /// </summary>
         private void cf5887ae01d7c68b8ec92364ae8ef724f()
@@ -486,7 +486,7 @@ namespace QuadeRio
                 {
                     try
                     {
-                        if (this.c318e378fef8323c4ea12d9f50b63ce6c)
+                        if (this.blStopProcess)
                         {
                             break;
                         }
@@ -536,23 +536,23 @@ namespace QuadeRio
                                 // is the same name without it: output "D:\Out" and root name
                                 // "Mail" give folder "D:\Out\Mail.pst" and writer path
                                 // "D:\Out\Mail".
-                                outputFolder = this.ca7da7fe3eb06e907656affc4ff2f7d39.Text + '\\' + outputFolder + ".pst";
+                                outputFolder = this.textBox1.Text + '\\' + outputFolder + ".pst";
                                 if (!Directory.Exists(outputFolder))
                                 {
                                     Directory.CreateDirectory(outputFolder);
-                                    this.ca801c7bb95725f20ff2af3dde3b92267 = this.ca7da7fe3eb06e907656affc4ff2f7d39.Text + '\\' + rootName;
+                                    this.ca801c7bb95725f20ff2af3dde3b92267 = this.textBox1.Text + '\\' + rootName;
                                     // A writer is opened only when the ".pst" folder was just
                                     // created and no file exists at the bare path. Any earlier
                                     // writer is disposed and cleared first, so at most one is open
                                     // at a time.
                                     if (!File.Exists(this.ca801c7bb95725f20ff2af3dde3b92267))
                                     {
-                                        if (this.caafcea8bdaec65331681242d6c53bd15 != null)
+                                        if (this.writer != null)
                                         {
-                                            ((IDisposable)this.caafcea8bdaec65331681242d6c53bd15).Dispose();
-                                            this.caafcea8bdaec65331681242d6c53bd15 = null;
+                                            ((IDisposable)this.writer).Dispose();
+                                            this.writer = null;
                                         }
-                                        this.caafcea8bdaec65331681242d6c53bd15 = new MboxrdStorageWriter(this.ca801c7bb95725f20ff2af3dde3b92267, false);
+                                        this.writer = new MboxrdStorageWriter(this.ca801c7bb95725f20ff2af3dde3b92267, false);
                                     }
                                 }
                             }
@@ -562,7 +562,7 @@ namespace QuadeRio
                         }
                         else
                         {
-                            outputFolder = this.ca7da7fe3eb06e907656affc4ff2f7d39.Text;
+                            outputFolder = this.textBox1.Text;
                         }
                         string relativePath = this.srcMboxFiles[fileIndex].ToString().Substring(length + 1);
                         position = this.strSourceDirectory.ToString().LastIndexOf('\\');
@@ -588,12 +588,12 @@ namespace QuadeRio
                                     this.ca801c7bb95725f20ff2af3dde3b92267 = writerPath;
                                     if (!File.Exists(this.ca801c7bb95725f20ff2af3dde3b92267))
                                     {
-                                        if (this.caafcea8bdaec65331681242d6c53bd15 != null)
+                                        if (this.writer != null)
                                         {
-                                            ((IDisposable)this.caafcea8bdaec65331681242d6c53bd15).Dispose();
-                                            this.caafcea8bdaec65331681242d6c53bd15 = null;
+                                            ((IDisposable)this.writer).Dispose();
+                                            this.writer = null;
                                         }
-                                        this.caafcea8bdaec65331681242d6c53bd15 = new MboxrdStorageWriter(this.ca801c7bb95725f20ff2af3dde3b92267, false);
+                                        this.writer = new MboxrdStorageWriter(this.ca801c7bb95725f20ff2af3dde3b92267, false);
                                     }
                                 }
                                 else
@@ -633,13 +633,13 @@ namespace QuadeRio
                 }
                 // The writer stays open for the whole loop and is disposed here, also after a
                 // stop, so the next run starts with the field cleared.
-                if (this.caafcea8bdaec65331681242d6c53bd15 != null)
+                if (this.writer != null)
                 {
-                    ((IDisposable)this.caafcea8bdaec65331681242d6c53bd15).Dispose();
-                    this.caafcea8bdaec65331681242d6c53bd15 = null;
+                    ((IDisposable)this.writer).Dispose();
+                    this.writer = null;
                 }
                 string message;
-                if (this.c318e378fef8323c4ea12d9f50b63ce6c)
+                if (this.blStopProcess)
                 {
                     message = "指定フォルダに保存されませんでした";
                 }
@@ -649,10 +649,10 @@ namespace QuadeRio
                 }
                 // The trimmed text goes into the message, and the untrimmed text is used for the
                 // folder check and explorer.
-                string trimmedOutput = this.ca7da7fe3eb06e907656affc4ff2f7d39.Text.Trim();
+                string trimmedOutput = this.textBox1.Text.Trim();
                 message = message + "\r\n保存先ディレクトリ：" + trimmedOutput;
-                string outputDirectory = this.ca7da7fe3eb06e907656affc4ff2f7d39.Text;
-                this.cc3a5b109499a6642d69e481860890d06();
+                string outputDirectory = this.textBox1.Text;
+                this.controlEnabledConvertUpload();
                 TopMostMessageBox.Show(message, this.strMessageBoxCaption);
                 if (this.blDemo)
                 {
@@ -665,7 +665,7 @@ namespace QuadeRio
                 }
                 try
                 {
-                    Process.Start(this.cc260244a08dde5e0f44d558b5bcf98ec(this.ca7da7fe3eb06e907656affc4ff2f7d39.Text.Trim()));
+                    Process.Start(this.BuildExplorerStartInfo(this.textBox1.Text.Trim()));
                 }
                 catch
                 {
@@ -694,7 +694,7 @@ namespace QuadeRio
                 {
                     try
                     {
-                        if (this.c318e378fef8323c4ea12d9f50b63ce6c)
+                        if (this.blStopProcess)
                         {
                             break;
                         }
@@ -743,7 +743,7 @@ namespace QuadeRio
                             outputFolder = rootName;
                             try
                             {
-                                outputFolder = this.ca7da7fe3eb06e907656affc4ff2f7d39.Text + '\\' + outputFolder;
+                                outputFolder = this.textBox1.Text + '\\' + outputFolder;
                                 if (!Directory.Exists(outputFolder))
                                 {
                                     DirectoryInfo directoryInfo = Directory.CreateDirectory(outputFolder);
@@ -755,7 +755,7 @@ namespace QuadeRio
                         }
                         else
                         {
-                            outputFolder = this.ca7da7fe3eb06e907656affc4ff2f7d39.Text;
+                            outputFolder = this.textBox1.Text;
                         }
                         // Expects each path to start with the root plus one separator; otherwise
                         // this throws and the file is skipped.
@@ -814,14 +814,14 @@ namespace QuadeRio
                 }
                 // Releases whatever this field holds and clears it so that a later run does not
                 // start with a leftover writer.
-                if (this.caafcea8bdaec65331681242d6c53bd15 != null)
+                if (this.writer != null)
                 {
-                    ((IDisposable)this.caafcea8bdaec65331681242d6c53bd15).Dispose();
-                    this.caafcea8bdaec65331681242d6c53bd15 = null;
+                    ((IDisposable)this.writer).Dispose();
+                    this.writer = null;
                 }
 
                 string message;
-                if (this.c318e378fef8323c4ea12d9f50b63ce6c)
+                if (this.blStopProcess)
                 {
                     message = "指定フォルダに保存されませんでした";
                 }
@@ -829,9 +829,9 @@ namespace QuadeRio
                 {
                     message = "MBOXファイルの変換作業が完了しました";
                 }
-                message += "\r\n保存先ディレクトリ：" + this.ca7da7fe3eb06e907656affc4ff2f7d39.Text.Trim();
-                string outputDirectory = this.ca7da7fe3eb06e907656affc4ff2f7d39.Text;
-                this.cc3a5b109499a6642d69e481860890d06();
+                message += "\r\n保存先ディレクトリ：" + this.textBox1.Text.Trim();
+                string outputDirectory = this.textBox1.Text;
+                this.controlEnabledConvertUpload();
                 DialogResult dialogResult = TopMostMessageBox.Show(message, this.strMessageBoxCaption);
                 if (this.blDemo)
                 {
@@ -846,7 +846,7 @@ namespace QuadeRio
                 }
                 try
                 {
-                    Process process2 = System.Diagnostics.Process.Start(this.cc260244a08dde5e0f44d558b5bcf98ec(this.ca7da7fe3eb06e907656affc4ff2f7d39.Text.Trim()));
+                    Process process2 = System.Diagnostics.Process.Start(this.BuildExplorerStartInfo(this.textBox1.Text.Trim()));
                 }
                 catch
                 {

@@ -33,7 +33,7 @@ namespace QuadeRio
                     {
                         // The stop flag is checked only before each file starts, so the file being
                         // converted runs to the end. The same flag later picks the summary text.
-                        if (c318e378fef8323c4ea12d9f50b63ce6c)
+                        if (blStopProcess)
                         {
                             break;
                         }
@@ -101,7 +101,7 @@ namespace QuadeRio
                             strTargetPath = strDirName;
                             try
                             {
-                                strTargetPath = ca7da7fe3eb06e907656affc4ff2f7d39.Text + '\\' + strTargetPath;
+                                strTargetPath = textBox1.Text + '\\' + strTargetPath;
                                 if (!System.IO.Directory.Exists(strTargetPath))
                                 {
                                     System.IO.DirectoryInfo di1 = System.IO.Directory.CreateDirectory(strTargetPath);
@@ -112,7 +112,7 @@ namespace QuadeRio
                             }
                         }
                         else
-                            strTargetPath = ca7da7fe3eb06e907656affc4ff2f7d39.Text;
+                            strTargetPath = textBox1.Text;
 
                         // Part of the path below the source root. With root "C:\Mail" (length 7),
                         // "C:\Mail\Sub\a.mbox" gives "Sub\a.mbox". If the path is shorter than the
@@ -185,18 +185,18 @@ namespace QuadeRio
 
                 string strDisplayTextHead;
 
-                if (c318e378fef8323c4ea12d9f50b63ce6c)
+                if (blStopProcess)
                     strDisplayTextHead = "提示：用户停止转换操作。";
                 else
                     strDisplayTextHead = "Information：Mailbox has been successfully converted to Outlook format files!";
 
                 string strDisplayText = strDisplayTextHead + "\r\n" +
                     "Random-unique folder name begins with [" +
-                    ca7da7fe3eb06e907656affc4ff2f7d39.Text.Trim();
-                string strSaved = ca7da7fe3eb06e907656affc4ff2f7d39.Text;
+                    textBox1.Text.Trim();
+                string strSaved = textBox1.Text;
 
 
-                this.UICommon();
+                this.controlEnabledConvertUpload();
                 TopMostMessageBox.Show(strDisplayText, strMessageBoxCaption);
 
                 if (blDemo)
@@ -214,7 +214,7 @@ namespace QuadeRio
 
                 try
                 {
-                    System.Diagnostics.Process prc1 = System.Diagnostics.Process.Start(BuildExplorerSelect(ca7da7fe3eb06e907656affc4ff2f7d39.Text.Trim()));
+                    System.Diagnostics.Process prc1 = System.Diagnostics.Process.Start(BuildExplorerStartInfo(textBox1.Text.Trim()));
                 }
                 catch
                 {

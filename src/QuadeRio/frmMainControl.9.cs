@@ -24,7 +24,7 @@ namespace QuadeRio
             if (!this.lblProcess.InvokeRequired)
             {
 
-                pbSrcFile.Visible = true;
+                progressBar2.Visible = true;
                 if (iPos != 0)
                     this.lblProcess.Text = strProcess + " " + iPos.ToString();
                 else
@@ -34,7 +34,7 @@ namespace QuadeRio
                 // catches it.
                 if (iPos > 0)
                 {
-                    this.pbSrcFile.Value = iPos;
+                    this.progressBar2.Value = iPos;
                 }
             }
             else
@@ -55,14 +55,14 @@ namespace QuadeRio
                 if (!lblFilesFound.InvokeRequired)
                 {
                     lblFilesFound.Text = strSourceFoundMessage + iPos.ToString();
-                    pbProcess.Visible = true;
+                    progressBar1.Visible = true;
                     lblPercent.Visible = true;
                     try
                     {
                         // The assignment has its own try, so an out-of-range count drops only the
                         // bar update and keeps the label text already set.
                         if (iPos > 0)
-                            pbProcess.Value = iPos;
+                            progressBar1.Value = iPos;
                     }
                     catch { }
 
@@ -128,32 +128,32 @@ namespace QuadeRio
             {
                 if (!lblFilesFound.InvokeRequired)
                 {
-                    // -1 and -2 hide pbProcess. -2 picks the contacts message for cbIndex 11 and
+                    // -1 and -2 hide progressBar1. -2 picks the contacts message for nSelectedIndex 11 and
                     // the e-mails message for every other index.
                     if (iPos == -1)
                     {
                         lblPercent.Visible = true;
                         lblPercent.Text = strNoSourceFiles;
-                        pbProcess.Visible = false;
+                        progressBar1.Visible = false;
                     }
                     else if (iPos == -2)
                     {
                         lblPercent.Visible = true;
-                        if (cbIndex == 11)
+                        if (nSelectedIndex == 11)
                             lblPercent.Text = strNoMBOXFileContactsErrors;
                         else
                             lblPercent.Text = strNoMBOXFileEmailsErrors;
-                        pbProcess.Visible = false;
+                        progressBar1.Visible = false;
                     }
                     else
                     {
                         // Any value other than -1 and -2 is shown as a scan count, and only
                         // positive values move the bar.
                         lblFilesFound.Text = strScanningMessage + iPos.ToString();
-                        pbProcess.Visible = true;
+                        progressBar1.Visible = true;
                         lblPercent.Visible = true;
                         if (iPos > 0)
-                            pbProcess.Value = iPos;
+                            progressBar1.Value = iPos;
                     }
                 }
                 else
@@ -181,16 +181,16 @@ namespace QuadeRio
                     {
                         lblPercent.Visible = true;
                         lblPercent.Text = strNoSourceFiles;
-                        pbProcess.Visible = false;
+                        progressBar1.Visible = false;
                     }
                     else if (iPos == -2)
                     {
                         lblPercent.Visible = true;
-                        if (cbIndex == 11)
+                        if (nSelectedIndex == 11)
                             lblPercent.Text = strNoMBOXFileContactsErrors;
                         else
                             lblPercent.Text = strNoMBOXFileEmailsErrors;
-                        pbProcess.Visible = false;
+                        progressBar1.Visible = false;
                     }
                     else if (iPos == 0)
                     {
@@ -259,50 +259,50 @@ namespace QuadeRio
         {
             try
             {
-                if (!txtSourcePath.InvokeRequired)
+                if (!textBox2.InvokeRequired)
                 {
-                    btnStart.Enabled = true;
-                    srcFileList.Clear();
+                    btnConvert.Enabled = true;
+                    srcMboxFiles.Clear();
                     lblStatus.Focus();
-                    txtSourcePath.Text = string.Empty;
-                    txtTargetPath.Text = string.Empty;
-                    pbSrcFile.Value = 0;
-                    pbSrcFile.Visible = false;
+                    textBox2.Text = string.Empty;
+                    textBox1.Text = string.Empty;
+                    progressBar2.Value = 0;
+                    progressBar2.Visible = false;
                     lblFolderInfo.Visible = false;
-                    pbProcess.Visible = false;
+                    progressBar1.Visible = false;
                     lblPercent.Visible = false;
                     lblProcess.Text = string.Empty;
                     lblStatus.Text = string.Empty;
                     lblFilesFound.Text = string.Empty;
-                    btnStart.Text = strStart;
-                    // bAbort is reset so the next run does not start out aborted.
-                    bAbort = false;
-                    cbConvertType.Enabled = true;
+                    btnConvert.Text = strStart;
+                    // blStopProcess is reset so the next run does not start out aborted.
+                    blStopProcess = false;
+                    cmbSaveAs.Enabled = true;
                     // Indexes 0, 5, 11 and 14 have no target options to choose from.
-                    if (cbIndex == 0 || cbIndex == 5 || cbIndex == 11 || cbIndex == 14)
-                        cbTargetOptions.Enabled = false;
+                    if (nSelectedIndex == 0 || nSelectedIndex == 5 || nSelectedIndex == 11 || nSelectedIndex == 14)
+                        cmbLogs.Enabled = false;
                     else
-                        cbTargetOptions.Enabled = true;
+                        cmbLogs.Enabled = true;
 
                     // Index 12 drops Client and shows the server URI and user fields in place of
                     // the destination folder controls.
-                    if (cbIndex == 12)
+                    if (nSelectedIndex == 12)
                     {
                         Client = null;
                         straction = strConverting;
-                        cbTargetOptions.Enabled = false;
-                        lblDestinationPath.Visible = false;
-                        txtTargetPath.Visible = false;
-                        btnBrowseDestination.Visible = false;
-                        lblDestinationServerPath.Visible = true;
-                        txtTargetUri.Visible = true;
-                        label6.Visible = true;
-                        txtTargetUser.Visible = true;
-                        txtTargetUri.Enabled = true;
-                        txtTargetUser.Enabled = true;
+                        cmbLogs.Enabled = false;
+                        lblDestination.Visible = false;
+                        textBox1.Visible = false;
+                        btnBrowseDest.Visible = false;
+                        labelReadme1.Visible = true;
+                        user365PassTb.Visible = true;
+                        label8.Visible = true;
+                        user365EmailTb.Visible = true;
+                        user365PassTb.Enabled = true;
+                        user365EmailTb.Enabled = true;
                     }
-                    txtTargetPath.Enabled = true;
-                    btnBrowseDestination.Enabled = true;
+                    textBox1.Enabled = true;
+                    btnBrowseDest.Enabled = true;
                 }
                 else
                 {
@@ -388,36 +388,36 @@ namespace QuadeRio
         {
 
             string sdate, umngdir;
-            if (cbIndex != 0 && cbIndex != 12)
+            if (nSelectedIndex != 0 && nSelectedIndex != 12)
             {
                 // The path is cleared first, so cancelling the dialog leaves the destination
                 // empty.
-                txtTargetPath.Text = string.Empty;
-                folderBrowserDestination.SelectedPath = string.Empty;
-                if (folderBrowserDestination.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+                textBox1.Text = string.Empty;
+                folderBrowserDialog1.SelectedPath = string.Empty;
+                if (folderBrowserDialog1.ShowDialog() != System.Windows.Forms.DialogResult.OK)
                 {
                     return;
                 }
                 // hh is the 12-hour clock and the format has no AM/PM marker.
                 sdate = DateTime.Now.ToString("MMM-dd-yyyy-hh-mm-ss");
-                umngdir = folderBrowserDestination.SelectedPath;
+                umngdir = folderBrowserDialog1.SelectedPath;
                 umngdir = umngdir + @"\Emilnvt_Conversion_" + sdate;
                 // The dated subfolder is created as soon as a folder is picked, even if no
                 // conversion is started afterwards.
                 System.IO.DirectoryInfo di = System.IO.Directory.CreateDirectory(umngdir);
-                txtTargetPath.Text = umngdir;
+                textBox1.Text = umngdir;
                 straction = strConverting;
             }
-            else if (cbIndex == 0)
+            else if (nSelectedIndex == 0)
             {
-                txtTargetPath.Text = string.Empty;
+                textBox1.Text = string.Empty;
                 DateTime dt = DateTime.Now;
                 String sDate = dt.ToString("MMM-dd-yyyy-hh-mm-ss");
                 string strfilename = strNewPrefix + sDate;
-                saveFileDialogPstFile.FileName = strfilename;
-                if (saveFileDialogPstFile.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                saveFileDialog1.FileName = strfilename;
+                if (saveFileDialog1.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
-                    txtTargetPath.Text = saveFileDialogPstFile.FileName;
+                    textBox1.Text = saveFileDialog1.FileName;
                     straction = strUploading;
                 }
             }
@@ -430,26 +430,26 @@ namespace QuadeRio
 
                 // The button caption doubles as the run state: while a worker runs it reads
                 // strCancel, and controlEnabledConvertUpload puts strStart back.
-                if (btnStart.Text == strCancel)
+                if (btnConvert.Text == strCancel)
                 {
                     // The worker is held while the question is open and resumed whatever the
-                    // answer; choosing No clears bAbort again.
-                    if (t != null)
-                        t.Suspend();
+                    // answer; choosing No clears blStopProcess again.
+                    if (myThread != null)
+                        myThread.Suspend();
                     DialogResult result = MessageBox.Show(strAbortMessage, strMessageBoxCaption,
              MessageBoxButtons.YesNo, MessageBoxIcon.Question);
                     if (result == DialogResult.Yes)
-                        bAbort = true;
+                        blStopProcess = true;
                     else
-                        bAbort = false;
-                    if (t != null)
-                        t.Resume();
+                        blStopProcess = false;
+                    if (myThread != null)
+                        myThread.Resume();
                 }
                 else
                 {
                     // Maximum is set before the empty check, so it is also 0 when no source files
                     // were found.
-                    pbProcess.Maximum = srcMboxFiles.Count;
+                    progressBar1.Maximum = srcMboxFiles.Count;
                     if (srcMboxFiles.Count == 0)
                     {
 
@@ -459,55 +459,55 @@ namespace QuadeRio
                         return;
                     }
                     // A path of only spaces counts as no destination.
-                    if (txtTargetPath.Text.Trim() != string.Empty)
+                    if (textBox1.Text.Trim() != string.Empty)
                     {
                         if (straction == strConverting)
                         {
 
                             // Each source type index maps to its own worker method.
-                            if (cbIndex == 2 || cbIndex == 3)
-                                t = new System.Threading.Thread(new ThreadStart(ProcessAllWin));
-                            else if (cbIndex == 1)
-                                t = new System.Threading.Thread(new ThreadStart(ProcessAllDbx));
-                            else if (cbIndex == 4)
-                                t = new System.Threading.Thread(new ThreadStart(ProcessAllIncrediMail));
-                            else if (cbIndex == 5)
-                                t = new System.Threading.Thread(new ThreadStart(ProcessAllTextNotes));
-                            else if (cbIndex == 6 || cbIndex == 7)
-                                t = new System.Threading.Thread(new ThreadStart(ProcessAllMixDbx));
-                            else if (cbIndex == 8)
-                                t = new System.Threading.Thread(new ThreadStart(ProcessPst));
-                            else if (cbIndex == 9)
-                                t = new System.Threading.Thread(new ThreadStart(ProcessConvertWinmailToEmbeddedAttachements));
-                            else if (cbIndex == 10)
-                                t = new System.Threading.Thread(new ThreadStart(ProcessDominoDatabase));
+                            if (nSelectedIndex == 2 || nSelectedIndex == 3)
+                                myThread = new System.Threading.Thread(new ThreadStart(BrowseFilesReadFolderStructureEml));
+                            else if (nSelectedIndex == 1)
+                                myThread = new System.Threading.Thread(new ThreadStart(BrowseFilesReadFolderStructureWord));
+                            else if (nSelectedIndex == 4)
+                                myThread = new System.Threading.Thread(new ThreadStart(BrowseFilesReadFolderStructurePdf));
+                            else if (nSelectedIndex == 5)
+                                myThread = new System.Threading.Thread(new ThreadStart(c0b91c1daca70ab7d71f59f298a243ca0));
+                            else if (nSelectedIndex == 6 || nSelectedIndex == 7)
+                                myThread = new System.Threading.Thread(new ThreadStart(ConvertMailboxFiles));
+                            else if (nSelectedIndex == 8)
+                                myThread = new System.Threading.Thread(new ThreadStart(cbc9b4b5c9b7f1af4690cdc5db3e0a660));
+                            else if (nSelectedIndex == 9)
+                                myThread = new System.Threading.Thread(new ThreadStart(BrowseFilesReadFolderStructureLotus));
+                            else if (nSelectedIndex == 10)
+                                myThread = new System.Threading.Thread(new ThreadStart(startNSF));
 
                             // These controls stay locked until controlEnabledConvertUpload enables
                             // them again.
-                            if (t != null)
+                            if (myThread != null)
                             {
-                                btnStart.Text = strCancel;
-                                txtTargetPath.Enabled = false;
-                                btnBrowseDestination.Enabled = false;
-                                cbTargetOptions.Enabled = false;
-                                cbConvertType.Enabled = false;
+                                btnConvert.Text = strCancel;
+                                textBox1.Enabled = false;
+                                btnBrowseDest.Enabled = false;
+                                cmbLogs.Enabled = false;
+                                cmbSaveAs.Enabled = false;
                             }
 
-                            t.Start();
+                            myThread.Start();
                         }
                         else if (straction == strUploading)
                         {
-                            t = new System.Threading.Thread(new ThreadStart(ProcessUpload));
-                            if (t != null)
+                            myThread = new System.Threading.Thread(new ThreadStart(startPST));
+                            if (myThread != null)
                             {
-                                btnStart.Text = strCancel;
-                                txtTargetPath.Enabled = false;
-                                btnBrowseDestination.Enabled = false;
-                                cbTargetOptions.Enabled = false;
-                                cbConvertType.Enabled = false;
+                                btnConvert.Text = strCancel;
+                                textBox1.Enabled = false;
+                                btnBrowseDest.Enabled = false;
+                                cmbLogs.Enabled = false;
+                                cmbSaveAs.Enabled = false;
                             }
 
-                            t.Start();
+                            myThread.Start();
                         }
                     }
                     else
@@ -530,20 +530,20 @@ namespace QuadeRio
 
         private void btnCancel_Click(System.Object sender, System.EventArgs e)
         {
-            if (btnStart.Text == strCancel)
+            if (btnConvert.Text == strCancel)
             {
                 // Same confirm step as the Cancel caption in btnStart_Click. It does nothing
                 // unless a run is in progress.
-                if (t != null)
-                    t.Suspend();
+                if (myThread != null)
+                    myThread.Suspend();
                 DialogResult result = MessageBox.Show(strAbortMessage, strMessageBoxCaption,
          MessageBoxButtons.YesNo, MessageBoxIcon.Question);
                 if (result == DialogResult.Yes)
-                    bAbort = true;
+                    blStopProcess = true;
                 else
-                    bAbort = false;
-                if (t != null)
-                    t.Resume();
+                    blStopProcess = false;
+                if (myThread != null)
+                    myThread.Resume();
             }
         }
 
@@ -554,7 +554,7 @@ namespace QuadeRio
         /// <param name="e"></param>
         private void WebIndexChanged(System.Object sender, System.EventArgs e)
         {
-            webIndex = cbTargetOptions.SelectedIndex;
+            intFileNameFormat = cmbLogs.SelectedIndex;
         }
     }
 }

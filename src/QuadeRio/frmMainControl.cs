@@ -104,18 +104,18 @@ namespace QuadeRio
             // Required for Windows Form Designer support
             //
             InitializeComponent();
-            int intItem1 = cmbLogs.Items.Add(new ComboBoxItem(A.StringProcessingCollections.sMET(19048), System.Drawing.SystemIcons.Information.ToBitmap()));
-            cmbLogs.Items.Add(new ComboBoxItem(A.StringProcessingCollections.sMET(19085), System.Drawing.SystemIcons.Information.ToBitmap()));
-            int intItem2 = cmbLogs.Items.Add(new ComboBoxItem(A.StringProcessingCollections.sMET(19140), System.Drawing.SystemIcons.Information.ToBitmap()));
-            int intItem3 = cmbLogs.Items.Add(new ComboBoxItem(A.StringProcessingCollections.sMET(19209), System.Drawing.SystemIcons.Information.ToBitmap()));
-            int intItem4 = cmbLogs.Items.Add(new ComboBoxItem(A.StringProcessingCollections.sMET(19278), System.Drawing.SystemIcons.Information.ToBitmap()));
-            int intItem5 = cmbLogs.Items.Add(new ComboBoxItem(A.StringProcessingCollections.sMET(19347), System.Drawing.SystemIcons.Information.ToBitmap()));
-            int intItem6 = cmbLogs.Items.Add(new ComboBoxItem(A.StringProcessingCollections.sMET(19434), System.Drawing.SystemIcons.Information.ToBitmap()));
-            int intItem7 = cmbLogs.Items.Add(new ComboBoxItem(A.StringProcessingCollections.sMET(19479), System.Drawing.SystemIcons.Information.ToBitmap()));
-            int intItem8 = cmbLogs.Items.Add(new ComboBoxItem(A.StringProcessingCollections.sMET(19536), System.Drawing.SystemIcons.Information.ToBitmap()));         
-            cmbLogs.Items.Add(new ComboBoxItem(A.StringProcessingCollections.sMET(19605), System.Drawing.SystemIcons.Information.ToBitmap()));
-            cmbLogs.Items.Add(new ComboBoxItem(A.StringProcessingCollections.sMET(19674), System.Drawing.SystemIcons.Information.ToBitmap()));
-			this.FormClosing += new FormClosingEventHandler(frmMainControl_FormClosing);
+            int intItem1 = cmbLogs.Items.Add(new ComboBoxItem(StringTable.Get(19048), System.Drawing.SystemIcons.Information.ToBitmap()));
+            cmbLogs.Items.Add(new ComboBoxItem(StringTable.Get(19085), System.Drawing.SystemIcons.Information.ToBitmap()));
+            int intItem2 = cmbLogs.Items.Add(new ComboBoxItem(StringTable.Get(19140), System.Drawing.SystemIcons.Information.ToBitmap()));
+            int intItem3 = cmbLogs.Items.Add(new ComboBoxItem(StringTable.Get(19209), System.Drawing.SystemIcons.Information.ToBitmap()));
+            int intItem4 = cmbLogs.Items.Add(new ComboBoxItem(StringTable.Get(19278), System.Drawing.SystemIcons.Information.ToBitmap()));
+            int intItem5 = cmbLogs.Items.Add(new ComboBoxItem(StringTable.Get(19347), System.Drawing.SystemIcons.Information.ToBitmap()));
+            int intItem6 = cmbLogs.Items.Add(new ComboBoxItem(StringTable.Get(19434), System.Drawing.SystemIcons.Information.ToBitmap()));
+            int intItem7 = cmbLogs.Items.Add(new ComboBoxItem(StringTable.Get(19479), System.Drawing.SystemIcons.Information.ToBitmap()));
+            int intItem8 = cmbLogs.Items.Add(new ComboBoxItem(StringTable.Get(19536), System.Drawing.SystemIcons.Information.ToBitmap()));         
+            cmbLogs.Items.Add(new ComboBoxItem(StringTable.Get(19605), System.Drawing.SystemIcons.Information.ToBitmap()));
+            cmbLogs.Items.Add(new ComboBoxItem(StringTable.Get(19674), System.Drawing.SystemIcons.Information.ToBitmap()));
+			this.FormClosing += new FormClosingEventHandler(frm_FormClosing_YesOrNo);
         }
 
         /// <summary>
@@ -131,13 +131,13 @@ namespace QuadeRio
             SizeF size = g.MeasureString(this.Text.Trim(), this.Font);
             double x = m - (size.Width / 2);
 
-            size = g.MeasureString(A.StringProcessingCollections.sMET(5738), this.Font);
+            size = g.MeasureString(StringTable.Get(5738), this.Font);
             double y = size.Width;
-            string strChk = A.StringProcessingCollections.sMET(5738);
+            string strChk = StringTable.Get(5738);
             // The loop stops once one more copy would reach x, so the padding never exceeds x by
             // more than one pad width.
             for (double t = 0; t + y < x; t += y)
-                strChk += A.StringProcessingCollections.sMET(5738);
+                strChk += StringTable.Get(5738);
             this.Text = strChk + this.Text.Trim();
         }
         protected override void Dispose( bool disposing )
@@ -158,6 +158,7 @@ namespace QuadeRio
         private void Form1_Load(object sender, System.EventArgs e)
         {
 			bool bn = UserDetails();
+			SetAsposeEmaiLicence();
 			UserStatus();
         }
         
@@ -191,14 +192,14 @@ namespace QuadeRio
                 // InitialDirectory gets the bare folder.
                 textBox1.Text = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
                 saveFileDialog1.InitialDirectory = textBox1.Text;
-                strDestinationPath = A.StringProcessingCollections.sMET(11196);
+                strDestinationPath = StringTable.Get(11196);
                 
-                string strdt = System.DateTime.Now.ToString(A.StringProcessingCollections.sMET(11209));
+                string strdt = System.DateTime.Now.ToString(StringTable.Get(11209));
 
-                string str = A.StringProcessingCollections.sMET(11242) + strdt;
+                string str = StringTable.Get(11242) + strdt;
                 saveFileDialog1.FileName = str;
 
-                textBox1.Text = textBox1.Text + A.StringProcessingCollections.sMET(16) + str + A.StringProcessingCollections.sMET(11263);
+                textBox1.Text = textBox1.Text + StringTable.Get(16) + str + StringTable.Get(11263);
 
                 if (blProfessionalEd)
                 {
@@ -336,41 +337,41 @@ namespace QuadeRio
             }
             else if (intFileNameFormat == 1)
             {
-                strSaveOptionPath = strToonp + A.StringProcessingCollections.sMET(7711) + strDay + A.StringProcessingCollections.sMET(7714) + strMonth + A.StringProcessingCollections.sMET(7714) + strYear;
+                strSaveOptionPath = strToonp + StringTable.Get(7711) + strDay + StringTable.Get(7714) + strMonth + StringTable.Get(7714) + strYear;
             }
             else if (intFileNameFormat == 2)
             {
-                strSaveOptionPath = strFromonp + A.StringProcessingCollections.sMET(7711) + strToonp + A.StringProcessingCollections.sMET(7711) + strYear + A.StringProcessingCollections.sMET(7714) + strMonth + A.StringProcessingCollections.sMET(7714) + strDay;
+                strSaveOptionPath = strFromonp + StringTable.Get(7711) + strToonp + StringTable.Get(7711) + strYear + StringTable.Get(7714) + strMonth + StringTable.Get(7714) + strDay;
             }
             else if (intFileNameFormat == 3)
             {
-                strSaveOptionPath = strFromonp + A.StringProcessingCollections.sMET(7711) + strToonp + A.StringProcessingCollections.sMET(7711) + strDay + A.StringProcessingCollections.sMET(7714) + strMonth + A.StringProcessingCollections.sMET(7714) + strYear;
+                strSaveOptionPath = strFromonp + StringTable.Get(7711) + strToonp + StringTable.Get(7711) + strDay + StringTable.Get(7714) + strMonth + StringTable.Get(7714) + strYear;
             }
             else if (intFileNameFormat == 4)
             {
-                strSaveOptionPath = strDay + A.StringProcessingCollections.sMET(7714) + strMonth + A.StringProcessingCollections.sMET(7714) + strYear + A.StringProcessingCollections.sMET(7711) + strFromonp + A.StringProcessingCollections.sMET(7711) + strToonp;
+                strSaveOptionPath = strDay + StringTable.Get(7714) + strMonth + StringTable.Get(7714) + strYear + StringTable.Get(7711) + strFromonp + StringTable.Get(7711) + strToonp;
             }
             else if (intFileNameFormat == 5)
             {
-                strSaveOptionPath = strYear + A.StringProcessingCollections.sMET(7714) + strMonth + A.StringProcessingCollections.sMET(7714) + strDay + A.StringProcessingCollections.sMET(5738) + strHour + A.StringProcessingCollections.sMET(7711) + strMin + A.StringProcessingCollections.sMET(7711) + strSec + A.StringProcessingCollections.sMET(7711) + strFromonp + A.StringProcessingCollections.sMET(7711) + strToonp;
+                strSaveOptionPath = strYear + StringTable.Get(7714) + strMonth + StringTable.Get(7714) + strDay + StringTable.Get(5738) + strHour + StringTable.Get(7711) + strMin + StringTable.Get(7711) + strSec + StringTable.Get(7711) + strFromonp + StringTable.Get(7711) + strToonp;
             }
             else if (intFileNameFormat == 6)
             {
                 // Hour and minute are joined with no separator, so 9:07 becomes "97" and 19:07
                 // becomes "197".
-                strSaveOptionPath = strYear + A.StringProcessingCollections.sMET(7714) + strMonth + A.StringProcessingCollections.sMET(7714) + strDay + A.StringProcessingCollections.sMET(7714) + strHour + strMin;
+                strSaveOptionPath = strYear + StringTable.Get(7714) + strMonth + StringTable.Get(7714) + strDay + StringTable.Get(7714) + strHour + strMin;
             }
             else if (intFileNameFormat == 7)
             {
-                strSaveOptionPath = strFromonp + A.StringProcessingCollections.sMET(7711) + strYear + A.StringProcessingCollections.sMET(7714) + strMonth + A.StringProcessingCollections.sMET(7714) + strDay + A.StringProcessingCollections.sMET(7714) + strHour + strMin;
+                strSaveOptionPath = strFromonp + StringTable.Get(7711) + strYear + StringTable.Get(7714) + strMonth + StringTable.Get(7714) + strDay + StringTable.Get(7714) + strHour + strMin;
             }
             else if (intFileNameFormat == 8)
             {
-                strSaveOptionPath = strMonth + A.StringProcessingCollections.sMET(7714) + strDay + A.StringProcessingCollections.sMET(7714) + strYear + A.StringProcessingCollections.sMET(7711) + strToonp + A.StringProcessingCollections.sMET(7711) + strFromonp;
+                strSaveOptionPath = strMonth + StringTable.Get(7714) + strDay + StringTable.Get(7714) + strYear + StringTable.Get(7711) + strToonp + StringTable.Get(7711) + strFromonp;
             }
             else if (intFileNameFormat == 9)
             {
-                strSaveOptionPath = strYear + A.StringProcessingCollections.sMET(7714) + strMonth + A.StringProcessingCollections.sMET(7714) + strDay + A.StringProcessingCollections.sMET(7711) + strFromonp + A.StringProcessingCollections.sMET(7711) + strToonp;
+                strSaveOptionPath = strYear + StringTable.Get(7714) + strMonth + StringTable.Get(7714) + strDay + StringTable.Get(7711) + strFromonp + StringTable.Get(7711) + strToonp;
             }
             else if (intFileNameFormat == 10)
                 strSaveOptionPath = intItemSaveAs.ToString();
