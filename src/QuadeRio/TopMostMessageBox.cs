@@ -1,10 +1,12 @@
+using System;
 using System.Drawing;
 using System.Windows.Forms;
 
 namespace QuadeRio
 {
     /// <summary>
-    /// A message box shown above all windows, through a hidden top-most owner form.
+    /// A message box shown above all windows, through a hidden top-most owner form. A call from a
+    /// worker thread is shown on the thread of the program's window, which owns all its forms.
     /// </summary>
     public static class TopMostMessageBox
     {
@@ -15,6 +17,9 @@ namespace QuadeRio
 
         public static DialogResult Show(string text, string caption, MessageBoxButtons buttons)
         {
+            Form main = Application.OpenForms.Count > 0 ? Application.OpenForms[0] : null;
+            if (main != null && main.InvokeRequired)
+                return (DialogResult)main.Invoke(new Func<DialogResult>(() => Show(text, caption, buttons)));
             using (Form owner = new Form())
             {
                 owner.TopMost = true;
