@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 
 namespace QuadeRio
@@ -111,7 +112,7 @@ namespace QuadeRio
 
         /// <summary>
         /// Takes the folder as the fixed source and lists every winmail.dat (*.dat) file below it,
-        /// with paths joined by '\' like the rest of the code.
+        /// folder by folder and by name, with paths joined by '\' like the rest of the code.
         /// </summary>
         private void SelectSourceFolder(string strFolder)
         {
@@ -120,7 +121,8 @@ namespace QuadeRio
             c9f9e39ef1fb1cebe32a7f0f54267a16a = strSourceDirectory;
             srcMboxFiles.Clear();
             ReportAmountOfFiles(0);
-            foreach (string strFile in Directory.GetFiles(strFolder, "*.dat", SearchOption.AllDirectories))
+            string[] files = Directory.GetFiles(strFolder, "*.dat", SearchOption.AllDirectories);
+            foreach (string strFile in files.OrderBy(Path.GetDirectoryName, StringComparer.Ordinal).ThenBy(f => f, StringComparer.Ordinal))
                 srcMboxFiles.Add(strSourceDirectory + strFile.Substring(strFolder.Length).Replace('/', '\\'));
             progressBar2.Maximum = Math.Max(srcMboxFiles.Count, 1);
             if (srcMboxFiles.Count == 0)
