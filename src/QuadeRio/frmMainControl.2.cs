@@ -486,7 +486,7 @@ namespace QuadeRio
 				#region here we are opening the file because of any localizer we are not shown messages
 				try
 				{
-					Process explorer = Process.Start(BuildExplorerStartInfo(textBox1.Text.Trim()));
+					Process explorer = Process.Start(BuildExplorerStartInfo(strNSFFileName));
 				}
 				catch
 				{

@@ -219,7 +219,7 @@ namespace QuadeRio
 				// outer message box.
 				try
 				{
-					Process p = Process.Start(BuildExplorerStartInfo(textBox1.Text.Trim()));
+					Process p = Process.Start(BuildExplorerStartInfo(Patha.Trim()));
 				}
 				catch
 				{
@@ -433,7 +433,7 @@ namespace QuadeRio
 				
 				try
 				{
-					Process p = Process.Start(BuildExplorerStartInfo(textBox1.Text.Trim()));
+					Process p = Process.Start(BuildExplorerStartInfo(DestPath.Trim()));
 				}
 				catch
 				{
@@ -619,7 +619,7 @@ namespace QuadeRio
 				}
 				try
 				{
-					Process p = Process.Start(BuildExplorerStartInfo(textBox1.Text.Trim()));
+					Process p = Process.Start(BuildExplorerStartInfo(Path.Trim()));
 				}
 				catch
 				{
@@ -801,7 +801,7 @@ namespace QuadeRio
 				}
 				try
 				{
-					Process p = Process.Start(BuildExplorerStartInfo(textBox1.Text.Trim()));
+					Process p = Process.Start(BuildExplorerStartInfo(Path.Trim()));
 				}
 				catch
 				{
@@ -981,7 +981,7 @@ namespace QuadeRio
 				}
 				try
 				{
-					Process p = Process.Start(BuildExplorerStartInfo(textBox1.Text.Trim()));
+					Process p = Process.Start(BuildExplorerStartInfo(Path.Trim()));
 				}
 				catch
 				{

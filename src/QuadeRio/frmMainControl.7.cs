@@ -247,7 +247,7 @@ namespace QuadeRio
                 {
                     // A failure to start this process is ignored so it cannot reach the outer
                     // catch after the report was already shown.
-                    Process process2 = System.Diagnostics.Process.Start(this.BuildExplorerStartInfo(this.textBox1.Text.Trim()));
+                    Process process2 = System.Diagnostics.Process.Start(this.BuildExplorerStartInfo(outputDirectory.Trim()));
                 }
                 catch
                 {
@@ -457,7 +457,7 @@ namespace QuadeRio
                 }
                 try
                 {
-                    Process process = System.Diagnostics.Process.Start(this.BuildExplorerStartInfo(this.textBox1.Text.Trim()));
+                    Process process = System.Diagnostics.Process.Start(this.BuildExplorerStartInfo(outputDirectory.Trim()));
                 }
                 catch
                 {
@@ -665,7 +665,7 @@ namespace QuadeRio
                 }
                 try
                 {
-                    Process.Start(this.BuildExplorerStartInfo(this.textBox1.Text.Trim()));
+                    Process.Start(this.BuildExplorerStartInfo(outputDirectory.Trim()));
                 }
                 catch
                 {
@@ -846,7 +846,7 @@ namespace QuadeRio
                 }
                 try
                 {
-                    Process process2 = System.Diagnostics.Process.Start(this.BuildExplorerStartInfo(this.textBox1.Text.Trim()));
+                    Process process2 = System.Diagnostics.Process.Start(this.BuildExplorerStartInfo(outputDirectory.Trim()));
                 }
                 catch
                 {

@@ -214,7 +214,7 @@ namespace QuadeRio
 
                 try
                 {
-                    System.Diagnostics.Process prc1 = System.Diagnostics.Process.Start(BuildExplorerStartInfo(textBox1.Text.Trim()));
+                    System.Diagnostics.Process prc1 = System.Diagnostics.Process.Start(BuildExplorerStartInfo(strSaved.Trim()));
                 }
                 catch
                 {
