@@ -128,6 +128,9 @@ namespace Aspose.Email.Mapi
         public static MapiMessage LoadFromTnef(string path)
         {
             MapiMessage message;
+            using (var check = new BinaryReader(File.OpenRead(path)))
+                if (check.BaseStream.Length < 4 || check.ReadInt32() != 0x223E9F78)
+                    throw new InvalidDataException("Not a TNEF file: " + path);
             using (var stream = File.OpenRead(path))
                 message = new MapiMessage(new TnefPart { Content = new MimeContent(stream) }.ConvertToMessage());
             using (var stream = File.OpenRead(path))
