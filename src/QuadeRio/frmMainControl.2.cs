@@ -289,7 +289,7 @@ namespace QuadeRio
 				{
 					// A failure to open the result is swallowed, because the completion message
 					// has already been shown.
-					Process explorer = Process.Start(BuildExplorerStartInfo(textBox1.Text.Trim()));
+					Process explorer = Process.Start(BuildExplorerStartInfo(ca7aaad2a00e2fb1227bb9ff0de384626));
 				}
 				catch
 				{
@@ -816,6 +816,7 @@ namespace QuadeRio
 					strParentFolder = textBox1.Text.Substring(0);
 					strParentFolder = strParentFolder.Remove(n + 1);
 				}
+				string strSaved = textBox1.Text.Trim();
 				controlEnabledConvertUpload();
 
 				DialogResult result = TopMostMessageBox.Show(strMessage, strMessageBoxCaption);
@@ -835,7 +836,7 @@ namespace QuadeRio
 				#region here we are opening the file because of any localizer we are not shown messages
 				try
 				{
-					Process explorer = Process.Start(BuildExplorerStartInfo(textBox1.Text.Trim()));
+					Process explorer = Process.Start(BuildExplorerStartInfo(strSaved));
 				}
 				catch
 				{
