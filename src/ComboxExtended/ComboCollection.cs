@@ -4,12 +4,13 @@ using System.Windows.Forms;
 
 namespace ComboxExtended
 {
-    public class ComboCollection<TComboBoxItem> : CollectionBase
+    public class ComboCollection<TComboBoxItem> : CollectionBase, IList
     {
         public EventHandler UpdateItems;
 
         /// <summary>
-        /// Every member works on this list, not CollectionBase's own list, so set it first.
+        /// Every member, the inherited Count, GetEnumerator, Clear and RemoveAt included, works on
+        /// this list, not CollectionBase's own list, so set it first.
         /// </summary>
         private ComboBox.ObjectCollection _itemsBase;
 
@@ -64,6 +65,28 @@ namespace ComboxExtended
         public bool Contains(ComboBoxItem value)
         {
             return ItemsBase.Contains(value);
+        }
+
+        public new int Count
+        {
+            get { return ItemsBase.Count; }
+        }
+
+        public new IEnumerator GetEnumerator()
+        {
+            return ItemsBase.GetEnumerator();
+        }
+
+        public new void Clear()
+        {
+            ItemsBase.Clear();
+            UpdateItems(this, null);
+        }
+
+        public new void RemoveAt(int index)
+        {
+            ItemsBase.RemoveAt(index);
+            UpdateItems(this, null);
         }
     }
 }

@@ -49,10 +49,16 @@ namespace QuadeRio.Tests
             using (FormHarness h = new FormHarness())
             {
                 Assert.Equal(4, h.Get<ComboBox>("cmbSaveAs").Items.Count);
-                Assert.Equal(11, ((ComboBox)h.Get<ComboxExtended.ImagedComboBox>("cmbLogs")).Items.Count);
-                Assert.False(h.Get<ComboxExtended.ImagedComboBox>("cmbLogs").Enabled);
+                ComboxExtended.ImagedComboBox patterns = h.Get<ComboxExtended.ImagedComboBox>("cmbLogs");
+                Assert.Equal(11, patterns.Items.Count);
+                Assert.Equal(11, patterns.Items.Cast<ComboxExtended.ComboBoxItem>().Count());
+                Assert.False(patterns.Enabled);
                 Assert.EndsWith("QuadeRio", h.Form.Text);
                 Assert.StartsWith(Environment.GetFolderPath(Environment.SpecialFolder.Desktop), h.Get<TextBox>("textBox1").Text);
+                patterns.Items.RemoveAt(10);
+                Assert.Equal(10, ((ComboBox)patterns).Items.Count);
+                patterns.Items.Clear();
+                Assert.Empty(((ComboBox)patterns).Items);
             }
         }
 
