@@ -17,10 +17,12 @@ namespace QuadeRio
         /// Writes every file and subfolder under dir into zip_file_path as an uncompressed ZIP64
         /// archive. The order is local headers with their data, then a central directory, then a
         /// ZIP64 end record, its locator and a classic end record. dir must not end with a
-        /// separator, because each entry name is cut at dir.Length + 1.
+        /// separator, because each entry name is cut at dir.Length + 1. An entry that cannot be
+        /// read or written fails the whole archive: the file is removed and the error shown.
         /// </summary>
         private void CreateApkFileCurrent(string dir, string zip_file_path)
         {
+            FileStream oFileStream = null;
             try
             {
                 // Holds the offset of each local header, in files order. The second loop reads
@@ -32,7 +34,7 @@ namespace QuadeRio
 
                 string[] files = Directory.GetFileSystemEntries(dir, "*.*", SearchOption.AllDirectories);
 
-                FileStream oFileStream = File.Create(zip_file_path);
+                oFileStream = File.Create(zip_file_path);
 
                 // Local header start: signature, version needed 45 (the ZIP64 minimum), flag
                 // 0x0800 marking UTF-8 names, and method 0 (stored). Nothing is compressed, so the
@@ -64,7 +66,7 @@ namespace QuadeRio
 
                         #region bug fixin
 
-                        if (info1.Attributes == FileAttributes.Directory)
+                        if ((info1.Attributes & FileAttributes.Directory) != 0)
                         {
                             // A trailing slash is what marks a folder entry in ZIP. Folders carry
                             // no data, a zero CRC and a zero size.
@@ -107,7 +109,7 @@ namespace QuadeRio
 
                         try
                         {
-                            if (info1.Attributes != FileAttributes.Directory)
+                            if ((info1.Attributes & FileAttributes.Directory) == 0)
                             {
                                 string filename = file1;
 
@@ -144,6 +146,7 @@ namespace QuadeRio
                         }
                         catch
                         {
+                            throw;
                         }
 
                         // Both 32-bit size fields are 0xFFFFFFFF, which tells readers to take the
@@ -159,8 +162,8 @@ namespace QuadeRio
 
                         string FileName1 = XName1;
 
-                        // Name length, written as two little-endian bytes.
-                        short filesize1 = (short)(FileName1.Length);
+                        // Name length in UTF-8 bytes, written as two little-endian bytes.
+                        short filesize1 = (short)(Encoding.UTF8.GetByteCount(FileName1));
 
                         byte filesize2 = (byte)(filesize1);
 
@@ -215,7 +218,7 @@ namespace QuadeRio
 
                         // File data follows the extra field directly, uncompressed. The file is
                         // read again here, after its CRC was taken above.
-                        if (info1.Attributes != FileAttributes.Directory)
+                        if ((info1.Attributes & FileAttributes.Directory) == 0)
                         {
                             string filename = file1;
 
@@ -227,6 +230,7 @@ namespace QuadeRio
                     }
                     catch
                     {
+                        throw;
                     }
                 }
 
@@ -260,7 +264,7 @@ namespace QuadeRio
 
                         XName1 = XName1.Replace("\\", "/");
 
-                        if (info1.Attributes == FileAttributes.Directory)
+                        if ((info1.Attributes & FileAttributes.Directory) != 0)
                             XName1 = XName1 + "/";
 
                         iii = iii + 1;
@@ -288,7 +292,7 @@ namespace QuadeRio
 
                         try
                         {
-                            if (info1.Attributes != FileAttributes.Directory)
+                            if ((info1.Attributes & FileAttributes.Directory) == 0)
                             {
                                 string filename = file1;
 
@@ -323,6 +327,7 @@ namespace QuadeRio
                         }
                         catch
                         {
+                            throw;
                         }
 
                         byte[] lz_cm_time = {
@@ -336,7 +341,7 @@ namespace QuadeRio
 
                         string FileName1 = XName1;
 
-                        short filesize1 = (short)(FileName1.Length);
+                        short filesize1 = (short)(Encoding.UTF8.GetByteCount(FileName1));
 
                         byte filesize2 = (byte)(filesize1);
 
@@ -425,6 +430,7 @@ namespace QuadeRio
                     }
                     catch
                     {
+                        throw;
                     }
                 }
 
@@ -575,8 +581,15 @@ namespace QuadeRio
 
                 oFileStream.Close();
             }
-            catch
+            catch (Exception ex)
             {
+                // A failed archive is not left behind half-written.
+                if (oFileStream != null)
+                {
+                    oFileStream.Close();
+                    File.Delete(zip_file_path);
+                }
+                TopMostMessageBox.Show(ex.Message, strMessageBoxCaption);
             }
         }
     }

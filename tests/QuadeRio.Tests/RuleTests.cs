@@ -71,6 +71,8 @@ namespace QuadeRio.Tests
                 Directory.CreateDirectory(Path.Combine(dir, "sub"));
                 byte[] binary = Enumerable.Range(0, 256).Select(i => (byte)(255 - i)).ToArray();
                 File.WriteAllText(Path.Combine(dir, "sub", "a.txt"), "123456789");
+                // A hidden folder still is a folder, and a UTF-8 name is counted in bytes.
+                File.WriteAllText(Path.Combine(Directory.CreateDirectory(Path.Combine(dir, ".d\u00E9")).FullName, "\u00DF.txt"), "x");
                 File.WriteAllBytes(Path.Combine(dir, "top.bin"), binary);
                 string zip = Path.Combine(h.Root, "out.zip");
                 h.Call("CreateApkFileCurrent", dir, zip);
@@ -92,7 +94,7 @@ namespace QuadeRio.Tests
                     contents[entry] = data;
                     p += 30 + n + x + size;
                 }
-                Assert.Equal(new[] { "sub/", "sub/a.txt", "top.bin" }, contents.Keys.OrderBy(k => k, StringComparer.Ordinal));
+                Assert.Equal(new[] { ".d\u00E9/", ".d\u00E9/\u00DF.txt", "sub/", "sub/a.txt", "top.bin" }, contents.Keys.OrderBy(k => k, StringComparer.Ordinal));
                 Assert.Empty(contents["sub/"]);
                 Assert.Equal(binary, contents["top.bin"]);
                 Assert.Equal(0x02014b50u, BitConverter.ToUInt32(z, p));
@@ -101,13 +103,19 @@ namespace QuadeRio.Tests
                 int end64 = (int)BitConverter.ToInt64(z, z.Length - 42 + 8);
                 Assert.Equal(0x06064b50u, BitConverter.ToUInt32(z, end64));
                 Assert.Equal(44L, BitConverter.ToInt64(z, end64 + 4));
-                Assert.Equal(3L, BitConverter.ToInt64(z, end64 + 32));
+                Assert.Equal(5L, BitConverter.ToInt64(z, end64 + 32));
                 Assert.Equal((long)(end64 - p), BitConverter.ToInt64(z, end64 + 40));
                 Assert.Equal((long)p, BitConverter.ToInt64(z, end64 + 48));
 
                 using (var archive = new ZipArchive(File.OpenRead(zip), ZipArchiveMode.Read))
                 using (var reader = new StreamReader(archive.GetEntry("sub/a.txt").Open()))
                     Assert.Equal("123456789", reader.ReadToEnd());
+
+                // A file that cannot be read fails the archive: none is left, and the error is shown.
+                using (new FileStream(Path.Combine(dir, "top.bin"), FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+                    h.Call("CreateApkFileCurrent", dir, zip);
+                Assert.False(File.Exists(zip));
+                Assert.NotEmpty(h.Messages);
             }
         }
 
