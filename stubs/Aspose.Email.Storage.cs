@@ -56,7 +56,8 @@ namespace Aspose.Email.Storage.Pst
 
     public enum StandardIpmFolder
     {
-        Appointments
+        Appointments,
+        Inbox
     }
 
     public class MessageStore
@@ -125,6 +126,11 @@ namespace Aspose.Email.Storage.Pst
         }
 
         public MessageStore Store { get; } = new MessageStore();
+
+        public FolderInfo RootFolder
+        {
+            get { return root; }
+        }
 
         public static PersonalStorage Create(string path, FileFormatVersion version)
         {

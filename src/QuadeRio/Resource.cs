@@ -7,6 +7,7 @@ namespace QuadeRio.Resource
     {
         public string OUTLOOK_PROFLIE_CONVERTED = "The conversion is complete.";
         public string OUTLOOK_PROFLIE_CANCELED = "The conversion was stopped.";
+        public string TAR_NOT_WRITTEN = "The tar.gz archive could not be written.";
         public string EXCHANGE_EMAIL_ID = "\nSaved to: ";
         public string OUTLOOK_EXCHANGE_PROFLIE_CONVERTED = "\nMessages uploaded to the Office 365 folder: ";
         public string DEMO_MESSAGE = "This is the demo version.";

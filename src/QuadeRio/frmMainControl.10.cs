@@ -427,6 +427,7 @@ namespace QuadeRio
                     try
                     {
                         setStatusText(-1);
+                        info = null;
                         System.Net.NetworkCredential cred = new System.Net.NetworkCredential(user365EmailTb.Text, user365PassTb.Text, "");
                         // Uses the fixed Microsoft 365 EWS endpoint. The typed address serves as
                         // the user name with an empty domain.
@@ -447,9 +448,9 @@ namespace QuadeRio
                     }
                     catch
                     {
-                        // The application only exits if no client was created. If the client
-                        // exists but a later call failed, execution continues to startExchange.
-                        if (Client == null)
+                        // The application exits if no client was created or the mailbox info
+                        // could not be fetched, as with a wrong password.
+                        if (Client == null || info == null)
                         {
                             string strMsgCoonNoSuc = "Connection Not Successful.\nMake sure that your Username and Password is correct!";
                             MessageBoxButtons btnCoonSuccess = MessageBoxButtons.OK;
@@ -458,8 +459,7 @@ namespace QuadeRio
                             return;
                         }
                     }
-                    // Reached after a successful sign-in, or when the client was created but a
-                    // later call in the block above failed.
+                    // Reached only after a successful sign-in.
                     startExchange();
                 }
 

@@ -44,6 +44,7 @@ namespace QuadeRio
 				string strOldPath = string.Empty;
 				int j = 0;
 				int intFileCount = 0;
+				int intFailed = 0;
 
 				int m = 0;
 				while (m < srcMboxFiles.Count)
@@ -142,7 +143,9 @@ namespace QuadeRio
 
 						// Drops the source directory and its separator, leaving the relative path.
 						// With a source of "C:\Mail" (i = 7), "C:\Mail\Inbox\Sub\a.mbx" becomes
-						// "Inbox\Sub\a.mbx".
+						// "Inbox\Sub\a.mbx". A drive root such as "C:\" already ends in the separator.
+						if (i == 3)
+							i = 2;
 						string strImportFilePath = srcMboxFiles[m].ToString().Substring(i + 1);
 
 						j = strSourceDirectory.ToString().LastIndexOf('\\');
@@ -202,6 +205,7 @@ namespace QuadeRio
 					}
 					catch
 					{
+						intFailed++;
 					}
 					m = m + 1;
 				}
@@ -222,6 +226,7 @@ namespace QuadeRio
 				catch
 				{
 				}
+				bool blTarWritten = false;
 				try
 				{
 					string SourceDirName = textBox1.Text;
@@ -244,6 +249,7 @@ namespace QuadeRio
 							success = tar.WriteTarGz(ca7aaad2a00e2fb1227bb9ff0de384626);
 							if (success == true)
 							{
+								blTarWritten = true;
 								setStatusText(-2);
 								// The staging folder is deleted only when unlock, add and write
 								// all succeed; on any failure it stays on disk.
@@ -259,6 +265,10 @@ namespace QuadeRio
 				string strMessage = string.Empty;
 				if (blStopProcess)
 					strMessage = GlobalVariables._AppMain.OUTLOOK_PROFLIE_CANCELED;
+				else if (!blTarWritten)
+					strMessage = GlobalVariables._AppMain.TAR_NOT_WRITTEN;
+				else if (intFailed > 0)
+					strMessage = intFailed + strFilesFailed;
 				else
 					strMessage = GlobalVariables._AppMain.OUTLOOK_PROFLIE_CONVERTED;
 				strMessage += GlobalVariables._AppMain.EXCHANGE_EMAIL_ID + ca7aaad2a00e2fb1227bb9ff0de384626;
@@ -266,7 +276,7 @@ namespace QuadeRio
 				j = ca7aaad2a00e2fb1227bb9ff0de384626.LastIndexOf('\\');
 				if (j != -1)
 				{
-					strParentFolder = textBox1.Text.Substring(0);
+					strParentFolder = ca7aaad2a00e2fb1227bb9ff0de384626.Substring(0);
 					strParentFolder = strParentFolder.Remove(j + 1);
 				}
 
@@ -369,6 +379,7 @@ namespace QuadeRio
 				string strOldPath = string.Empty;
 				int j = 0;
 				int intFileCount = 0;
+				int intFailed = 0;
 				for (int m = 0; m < srcMboxFiles.Count; m++)
 				{
 					try
@@ -435,10 +446,12 @@ namespace QuadeRio
 						}
 						catch
 						{
+							intFailed++;
 						}
 					}
 					catch
 					{
+						intFailed++;
 					}
 				}
 				#region dispose the any sessions and database
@@ -458,6 +471,8 @@ namespace QuadeRio
 				string strMessage = string.Empty;
 				if (blStopProcess)
 					strMessage = GlobalVariables._AppMain.OUTLOOK_PROFLIE_CANCELED;
+				else if (intFailed > 0)
+					strMessage = intFailed + strFilesFailed;
 				else
 					strMessage = GlobalVariables._AppMain.OUTLOOK_PROFLIE_CONVERTED;
 				string strNSFFileName = textBox1.Text.Trim();
@@ -531,6 +546,7 @@ namespace QuadeRio
 				int i = strSourceDirectory.Length;
 				string strOldPath = string.Empty;
 				int j1 = 0;
+				int intFailed = 0;
 				for (int m = 0; m < srcMboxFiles.Count; m++)
 				{
 					try
@@ -577,6 +593,8 @@ namespace QuadeRio
 						// leaves it empty instead of keeping the previous file's subfolder.
 						// "C:\Mail\Inbox\a.mbx" under source "C:\Mail" sets it to "Inbox".
 						exchangeFolderPath = string.Empty;
+						if (i == 3)
+							i = 2;
 						string strImportFilePath = srcMboxFiles[m].ToString().Substring(i + 1);
 						j = strImportFilePath.LastIndexOf(@"\");
 						if (j != -1)
@@ -617,11 +635,14 @@ namespace QuadeRio
 					}
 					catch
 					{
+						intFailed++;
 					}
 				}
 				string strMessage = string.Empty;
 				if (blStopProcess)
 					strMessage = GlobalVariables._AppMain.OUTLOOK_PROFLIE_CANCELED;
+				else if (intFailed > 0)
+					strMessage = intFailed + strFilesFailed;
 				else
 					strMessage = GlobalVariables._AppMain.OUTLOOK_PROFLIE_CONVERTED;
 				strMessage += GlobalVariables._AppMain.OUTLOOK_EXCHANGE_PROFLIE_CONVERTED + textBox1.Text.Trim();
@@ -655,6 +676,7 @@ namespace QuadeRio
 				string strOldPath = string.Empty;
 				int j = 0;
 				int intFileCount = 0;
+				int intFailed = 0;
 
 				int m = 0;
 				while (m < srcMboxFiles.Count)
@@ -705,25 +727,32 @@ namespace QuadeRio
 							strFolerName = strSourceDirectory.ToString().Substring(j + 1);
 							try
 							{
-								// If creation throws, the store's existing predefined Appointments
-								// folder is used instead.
-								folder = newPST.CreatePredefinedFolder(strFolerName, StandardIpmFolder.Appointments);
+								// The top folder is made once and reused for every later file. If
+								// creation throws, the store's existing predefined Inbox folder is
+								// used instead.
+								folder = newPST.RootFolder.GetSubFolder(strFolerName);
+								if (folder == null)
+									folder = newPST.CreatePredefinedFolder(strFolerName, StandardIpmFolder.Inbox);
 							}
 							catch
 							{
-								folder = newPST.GetPredefinedFolder(StandardIpmFolder.Appointments);
+								folder = newPST.GetPredefinedFolder(StandardIpmFolder.Inbox);
 							}
 						}
 						else
 						{
 							// A source directory without a backslash falls back to a fixed folder
 							// name.
-							folder = newPST.CreatePredefinedFolder("WinMailConverter", StandardIpmFolder.Appointments);
+							folder = newPST.RootFolder.GetSubFolder("WinMailConverter");
+							if (folder == null)
+								folder = newPST.CreatePredefinedFolder("WinMailConverter", StandardIpmFolder.Inbox);
 						}
 
 
 
 						#region for subfolders other than the first folder E.g. folder1\\folder2\\user.sbd\fildername
+						if (i == 3)
+							i = 2;
 						string strImportFilePath = srcMboxFiles[m].ToString().Substring(i + 1);
 
 						j = strSourceDirectory.ToString().LastIndexOf('\\');
@@ -792,6 +821,7 @@ namespace QuadeRio
 					}
 					catch
 					{
+						intFailed++;
 					}
 					m = m + 1;
 				}
@@ -802,6 +832,8 @@ namespace QuadeRio
 				string strMessage = string.Empty;
 				if (blStopProcess)
 					strMessage = GlobalVariables._AppMain.OUTLOOK_PROFLIE_CANCELED;
+				else if (intFailed > 0)
+					strMessage = intFailed + strFilesFailed;
 				else
 					strMessage = GlobalVariables._AppMain.OUTLOOK_PROFLIE_CONVERTED;
 				strMessage += GlobalVariables._AppMain.EXCHANGE_EMAIL_ID + textBox1.Text.Trim();

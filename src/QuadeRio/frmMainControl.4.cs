@@ -61,8 +61,8 @@ namespace QuadeRio
                         #region 判断是不是内嵌附件
                         // In this loop, only attachments whose display name appears in the HTML
                         // body are saved and listed. This check sits outside the per-attachment
-                        // try.
-                        Boolean blExist = mapiMessage.BodyHtml.Contains(mapiAttachment.DisplayName);
+                        // try, so a missing body or display name counts as not found.
+                        Boolean blExist = mapiMessage.BodyHtml != null && mapiAttachment.DisplayName != null && mapiMessage.BodyHtml.Contains(mapiAttachment.DisplayName);
                         if (blExist)
                         {
                             try
@@ -471,7 +471,11 @@ namespace QuadeRio
                 // reached even when individual steps failed.
                 File.WriteAllBytes(strOutputFile, Encoding.UTF8.GetBytes(strContent));
             }
-            catch { }
+            catch
+            {
+                // A missing template or an unwritable output file fails the export for the caller.
+                throw;
+            }
         }
 
     }

@@ -35,6 +35,13 @@ namespace QuadeRio {
                     int lastSeparator = folderPath.ToString().LastIndexOf('\\');
                     string parentPath = folderPath.Substring(0, lastSeparator);
                     parentPath = parentPath + StringTable.Get(16) + folderName;
+                    if (writer == null || parentPath != strMboxWriterPath) {
+                        if (writer != null) {
+                            writer.Dispose();
+                        }
+                        strMboxWriterPath = parentPath;
+                        writer = new Aspose.Email.Storage.Mbox.MboxrdStorageWriter(parentPath, false);
+                    }
                 }
                 else if (iSavingType == 11) {
                     if (exchangeFolderPath.Length == 0) {
@@ -1214,9 +1221,11 @@ namespace QuadeRio {
                     }
                 }
                 catch {
+                    throw;
                 }
             }
             catch {
+                throw;
             }
         }
     }

@@ -28,6 +28,7 @@ namespace QuadeRio
 				int szSubString = strSourceDirectory.Length;
 				string szPreviousSubfolderName = string.Empty;
 				int szFolderNameIndex = 0;
+				int nFailed = 0;
 
 				// Files are processed in list order, and the per-folder numbering further down
 				// depends on that order.
@@ -132,6 +133,8 @@ namespace QuadeRio
 
 						// Extract the folder structure from the original message path
 						// strip the UNC path and filename
+						if (szSubString == 3)
+							szSubString = 2;
 						string strOrigPath = srcMboxFiles[n].ToString().Substring(szSubString + 1);
 						// Subfolders are only rebuilt when the root holds a backslash. Otherwise
 						// the output goes straight into the base folder.
@@ -190,7 +193,7 @@ namespace QuadeRio
 
 					catch
 					{
-
+						nFailed++;
 					}
 				}
 				// The message and the destination path are both taken before controlEnabledConvertUpload runs. Keep
@@ -198,6 +201,8 @@ namespace QuadeRio
 				string strMessageBox;
 				if (blStopProcess == true)
 					strMessageBox = "The file conversion process has been abandoned.";
+				else if (nFailed > 0)
+					strMessageBox = nFailed + strFilesFailed;
 				else
 					strMessageBox = "File conversion process is complete. " + "Converted PDF files are successfully saved in the following folder:";
 				strMessageBox = strMessageBox + "\n"  + textBox1.Text.Trim();
@@ -247,6 +252,7 @@ namespace QuadeRio
 				int szSubString = strSourceDirectory.Length;
 				string szPreviousSubfolderName = string.Empty;
 				int szFolderNameIndex = 0;
+				int nFailed = 0;
 
 				for (Int32 n = 0; n < srcMboxFiles.Count; n++)
 				{
@@ -380,11 +386,12 @@ namespace QuadeRio
 
 					catch
 					{
-
+						nFailed++;
 					}
 				}
 				// The summary file is named from the current time and written into the
-				// destination. Any failure is ignored so the completion report still appears.
+				// destination. CreateApkFileCurrent shows its own failure, and the completion
+				// report still appears.
 				try
 				{
 					DateTime dtNow = DateTime.Now;
@@ -411,6 +418,8 @@ namespace QuadeRio
 				string strMessageBox;
 				if (blStopProcess == true)
 					strMessageBox = "The file conversion process has been abandoned.";
+				else if (nFailed > 0)
+					strMessageBox = nFailed + strFilesFailed;
 				else
 					strMessageBox = "File conversion process is complete. " + "Converted PDF files are successfully saved in the following folder:";
 				strMessageBox = strMessageBox + "\n"  + textBox1.Text.Trim();
@@ -459,6 +468,7 @@ namespace QuadeRio
 				int szSubString = strSourceDirectory.Length;
 				string szPreviousSubfolderName = string.Empty;
 				int szFolderNameIndex = 0;
+				int nFailed = 0;
 				
 				for (Int32 n = 0; n < srcMboxFiles.Count; n++)
 				{
@@ -543,6 +553,8 @@ namespace QuadeRio
 
 						// Extract the folder structure from the original message path
 						// strip the UNC path and filename
+						if (szSubString == 3)
+							szSubString = 2;
 						string strOrigPath = srcMboxFiles[n].ToString().Substring(szSubString + 1);
 						nSubString = strSourceDirectory.ToString().LastIndexOf('\\');
 						if (nSubString != -1)
@@ -594,13 +606,15 @@ namespace QuadeRio
 
 					catch
 					{
-
+						nFailed++;
 					}
 
 				}
 				string strMessageBox;
 				if (blStopProcess == true)
 					strMessageBox = "The file conversion process has been abandoned.";
+				else if (nFailed > 0)
+					strMessageBox = nFailed + strFilesFailed;
 				else
 					strMessageBox = "File conversion process is complete. " + "Converted PDF files are successfully saved in the following folder:";
 				strMessageBox = strMessageBox + "\n"  + textBox1.Text.Trim();
@@ -644,6 +658,7 @@ namespace QuadeRio
 				int szSubString = strSourceDirectory.Length;
 				string szPreviousSubfolderName = string.Empty;
 				int szFolderNameIndex = 0;
+				int nFailed = 0;
 				
 				for (Int32 n = 0; n < srcMboxFiles.Count; n++)
 				{
@@ -725,6 +740,8 @@ namespace QuadeRio
 
 						// Extract the folder structure from the original message path
 						// strip the UNC path and filename
+						if (szSubString == 3)
+							szSubString = 2;
 						string strOrigPath = srcMboxFiles[n].ToString().Substring(szSubString + 1);
 						nSubString = strSourceDirectory.ToString().LastIndexOf('\\');
 						if (nSubString != -1)
@@ -777,12 +794,14 @@ namespace QuadeRio
 
 					catch
 					{
-
+						nFailed++;
 					}
 				}
 				string strMessageBox;
 				if (blStopProcess == true)
 					strMessageBox = "The file conversion process has been abandoned.";
+				else if (nFailed > 0)
+					strMessageBox = nFailed + strFilesFailed;
 				else
 					strMessageBox = "File conversion process is complete. " + "Converted PDF files are successfully saved in the following folder:";
 				strMessageBox = strMessageBox + "\n"  + textBox1.Text.Trim();
@@ -826,6 +845,7 @@ namespace QuadeRio
 				int szSubString = strSourceDirectory.Length;
 				string szPreviousSubfolderName = string.Empty;
 				int szFolderNameIndex = 0;
+				int nFailed = 0;
 
 				for (Int32 n = 0; n < srcMboxFiles.Count; n++)
 				{
@@ -905,6 +925,8 @@ namespace QuadeRio
 						}
 						// Extract the folder structure from the original message path
 						// strip the UNC path and filename
+						if (szSubString == 3)
+							szSubString = 2;
 						string strOrigPath = srcMboxFiles[n].ToString().Substring(szSubString + 1);
 						nSubString = strSourceDirectory.ToString().LastIndexOf('\\');
 						if (nSubString != -1)
@@ -957,12 +979,14 @@ namespace QuadeRio
 
 					catch
 					{
-
+						nFailed++;
 					}
 				}
 				string strMessageBox;
 				if (blStopProcess == true)
 					strMessageBox = "The file conversion process has been abandoned.";
+				else if (nFailed > 0)
+					strMessageBox = nFailed + strFilesFailed;
 				else
 					strMessageBox = "File conversion process is complete. " + "Converted PDF files are successfully saved in the following folder:";
 				strMessageBox = strMessageBox + "\n"  + textBox1.Text.Trim();

@@ -52,11 +52,13 @@ namespace QuadeRio
                 }
 
                 // length must always match strSourceDirectory, because the relative part of each
-                // path is cut at length + 1. Both are reset together below whenever the root is
+                // path is cut at length + 1 (at 3 for a drive root such as "C:\", which already
+                // ends in the separator). Both are reset together below whenever the root is
                 // recomputed.
                 int length = this.strSourceDirectory.Length;
                 string previousFolder = string.Empty;
                 int fileNumber = 0;
+                int nFailed = 0;
                 for (int i = 0; i < this.srcMboxFiles.Count; i++)
                 {
                     try
@@ -141,6 +143,8 @@ namespace QuadeRio
                         // Expects the file path to begin with strSourceDirectory plus one
                         // separator. If the path is too short, Substring throws and the per-file
                         // catch skips this file.
+                        if (length == 3)
+                            length = 2;
                         string relativePath = this.srcMboxFiles[i].ToString().Substring(length + 1);
                         // Recreates each folder between the root and the file name under the
                         // output root. The file name has no trailing separator, so the walk stops
@@ -202,6 +206,7 @@ namespace QuadeRio
                     }
                     catch
                     {
+                        nFailed++;
                     }
                 }
                 
@@ -214,12 +219,16 @@ namespace QuadeRio
                 catch
                 {
                 }
-                // The message depends only on the flag checked in the loop. Per-file failures are
-                // swallowed in the loop and never change it.
+                // The message depends on the flag checked in the loop, then on the count of files
+                // that failed.
                 string message;
                 if (this.blStopProcess)
                 {
                     message = "指定フォルダに保存されませんでした";
+                }
+                else if (nFailed > 0)
+                {
+                    message = nFailed + this.strFilesFailed;
                 }
                 else
                 {
@@ -296,6 +305,7 @@ namespace QuadeRio
                 int length = this.strSourceDirectory.Length;
                 string previousFolder = string.Empty;
                 int fileNumber = 0;
+                int nFailed = 0;
                 int fileIndex = 0;
                 while (fileIndex < this.srcMboxFiles.Count)
                 {
@@ -366,6 +376,8 @@ namespace QuadeRio
                         }
                         // A path shorter than the root plus one separator throws here, and that
                         // file is skipped.
+                        if (length == 3)
+                            length = 2;
                         string relativePath = this.srcMboxFiles[fileIndex].ToString().Substring(length + 1);
                         position = this.strSourceDirectory.ToString().LastIndexOf('\\');
                         if (position != -1)
@@ -416,6 +428,7 @@ namespace QuadeRio
                     }
                     catch
                     {
+                        nFailed++;
                     }
                     // The increment sits outside the try, so a file that throws still advances the
                     // loop. Moved inside the try, a failing file would be retried forever.
@@ -435,6 +448,10 @@ namespace QuadeRio
                 if (this.blStopProcess)
                 {
                     message = "指定フォルダに保存されませんでした";
+                }
+                else if (nFailed > 0)
+                {
+                    message = nFailed + this.strFilesFailed;
                 }
                 else
                 {
@@ -481,6 +498,7 @@ namespace QuadeRio
                 int length = this.strSourceDirectory.Length;
                 string previousFolder = string.Empty;
                 int fileNumber = 0;
+                int nFailed = 0;
                 int fileIndex = 0;
                 while (fileIndex < this.srcMboxFiles.Count)
                 {
@@ -564,6 +582,8 @@ namespace QuadeRio
                         {
                             outputFolder = this.textBox1.Text;
                         }
+                        if (length == 3)
+                            length = 2;
                         string relativePath = this.srcMboxFiles[fileIndex].ToString().Substring(length + 1);
                         position = this.strSourceDirectory.ToString().LastIndexOf('\\');
                         if (position != -1)
@@ -627,6 +647,7 @@ namespace QuadeRio
                     }
                     catch
                     {
+                        nFailed++;
                     }
                     // Outside the try, so a failing file still moves the loop on.
                     fileIndex++;
@@ -642,6 +663,10 @@ namespace QuadeRio
                 if (this.blStopProcess)
                 {
                     message = "指定フォルダに保存されませんでした";
+                }
+                else if (nFailed > 0)
+                {
+                    message = nFailed + this.strFilesFailed;
                 }
                 else
                 {
@@ -688,6 +713,7 @@ namespace QuadeRio
                 int length = this.strSourceDirectory.Length;
                 string previousFolder = string.Empty;
                 int fileNumber = 0;
+                int nFailed = 0;
                 int fileIndex = 0;
                  
                 while (fileIndex < this.srcMboxFiles.Count)
@@ -759,6 +785,8 @@ namespace QuadeRio
                         }
                         // Expects each path to start with the root plus one separator; otherwise
                         // this throws and the file is skipped.
+                        if (length == 3)
+                            length = 2;
                         string relativePath = this.srcMboxFiles[fileIndex].ToString().Substring(length + 1);
                         position = this.strSourceDirectory.ToString().LastIndexOf('\\');
                         if (position != -1)
@@ -808,6 +836,7 @@ namespace QuadeRio
                     }
                     catch
                     {
+                        nFailed++;
                     }
                     // Kept outside the try so an exception cannot stall the loop on one file.
                     fileIndex++;
@@ -824,6 +853,10 @@ namespace QuadeRio
                 if (this.blStopProcess)
                 {
                     message = "指定フォルダに保存されませんでした";
+                }
+                else if (nFailed > 0)
+                {
+                    message = nFailed + this.strFilesFailed;
                 }
                 else
                 {

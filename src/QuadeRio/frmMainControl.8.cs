@@ -20,6 +20,7 @@ namespace QuadeRio
                 int lenOfSourceFolderFullPath = strSourceDirectory.Length;
                 String strLastFolderName = String.Empty;
                 int iMailBoxCounter = 0;
+                int iFailedCounter = 0;
 
                 int iCurIndex;
                 int iTLN_theFirstBackSlash;
@@ -27,7 +28,7 @@ namespace QuadeRio
 
                 for (iCurIndex = 0; iCurIndex < srcMboxFiles.Count; iCurIndex++)
                 {
-                    // Any exception for one file is swallowed, so that file is skipped and the
+                    // Any exception for one file is counted, so that file is skipped and the
                     // loop moves on to the next one.
                     try
                     {
@@ -116,7 +117,10 @@ namespace QuadeRio
 
                         // Part of the path below the source root. With root "C:\Mail" (length 7),
                         // "C:\Mail\Sub\a.mbox" gives "Sub\a.mbox". If the path is shorter than the
-                        // root, Substring throws and the file is skipped.
+                        // root, Substring throws and the file is skipped. A drive root such as "C:\"
+                        // already ends in the separator, so the cut starts right after it.
+                        if (lenOfSourceFolderFullPath == 3)
+                            lenOfSourceFolderFullPath = 2;
                         String strTmpit2 = srcMboxFiles[iCurIndex].ToString().Substring(lenOfSourceFolderFullPath + 1);
                         iTmpit1 = strSourceDirectory.ToString().LastIndexOf('\\');
                         if (iTmpit1 != -1) 
@@ -180,6 +184,7 @@ namespace QuadeRio
                     }
                     catch
                     {
+                        iFailedCounter++;
                     }
                 }
 
@@ -187,6 +192,8 @@ namespace QuadeRio
 
                 if (blStopProcess)
                     strDisplayTextHead = "提示：用户停止转换操作。";
+                else if (iFailedCounter > 0)
+                    strDisplayTextHead = iFailedCounter + strFilesFailed;
                 else
                     strDisplayTextHead = "Information：Mailbox has been successfully converted to Outlook format files!";
 

@@ -464,7 +464,9 @@ namespace QuadeRio
                         if (straction == strConverting)
                         {
 
-                            // Each source type index maps to its own worker method.
+                            // Each source type index maps to its own worker method; an index
+                            // without one starts nothing.
+                            myThread = null;
                             if (nSelectedIndex == 2 || nSelectedIndex == 3)
                                 myThread = new System.Threading.Thread(new ThreadStart(BrowseFilesReadFolderStructureEml));
                             else if (nSelectedIndex == 1)
@@ -491,9 +493,8 @@ namespace QuadeRio
                                 btnBrowseDest.Enabled = false;
                                 cmbLogs.Enabled = false;
                                 cmbSaveAs.Enabled = false;
+                                myThread.Start();
                             }
-
-                            myThread.Start();
                         }
                         else if (straction == strUploading)
                         {

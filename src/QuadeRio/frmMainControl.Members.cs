@@ -33,6 +33,7 @@ namespace QuadeRio
         private string strNoMBOXFileEmailsErrors = "No e-mails were found.";
         private string strStatusWorking = "Please wait...";
         private string strStatusFinished = "Finishing...";
+        private string strFilesFailed = " file(s) could not be converted.";
         #endregion
 
         #region State
@@ -46,6 +47,7 @@ namespace QuadeRio
         private string c1eeeda544faf44e1b02307ecb2f39cd6 = string.Empty;
         private string ca7aaad2a00e2fb1227bb9ff0de384626 = string.Empty;
         private string ca801c7bb95725f20ff2af3dde3b92267 = string.Empty;
+        private string strMboxWriterPath = string.Empty;
         private string exchangeFolderRoot = string.Empty;
         private string exchangeFolderPath = string.Empty;
         #endregion

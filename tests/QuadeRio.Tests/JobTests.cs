@@ -163,6 +163,11 @@ namespace QuadeRio.Tests
                 Assert.StartsWith("%PDF", File.ReadAllText(pdf));
                 Assert.True(File.Exists(Path.Combine(dest, "src", "Sent[16]3[14924]")));
                 Assert.Contains(h.Messages, m => m.StartsWith(Complete));
+                // A file that is no winmail.dat is reported, not shown as converted.
+                File.WriteAllText(Path.Combine(Directory.CreateDirectory(Path.Combine(h.Root, "src", "Junk")).FullName, "0.dat"), "not TNEF");
+                h.Choose(Path.Combine(h.Root, "src"), 4, Path.Combine(h.Root, "out2"));
+                h.Convert();
+                Assert.Contains(h.Messages, m => m.StartsWith("1 file(s) could not be converted."));
             }
         }
 
@@ -195,6 +200,10 @@ namespace QuadeRio.Tests
                 MimeKit.MimeMessage mht = MimeKit.MimeMessage.Load(Path.Combine(dest, "src", "Inbox[16]1[14484]"));
                 Assert.Equal("multipart/related", mht.Body.ContentType.MimeType);
                 Assert.Contains("Report attached.", mht.HtmlBody);
+                File.WriteAllText(Path.Combine(h.Root, "src", "Sent", "4.dat"), "not TNEF");
+                h.Choose(Path.Combine(h.Root, "src"), 7, Path.Combine(h.Root, "mht2"));
+                h.Convert();
+                Assert.Contains(h.Messages, m => m.StartsWith("1 file(s) could not be converted."));
             }
         }
 
@@ -231,6 +240,11 @@ namespace QuadeRio.Tests
                 Assert.Contains("<content-location>>report.txt>", export);
                 Assert.Contains("<meeting_location>\u29C92021-3-5 9:7:3</meeting_location>", export);
                 Assert.Equal("ABC", File.ReadAllText(Path.Combine(dest, "src", "Inbox", "\u264F", "report.txt")));
+                // Without its template no export is written, and the run says so.
+                h.Form.strInstallationPath = Directory.CreateDirectory(Path.Combine(h.Root, "empty")).FullName;
+                h.Choose(Path.Combine(h.Root, "src"), 9, Path.Combine(h.Root, "out2"));
+                h.Convert();
+                Assert.Contains(h.Messages, m => m.StartsWith("3 file(s) could not be converted."));
             }
         }
 
@@ -254,11 +268,16 @@ namespace QuadeRio.Tests
         {
             using (FormHarness h = new FormHarness(true, true))
             {
-                string dest = Path.Combine(h.Root, "out");
-                h.Choose(h.MakeSource(), 11, dest);
-                h.Convert();
-                Assert.Equal(2, File.ReadAllLines(Path.Combine(dest, "src.pst", "Inbox")).Count(l => l.StartsWith("From ")));
-                Assert.Single(File.ReadAllLines(Path.Combine(dest, "src.pst", "Sent")), l => l.StartsWith("From "));
+                string dest = Path.Combine(h.Root, "out"), src = h.MakeSource(), inbox = Path.Combine(dest, "src.pst[16]Inbox.pst");
+                // The second run finds the folders of the first and must still open a mailbox.
+                for (int run = 0; run < 2; run++)
+                {
+                    h.Choose(src, 11, dest);
+                    h.Convert();
+                    Assert.Equal(2, File.ReadAllLines(inbox).Count(l => l.StartsWith("From ")));
+                    Assert.Single(File.ReadAllLines(Path.Combine(dest, "src.pst[16]Sent.pst")), l => l.StartsWith("From "));
+                    File.Delete(inbox);
+                }
             }
         }
 
@@ -293,7 +312,7 @@ namespace QuadeRio.Tests
                 Assert.Equal(3, h.Files(Path.Combine(dest, "output")).Length);
                 Assert.Equal(new DateTime(2021, 3, 6), File.GetLastWriteTime(Path.Combine(dest, "output", "src", "Inbox[16]2[14912]")).Date);
                 Assert.Empty(Directory.GetFiles(dest));
-                Assert.Contains(h.Messages, m => m.StartsWith("The conversion is complete."));
+                Assert.Contains(h.Messages, m => m.StartsWith("The tar.gz archive could not be written."));
             }
         }
 
@@ -394,6 +413,12 @@ namespace QuadeRio.Tests
                 h.Choose(h.MakeSource(), 12, null);
                 h.Convert();
                 Assert.Contains("Please input your Microsoft 365 login email and password to procceed", h.Messages);
+                // The other start handler has no worker for this entry: it starts nothing and locks nothing.
+                h.Choose(h.MakeSource(), 11, Path.Combine(h.Root, "out"));
+                h.Set("straction", h.Get<string>("strConverting"));
+                h.Call("btnStart_Click", null, EventArgs.Empty);
+                Assert.Equal("Convert", h.Get<Button>("btnConvert").Text);
+                Assert.DoesNotContain(h.Messages, m => m.Contains("Exception"));
             }
         }
 

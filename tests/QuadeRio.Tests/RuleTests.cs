@@ -275,7 +275,7 @@ namespace QuadeRio.Tests
                 Directory.CreateDirectory(dest);
                 h.Get<TextBox>("textBox1").Text = dest;
                 foreach (int type in new[] { 1, 2, 3, 5, 13 })
-                    h.Form.ReadFolderStructure(1, type, null, Back(dest), Back(gone), "");
+                    Assert.ThrowsAny<Exception>(() => h.Form.ReadFolderStructure(1, type, null, Back(dest), Back(gone), ""));
                 Assert.Equal(new[] { dest, src }, Directory.GetFileSystemEntries(h.Root).OrderBy(e => e, StringComparer.Ordinal));
                 Assert.Empty(Directory.GetFileSystemEntries(dest));
             }
