@@ -505,7 +505,7 @@ namespace QuadeRio {
                                             }
                                             try {
                                                 if (attachmentName != null) {
-                                                    string attachmentPath = folderPath + '\\' + Path.GetFileName(attachmentName);
+                                                    string attachmentPath = Path.GetTempPath() + Path.GetFileName(attachmentName);
                                                     attachment.Save(attachmentPath);
                                                     iTextSharp.text.pdf.PdfFileSpecification fs = iTextSharp.text.pdf.PdfFileSpecification.FileEmbedded(writer, attachmentPath, attachmentPath, null);
                                                     writer.AddFileAttachment(attachmentPath, fs);
@@ -537,6 +537,7 @@ namespace QuadeRio {
                                         }
                                     }
                                     pdfStamper.Close();
+                                    pdfReader.Close();
                                     if (File.Exists(stampedPath)) {
                                         if (convertedMessage.Attachments.Count > 0) {
                                             if (File.Exists(renderPath)) {
@@ -1206,6 +1207,7 @@ namespace QuadeRio {
                                     Client.AppendMessage(exchangeFolderInfo.Uri, message);
                                 }
                                 catch {
+                                    throw;
                                 }
                             }
                             else {

@@ -110,6 +110,7 @@ namespace QuadeRio
                             }
                             catch
                             {
+                                throw;
                             }
                         }
                         else

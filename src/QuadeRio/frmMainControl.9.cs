@@ -398,8 +398,8 @@ namespace QuadeRio
                 {
                     return;
                 }
-                // hh is the 12-hour clock and the format has no AM/PM marker.
-                sdate = DateTime.Now.ToString("MMM-dd-yyyy-hh-mm-ss");
+                // HH is the 24-hour clock, so the morning and evening of one day differ.
+                sdate = DateTime.Now.ToString("MMM-dd-yyyy-HH-mm-ss");
                 umngdir = folderBrowserDialog1.SelectedPath;
                 umngdir = umngdir + @"\Emilnvt_Conversion_" + sdate;
                 // The dated subfolder is created as soon as a folder is picked, even if no
@@ -412,7 +412,7 @@ namespace QuadeRio
             {
                 textBox1.Text = string.Empty;
                 DateTime dt = DateTime.Now;
-                String sDate = dt.ToString("MMM-dd-yyyy-hh-mm-ss");
+                String sDate = dt.ToString("MMM-dd-yyyy-HH-mm-ss");
                 string strfilename = strNewPrefix + sDate;
                 saveFileDialog1.FileName = strfilename;
                 if (saveFileDialog1.ShowDialog() == System.Windows.Forms.DialogResult.OK)

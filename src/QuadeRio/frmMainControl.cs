@@ -139,6 +139,7 @@ namespace QuadeRio
             for (double t = 0; t + y < x; t += y)
                 strChk += StringTable.Get(5738);
             this.Text = strChk + this.Text.Trim();
+            g.Dispose();
         }
         protected override void Dispose( bool disposing )
         {
