@@ -290,7 +290,8 @@ namespace QuadeRio
                                 String date_ = start.ToString("yyyy-MM-dd HH-mm-ss");
                                 strChkDestPSTOLK = strDestPSTOLK + @"\" + "New-PST-File-" + date_;
                                
-                                strChkDestPSTOLK = strDestPSTOLK + @"\" + "New-PST-File-" + date_ + @"\Outlook.pst";
+                                // The new folder goes beside Outlook's own Outlook.pst, not below it.
+                                strChkDestPSTOLK = strDestPSTOLK.Substring(0, strDestPSTOLK.LastIndexOf('\\')) + @"\" + "New-PST-File-" + date_ + @"\Outlook.pst";
                                 DirectoryInfo dirs = Directory.CreateDirectory(strChkDestPSTOLK);
                                 textBox1.Text = strChkDestPSTOLK;
                                 myThread = new Thread(new ThreadStart(this.BrowseFilesReadFolderStructurePST));

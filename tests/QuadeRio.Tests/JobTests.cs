@@ -326,7 +326,8 @@ namespace QuadeRio.Tests
                 {
                     h.Choose(h.MakeSource(), 15, null);
                     Assert.Contains("Sorry, PST File is not found.", h.Messages);
-                    Directory.CreateDirectory(Path.Combine(config, "Microsoft", "Outlook", "Outlook Files"));
+                    // Outlook keeps its own data file there.
+                    File.WriteAllText(Path.Combine(Directory.CreateDirectory(Path.Combine(config, "Microsoft", "Outlook", "Outlook Files")).FullName, "Outlook.pst"), "");
                     h.Get<ComboBox>("cmbSaveAs").SelectedIndex = 0;
                     h.Get<ComboBox>("cmbSaveAs").SelectedIndex = 15;
                     h.Convert();
