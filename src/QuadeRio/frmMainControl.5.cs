@@ -1223,6 +1223,7 @@ namespace QuadeRio {
                     }
                 }
                 catch {
+                    // A message that fails reaches the caller, which counts it as not converted.
                     throw;
                 }
             }
