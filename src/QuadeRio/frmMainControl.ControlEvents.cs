@@ -204,7 +204,7 @@ namespace QuadeRio
                 }
                 else
                 {
-                    c9f9e39ef1fb1cebe32a7f0f54267a16a = strSourceDirectory;
+                    strFixedSourceDirectory = strSourceDirectory;
                     // The progress bar gets one step per source file. It is set before the empty
                     // check, so zero files leave a maximum of 0.
                     this.progressBar1.Maximum = srcMboxFiles.Count;
@@ -251,25 +251,25 @@ namespace QuadeRio
                             else if (nSelectedIndex == 4)
                                 myThread = new Thread(new ThreadStart(this.BrowseFilesReadFolderStructurePdf));
                             else if (nSelectedIndex == 5)
-                                myThread = new Thread(new ThreadStart(this.c0b91c1daca70ab7d71f59f298a243ca0));
+                                myThread = new Thread(new ThreadStart(this.BrowseFilesReadFolderStructureMbox));
                             else if (nSelectedIndex == 6 || nSelectedIndex == 7)
                                 myThread = new Thread(new ThreadStart(this.ConvertMailboxFiles));
                             else if (nSelectedIndex == 8)
-                                myThread = new Thread(new ThreadStart(this.cbc9b4b5c9b7f1af4690cdc5db3e0a660));
+                                myThread = new Thread(new ThreadStart(this.BrowseFilesReadFolderStructureRtf));
                             else if (nSelectedIndex == 9)
                                 myThread = new Thread(new ThreadStart(this.BrowseFilesReadFolderStructureLotus));
                             else if (nSelectedIndex == 10)
                                 myThread = new Thread(new ThreadStart(this.startNSF));
                             else if (nSelectedIndex == 11)
-                                myThread = new Thread(new ThreadStart(this.cf5887ae01d7c68b8ec92364ae8ef724f));
+                                myThread = new Thread(new ThreadStart(this.BrowseFilesReadFolderStructureMboxPerFolder));
                             else if (nSelectedIndex == 14)
                             {
                                 DateTime dt = DateTime.Now;
                                 string mDatestr = dt.ToString("yyyy-MM-dd HH-mm-ss");
-                                // ca7aaad2a00e2fb1227bb9ff0de384626 becomes <destination>\<timestamp>_output, while
+                                // strTarGzPath becomes <destination>\<timestamp>_output, while
                                 // the conversion itself writes into <destination>\output.
-                                ca7aaad2a00e2fb1227bb9ff0de384626 = textBox1.Text;
-                                ca7aaad2a00e2fb1227bb9ff0de384626 = ca7aaad2a00e2fb1227bb9ff0de384626 + @"\" + mDatestr + "_output";
+                                strTarGzPath = textBox1.Text;
+                                strTarGzPath = strTarGzPath + @"\" + mDatestr + "_output";
                                 textBox1.Text = textBox1.Text + @"\output";
                                 DirectoryInfo dirs = Directory.CreateDirectory(textBox1.Text);
                                 myThread = new Thread(new ThreadStart(this.startTarGz));
@@ -311,11 +311,11 @@ namespace QuadeRio
                         else if (strCrDestClientType == "Document")
                         {
                             // Document conversions write one file: index 0 uses startPST and index
-                            // 13 uses c0047bdb4a1e0a91836ef2816a1b389e5.
+                            // 13 uses BrowseFilesReadFolderStructureDoc.
                             if (nSelectedIndex == 0)
                                 myThread = new Thread(new ThreadStart(this.startPST));
                             else if (nSelectedIndex == 13)
-                                myThread = new Thread(new ThreadStart(this.c0047bdb4a1e0a91836ef2816a1b389e5));
+                                myThread = new Thread(new ThreadStart(this.BrowseFilesReadFolderStructureDoc));
                             if (myThread != null)
                             {
                                 btnConvert.Text = "Stop Converting";

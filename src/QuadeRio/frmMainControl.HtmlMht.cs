@@ -45,7 +45,7 @@ namespace QuadeRio
                             // file. The backslash search starts at index 3 to skip the drive
                             // prefix. For "C:\Mail\Sub\a.mbox" the first backslash from index 3 is
                             // at 7, giving "C:\Mail". A file directly on the drive gives "C:\".
-                            if (c9f9e39ef1fb1cebe32a7f0f54267a16a.Length == 0)
+                            if (strFixedSourceDirectory.Length == 0)
                             {
                                 iTLN_theFirstBackSlash = srcMboxFiles[iCurIndex].ToString().IndexOf(@"\", 3);
                                 if (iTLN_theFirstBackSlash != -1)
@@ -74,9 +74,9 @@ namespace QuadeRio
                         if (iTmpit1 != -1)
                         {
                             strMboxFileOnly = srcMboxFiles[iCurIndex].ToString().Substring(iTmpit1 + 1);
-                            c1eeeda544faf44e1b02307ecb2f39cd6 = srcMboxFiles[iCurIndex].ToString().Substring(0, iTmpit1);
+                            strDisplayFolder = srcMboxFiles[iCurIndex].ToString().Substring(0, iTmpit1);
 
-                            String strShortPath = c1eeeda544faf44e1b02307ecb2f39cd6;
+                            String strShortPath = strDisplayFolder;
                             // Keeps only the last 40 characters of the folder path, with "..." in
                             // front. A 55-character path drops its first 15.
                             if (strShortPath.Length > 40)
@@ -85,7 +85,7 @@ namespace QuadeRio
                                 strShortPath = @"..." + strShortPath;
                             }
 
-                            c1eeeda544faf44e1b02307ecb2f39cd6 = strShortPath;
+                            strDisplayFolder = strShortPath;
                             
                             // Drops the extension after the last dot, so "a.mbox" becomes "a".
                             iTmpit1 = strMboxFileOnly.ToString().LastIndexOf('.');

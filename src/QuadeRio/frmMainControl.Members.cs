@@ -43,10 +43,10 @@ namespace QuadeRio
         private bool isOutlookPath_Exist;
         private string strDestPSTOLK = string.Empty;
         private string strChkDestPSTOLK = string.Empty;
-        private string c9f9e39ef1fb1cebe32a7f0f54267a16a = string.Empty;
-        private string c1eeeda544faf44e1b02307ecb2f39cd6 = string.Empty;
-        private string ca7aaad2a00e2fb1227bb9ff0de384626 = string.Empty;
-        private string ca801c7bb95725f20ff2af3dde3b92267 = string.Empty;
+        private string strFixedSourceDirectory = string.Empty;
+        private string strDisplayFolder = string.Empty;
+        private string strTarGzPath = string.Empty;
+        private string strMboxPath = string.Empty;
         private string strMboxWriterPath = string.Empty;
         private string exchangeFolderRoot = string.Empty;
         private string exchangeFolderPath = string.Empty;
@@ -120,7 +120,7 @@ namespace QuadeRio
         {
             textBox2.Text = strFolder;
             strSourceDirectory = strFolder.Replace('/', '\\');
-            c9f9e39ef1fb1cebe32a7f0f54267a16a = strSourceDirectory;
+            strFixedSourceDirectory = strSourceDirectory;
             srcMboxFiles.Clear();
             ReportAmountOfFiles(0);
             string[] files = Directory.GetFiles(strFolder, "*.dat", SearchOption.AllDirectories);

@@ -24,7 +24,7 @@ namespace QuadeRio
 			try
 			{
 				// Offset where the relative part of a file path starts. It applies as is when
-				// c9f9e39ef1fb1cebe32a7f0f54267a16a is set; otherwise it is recomputed for each file below.
+				// strFixedSourceDirectory is set; otherwise it is recomputed for each file below.
 				int szSubString = strSourceDirectory.Length;
 				string szPreviousSubfolderName = string.Empty;
 				int szFolderNameIndex = 0;
@@ -49,7 +49,7 @@ namespace QuadeRio
 							// With no fixed source path, the root is taken from each file's own
 							// path, so files on different drives or folders each get their own
 							// root.
-							if (c9f9e39ef1fb1cebe32a7f0f54267a16a.Length == 0)
+							if (strFixedSourceDirectory.Length == 0)
 							{
 								Int32 bslash;
 								// The search starts at index 3 to step past a drive prefix such as
@@ -84,8 +84,8 @@ namespace QuadeRio
 						if (nSubString != -1)
 						{
 							strFileName = srcMboxFiles[n].ToString().Substring(nSubString + 1);
-							c1eeeda544faf44e1b02307ecb2f39cd6 = srcMboxFiles[n].ToString().Substring(0, nSubString);
-							string tmpSrc = c1eeeda544faf44e1b02307ecb2f39cd6;
+							strDisplayFolder = srcMboxFiles[n].ToString().Substring(0, nSubString);
+							string tmpSrc = strDisplayFolder;
 							// Shortens the folder to its last 40 characters behind "...\". A
 							// 55-character folder loses its first 15 characters and becomes 44
 							// characters long, no longer a complete path.
@@ -94,7 +94,7 @@ namespace QuadeRio
 								tmpSrc = tmpSrc.Remove(0, tmpSrc.Length - 40);
 								tmpSrc = "...\\" + tmpSrc;
 							}
-							c1eeeda544faf44e1b02307ecb2f39cd6 = tmpSrc;
+							strDisplayFolder = tmpSrc;
 							nSubString = strFileName.ToString().LastIndexOf('.');
 							if (nSubString != -1)
 								strFileName = strFileName.ToString().Substring(0, nSubString);
@@ -264,7 +264,7 @@ namespace QuadeRio
 						}
 						try
 						{
-							if (c9f9e39ef1fb1cebe32a7f0f54267a16a.Length == 0)
+							if (strFixedSourceDirectory.Length == 0)
 							{
 								Int32 bslash;
 								bslash = srcMboxFiles[n].ToString().IndexOf("\\", 3);
@@ -292,14 +292,14 @@ namespace QuadeRio
 						if (nSubString != -1)
 						{
 							strFileName = srcMboxFiles[n].ToString().Substring(nSubString + 1);
-							c1eeeda544faf44e1b02307ecb2f39cd6 = srcMboxFiles[n].ToString().Substring(0, nSubString);
-							string tmpSrc = c1eeeda544faf44e1b02307ecb2f39cd6;
+							strDisplayFolder = srcMboxFiles[n].ToString().Substring(0, nSubString);
+							string tmpSrc = strDisplayFolder;
 							if (tmpSrc.Length > 40)
 							{
 								tmpSrc = tmpSrc.Remove(0, tmpSrc.Length - 40);
 								tmpSrc = "...\\" + tmpSrc;
 							}
-							c1eeeda544faf44e1b02307ecb2f39cd6 = tmpSrc;
+							strDisplayFolder = tmpSrc;
 							nSubString = strFileName.ToString().LastIndexOf('.');
 							if (nSubString != -1)
 								strFileName = strFileName.ToString().Substring(0, nSubString);
@@ -482,7 +482,7 @@ namespace QuadeRio
 						{
 							// The root is recomputed from each file only when no source path was
 							// given. The offset changes with it, keeping the relative cut in step.
-							if (c9f9e39ef1fb1cebe32a7f0f54267a16a.Length == 0)
+							if (strFixedSourceDirectory.Length == 0)
 							{
 								Int32 bslash;
 								// Starting at index 3 skips the drive prefix, so the root is the
@@ -512,15 +512,15 @@ namespace QuadeRio
 						if (nSubString != -1)
 						{
 							strFileName = srcMboxFiles[n].ToString().Substring(nSubString + 1);
-							c1eeeda544faf44e1b02307ecb2f39cd6 = srcMboxFiles[n].ToString().Substring(0, nSubString );
-							string tmpSrc = c1eeeda544faf44e1b02307ecb2f39cd6 ;
+							strDisplayFolder = srcMboxFiles[n].ToString().Substring(0, nSubString );
+							string tmpSrc = strDisplayFolder ;
 							// Keeps only the last 40 characters behind "...\" for display.
 							if (tmpSrc.Length > 40)
 							{
 								tmpSrc = tmpSrc.Remove(0, tmpSrc.Length - 40);
 								tmpSrc = "...\\" + tmpSrc ;
 							}
-							c1eeeda544faf44e1b02307ecb2f39cd6 = tmpSrc;
+							strDisplayFolder = tmpSrc;
 							nSubString = strFileName.ToString().LastIndexOf('.');
 							if (nSubString != -1)
 								strFileName = strFileName.ToString().Substring(0, nSubString);
@@ -670,8 +670,8 @@ namespace QuadeRio
 						}
 						try
 						{
-							// The root is derived per file only when c9f9e39ef1fb1cebe32a7f0f54267a16a is empty.
-							if (c9f9e39ef1fb1cebe32a7f0f54267a16a.Length == 0)
+							// The root is derived per file only when strFixedSourceDirectory is empty.
+							if (strFixedSourceDirectory.Length == 0)
 							{
 								Int32 bslash;
 								bslash = srcMboxFiles[n].ToString().IndexOf("\\", 3);
@@ -699,14 +699,14 @@ namespace QuadeRio
 						if (nSubString != -1)
 						{
 							strFileName = srcMboxFiles[n].ToString().Substring(nSubString + 1);
-							c1eeeda544faf44e1b02307ecb2f39cd6 = srcMboxFiles[n].ToString().Substring(0, nSubString);
-							string tmpSrc = c1eeeda544faf44e1b02307ecb2f39cd6;
+							strDisplayFolder = srcMboxFiles[n].ToString().Substring(0, nSubString);
+							string tmpSrc = strDisplayFolder;
 							if (tmpSrc.Length > 40)
 							{
 								tmpSrc = tmpSrc.Remove(0, tmpSrc.Length - 40);
 								tmpSrc = "...\\" + tmpSrc;
 							}
-							c1eeeda544faf44e1b02307ecb2f39cd6 = tmpSrc;
+							strDisplayFolder = tmpSrc;
 							nSubString = strFileName.ToString().LastIndexOf('.');
 							if (nSubString != -1)
 								strFileName = strFileName.ToString().Substring(0, nSubString);
@@ -857,8 +857,8 @@ namespace QuadeRio
 						}
 						try
 						{
-							// The root is derived per file only when c9f9e39ef1fb1cebe32a7f0f54267a16a is empty.
-							if (c9f9e39ef1fb1cebe32a7f0f54267a16a.Length == 0)
+							// The root is derived per file only when strFixedSourceDirectory is empty.
+							if (strFixedSourceDirectory.Length == 0)
 							{
 								Int32 bslash;
 								bslash = srcMboxFiles[n].ToString().IndexOf("\\", 3);
@@ -886,14 +886,14 @@ namespace QuadeRio
 						if (nSubString != -1)
 						{
 							strFileName = srcMboxFiles[n].ToString().Substring(nSubString + 1);
-							c1eeeda544faf44e1b02307ecb2f39cd6 = srcMboxFiles[n].ToString().Substring(0, nSubString);
-							string tmpSrc = c1eeeda544faf44e1b02307ecb2f39cd6;
+							strDisplayFolder = srcMboxFiles[n].ToString().Substring(0, nSubString);
+							string tmpSrc = strDisplayFolder;
 							if (tmpSrc.Length > 40)
 							{
 								tmpSrc = tmpSrc.Remove(0, tmpSrc.Length - 40);
 								tmpSrc = "...\\" + tmpSrc;
 							}
-							c1eeeda544faf44e1b02307ecb2f39cd6 = tmpSrc;
+							strDisplayFolder = tmpSrc;
 							nSubString = strFileName.ToString().LastIndexOf('.');
 							if (nSubString != -1)
 								strFileName = strFileName.ToString().Substring(0, nSubString);

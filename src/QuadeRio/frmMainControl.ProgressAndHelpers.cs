@@ -474,11 +474,11 @@ namespace QuadeRio
                             else if (nSelectedIndex == 4)
                                 myThread = new System.Threading.Thread(new ThreadStart(BrowseFilesReadFolderStructurePdf));
                             else if (nSelectedIndex == 5)
-                                myThread = new System.Threading.Thread(new ThreadStart(c0b91c1daca70ab7d71f59f298a243ca0));
+                                myThread = new System.Threading.Thread(new ThreadStart(BrowseFilesReadFolderStructureMbox));
                             else if (nSelectedIndex == 6 || nSelectedIndex == 7)
                                 myThread = new System.Threading.Thread(new ThreadStart(ConvertMailboxFiles));
                             else if (nSelectedIndex == 8)
-                                myThread = new System.Threading.Thread(new ThreadStart(cbc9b4b5c9b7f1af4690cdc5db3e0a660));
+                                myThread = new System.Threading.Thread(new ThreadStart(BrowseFilesReadFolderStructureRtf));
                             else if (nSelectedIndex == 9)
                                 myThread = new System.Threading.Thread(new ThreadStart(BrowseFilesReadFolderStructureLotus));
                             else if (nSelectedIndex == 10)

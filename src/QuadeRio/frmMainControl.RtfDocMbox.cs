@@ -21,7 +21,7 @@ namespace QuadeRio
         /// to ReadFolderStructure with 7 as the second argument, then calls CloseWord, shows the
         /// result and opens the output folder.
         /// </summary>
-        private void cbc9b4b5c9b7f1af4690cdc5db3e0a660()
+        private void BrowseFilesReadFolderStructureRtf()
         {
             try
             {
@@ -72,13 +72,13 @@ namespace QuadeRio
                         }
                         try
                         {
-                            // With c9f9e39ef1fb1cebe32a7f0f54267a16a empty, the root is taken from
+                            // With strFixedSourceDirectory empty, the root is taken from
                             // each file's own path, so files on different drives or top folders
                             // each get their own root. The search starts at index 3 to step over a
                             // drive prefix: "C:\Mail\Inbox\a.mbox" gives root "C:\Mail" (length
                             // 7). "C:\a.mbox" has no later separator, so the root is its first
                             // three characters, "C:\".
-                            if (this.c9f9e39ef1fb1cebe32a7f0f54267a16a.Length == 0)
+                            if (this.strFixedSourceDirectory.Length == 0)
                             {
                                 int rootEnd = this.srcMboxFiles[i].ToString().IndexOf("\\", 3);
                                 if (rootEnd != -1)
@@ -104,14 +104,14 @@ namespace QuadeRio
                         int position = this.srcMboxFiles[i].ToString().LastIndexOf('\\');
                         if (position != -1)
                         {
-                            this.c1eeeda544faf44e1b02307ecb2f39cd6 = this.srcMboxFiles[i].ToString().Substring(0, position);
-                            string displayFolder = this.c1eeeda544faf44e1b02307ecb2f39cd6;
+                            this.strDisplayFolder = this.srcMboxFiles[i].ToString().Substring(0, position);
+                            string displayFolder = this.strDisplayFolder;
                             if (displayFolder.Length > 40)
                             {
                                 displayFolder = displayFolder.Remove(0, displayFolder.Length - 40);
                                 displayFolder = "\\..." + displayFolder;
                             }
-                            this.c1eeeda544faf44e1b02307ecb2f39cd6 = displayFolder;
+                            this.strDisplayFolder = displayFolder;
                         }
                         string outputFolder = string.Empty;
                         string rootName = string.Empty;
@@ -274,7 +274,7 @@ namespace QuadeRio
         /// <summary>
         /// Same batch flow as the method above, but it passes 8 to ReadFolderStructure.
         /// </summary>
-        private void c0047bdb4a1e0a91836ef2816a1b389e5()
+        private void BrowseFilesReadFolderStructureDoc()
         {
             try
             {
@@ -318,7 +318,7 @@ namespace QuadeRio
                         }
                         try
                         {
-                            if (this.c9f9e39ef1fb1cebe32a7f0f54267a16a.Length == 0)
+                            if (this.strFixedSourceDirectory.Length == 0)
                             {
                                 // Starting at index 3 steps over a drive prefix such as "C:\":
                                 // "C:\Mail\a.mbox" gives root "C:\Mail".
@@ -342,14 +342,14 @@ namespace QuadeRio
                         int position = this.srcMboxFiles[fileIndex].ToString().LastIndexOf('\\');
                         if (position != -1)
                         {
-                            this.c1eeeda544faf44e1b02307ecb2f39cd6 = this.srcMboxFiles[fileIndex].ToString().Substring(0, position);
-                            string displayFolder = this.c1eeeda544faf44e1b02307ecb2f39cd6;
+                            this.strDisplayFolder = this.srcMboxFiles[fileIndex].ToString().Substring(0, position);
+                            string displayFolder = this.strDisplayFolder;
                             if (displayFolder.Length > 40)
                             {
                                 displayFolder = displayFolder.Remove(0, displayFolder.Length - 40);
                                 displayFolder = "\\..." + displayFolder;
                             }
-                            this.c1eeeda544faf44e1b02307ecb2f39cd6 = displayFolder;
+                            this.strDisplayFolder = displayFolder;
                         }
                         string outputFolder = string.Empty;
                         string rootName = string.Empty;
@@ -491,7 +491,7 @@ namespace QuadeRio
         /// MboxrdStorageWriter is kept in writer across files, and 12 is
         /// passed to ReadFolderStructure.
         /// </summary>
-        private void cf5887ae01d7c68b8ec92364ae8ef724f()
+        private void BrowseFilesReadFolderStructureMboxPerFolder()
         {
             try
             {
@@ -510,7 +510,7 @@ namespace QuadeRio
                         }
                         try
                         {
-                            if (this.c9f9e39ef1fb1cebe32a7f0f54267a16a.Length == 0)
+                            if (this.strFixedSourceDirectory.Length == 0)
                             {
                                 int rootEnd = this.srcMboxFiles[fileIndex].ToString().IndexOf("\\", 3);
                                 if (rootEnd != -1)
@@ -532,14 +532,14 @@ namespace QuadeRio
                         int position = this.srcMboxFiles[fileIndex].ToString().LastIndexOf('\\');
                         if (position != -1)
                         {
-                            this.c1eeeda544faf44e1b02307ecb2f39cd6 = this.srcMboxFiles[fileIndex].ToString().Substring(0, position);
-                            string displayFolder = this.c1eeeda544faf44e1b02307ecb2f39cd6;
+                            this.strDisplayFolder = this.srcMboxFiles[fileIndex].ToString().Substring(0, position);
+                            string displayFolder = this.strDisplayFolder;
                             if (displayFolder.Length > 40)
                             {
                                 displayFolder = displayFolder.Remove(0, displayFolder.Length - 40);
                                 displayFolder = "\\..." + displayFolder;
                             }
-                            this.c1eeeda544faf44e1b02307ecb2f39cd6 = displayFolder;
+                            this.strDisplayFolder = displayFolder;
                         }
                         string outputFolder = string.Empty;
                         string rootName = string.Empty;
@@ -558,19 +558,19 @@ namespace QuadeRio
                                 if (!Directory.Exists(outputFolder))
                                 {
                                     Directory.CreateDirectory(outputFolder);
-                                    this.ca801c7bb95725f20ff2af3dde3b92267 = this.textBox1.Text + '\\' + rootName;
+                                    this.strMboxPath = this.textBox1.Text + '\\' + rootName;
                                     // A writer is opened only when the ".pst" folder was just
                                     // created and no file exists at the bare path. Any earlier
                                     // writer is disposed and cleared first, so at most one is open
                                     // at a time.
-                                    if (!File.Exists(this.ca801c7bb95725f20ff2af3dde3b92267))
+                                    if (!File.Exists(this.strMboxPath))
                                     {
                                         if (this.writer != null)
                                         {
                                             ((IDisposable)this.writer).Dispose();
                                             this.writer = null;
                                         }
-                                        this.writer = new MboxrdStorageWriter(this.ca801c7bb95725f20ff2af3dde3b92267, false);
+                                        this.writer = new MboxrdStorageWriter(this.strMboxPath, false);
                                     }
                                 }
                             }
@@ -605,15 +605,15 @@ namespace QuadeRio
                                     string writerPath = outputFolder + "\\" + subFolder;
                                     outputFolder = outputFolder + '\\' + subFolder + ".pst";
                                     DirectoryInfo directoryInfo = Directory.CreateDirectory(outputFolder);
-                                    this.ca801c7bb95725f20ff2af3dde3b92267 = writerPath;
-                                    if (!File.Exists(this.ca801c7bb95725f20ff2af3dde3b92267))
+                                    this.strMboxPath = writerPath;
+                                    if (!File.Exists(this.strMboxPath))
                                     {
                                         if (this.writer != null)
                                         {
                                             ((IDisposable)this.writer).Dispose();
                                             this.writer = null;
                                         }
-                                        this.writer = new MboxrdStorageWriter(this.ca801c7bb95725f20ff2af3dde3b92267, false);
+                                        this.writer = new MboxrdStorageWriter(this.strMboxPath, false);
                                     }
                                 }
                                 else
@@ -706,7 +706,7 @@ namespace QuadeRio
         /// Same batch flow without UseOffice, passing 4 to ReadFolderStructure and creating folders
         /// without a suffix.
         /// </summary>
-        private void c0b91c1daca70ab7d71f59f298a243ca0()
+        private void BrowseFilesReadFolderStructureMbox()
         {
             try
             {
@@ -726,7 +726,7 @@ namespace QuadeRio
                         }
                         try
                         {
-                            if (this.c9f9e39ef1fb1cebe32a7f0f54267a16a.Length == 0)
+                            if (this.strFixedSourceDirectory.Length == 0)
                             {
                                 // Starting at index 3 steps over a drive prefix, so
                                 // "C:\Mail\a.mbox" gives root "C:\Mail" and "C:\a.mbox" gives
@@ -751,14 +751,14 @@ namespace QuadeRio
                         int position = this.srcMboxFiles[fileIndex].ToString().LastIndexOf('\\');
                         if (position != -1)
                         {
-                            this.c1eeeda544faf44e1b02307ecb2f39cd6 = this.srcMboxFiles[fileIndex].ToString().Substring(0, position);
-                            string displayFolder = this.c1eeeda544faf44e1b02307ecb2f39cd6;
+                            this.strDisplayFolder = this.srcMboxFiles[fileIndex].ToString().Substring(0, position);
+                            string displayFolder = this.strDisplayFolder;
                             if (displayFolder.Length > 40)
                             {
                                 displayFolder = displayFolder.Remove(0, displayFolder.Length - 40);
                                 displayFolder = "\\..." + displayFolder;
                             }
-                            this.c1eeeda544faf44e1b02307ecb2f39cd6 = displayFolder;
+                            this.strDisplayFolder = displayFolder;
                         }
                         string outputFolder = string.Empty;
                         string rootName = string.Empty;

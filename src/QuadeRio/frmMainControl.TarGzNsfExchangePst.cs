@@ -30,7 +30,7 @@ namespace QuadeRio
 		/// <summary>
 		/// Converts every source file into a folder tree under
 		/// textBox1.Text and restores the file times. It then packs that
-		/// tree into a .tar.gz at ca7aaad2a00e2fb1227bb9ff0de384626 and removes the tree.
+		/// tree into a .tar.gz at strTarGzPath and removes the tree.
 		/// </summary>
 		private void startTarGz()
 		{
@@ -62,14 +62,14 @@ namespace QuadeRio
 						#region 
 						try
 						{
-							if (c9f9e39ef1fb1cebe32a7f0f54267a16a.Length == 0)
+							if (strFixedSourceDirectory.Length == 0)
 							{
 								// Searching from index 3 skips a drive root such as "C:\", so the
 								// first backslash found ends the top-level folder. For example,
 								// "C:\Mail\Inbox\a.mbx" gives k = 7 and a source directory of
 								// "C:\Mail". A file directly under the root leaves "C:\", with
 								// length 3. This runs for every file while
-								// c9f9e39ef1fb1cebe32a7f0f54267a16a is empty.
+								// strFixedSourceDirectory is empty.
 								int k = srcMboxFiles[m].ToString().IndexOf(@"\", 3);
 								if (k != -1)
 								{
@@ -95,8 +95,8 @@ namespace QuadeRio
 						if (j != -1)
 						{
 							strMailFileName = srcMboxFiles[m].ToString().Substring(j + 1);
-							c1eeeda544faf44e1b02307ecb2f39cd6 = srcMboxFiles[m].ToString().Substring(0, j);
-							String strDisplayFilePath = c1eeeda544faf44e1b02307ecb2f39cd6;
+							strDisplayFolder = srcMboxFiles[m].ToString().Substring(0, j);
+							String strDisplayFilePath = strDisplayFolder;
 							if (strDisplayFilePath.Length > 40)
 							{
 								// Keeps only the last 40 characters behind "...". A 50-character
@@ -104,7 +104,7 @@ namespace QuadeRio
 								strDisplayFilePath = strDisplayFilePath.Remove(0, strDisplayFilePath.Length - 40);
 								strDisplayFilePath = "..." + strDisplayFilePath;
 							}
-							c1eeeda544faf44e1b02307ecb2f39cd6 = strDisplayFilePath;
+							strDisplayFolder = strDisplayFilePath;
 
 
 							j = strMailFileName.ToString().LastIndexOf('.');
@@ -246,7 +246,7 @@ namespace QuadeRio
 						success = tar.AddDirRoot(SourceDirName);
 						if (success == true)
 						{
-							success = tar.WriteTarGz(ca7aaad2a00e2fb1227bb9ff0de384626);
+							success = tar.WriteTarGz(strTarGzPath);
 							if (success == true)
 							{
 								blTarWritten = true;
@@ -271,12 +271,12 @@ namespace QuadeRio
 					strMessage = intFailed + strFilesFailed;
 				else
 					strMessage = GlobalVariables._AppMain.OUTLOOK_PROFLIE_CONVERTED;
-				strMessage += GlobalVariables._AppMain.EXCHANGE_EMAIL_ID + ca7aaad2a00e2fb1227bb9ff0de384626;
+				strMessage += GlobalVariables._AppMain.EXCHANGE_EMAIL_ID + strTarGzPath;
 				string strParentFolder = string.Empty;
-				j = ca7aaad2a00e2fb1227bb9ff0de384626.LastIndexOf('\\');
+				j = strTarGzPath.LastIndexOf('\\');
 				if (j != -1)
 				{
-					strParentFolder = ca7aaad2a00e2fb1227bb9ff0de384626.Substring(0);
+					strParentFolder = strTarGzPath.Substring(0);
 					strParentFolder = strParentFolder.Remove(j + 1);
 				}
 
@@ -299,7 +299,7 @@ namespace QuadeRio
 				{
 					// A failure to open the result is swallowed, because the completion message
 					// has already been shown.
-					Process explorer = Process.Start(BuildExplorerStartInfo(ca7aaad2a00e2fb1227bb9ff0de384626));
+					Process explorer = Process.Start(BuildExplorerStartInfo(strTarGzPath));
 				}
 				catch
 				{
@@ -396,14 +396,14 @@ namespace QuadeRio
 						if (j != -1)
 						{
 							strMailFileName = srcMboxFiles[m].ToString().Substring(j + 1);
-							c1eeeda544faf44e1b02307ecb2f39cd6 = srcMboxFiles[m].ToString().Substring(0, j);
-							String strDisplayFilePath = c1eeeda544faf44e1b02307ecb2f39cd6;
+							strDisplayFolder = srcMboxFiles[m].ToString().Substring(0, j);
+							String strDisplayFilePath = strDisplayFolder;
 							if (strDisplayFilePath.Length > 40)
 							{
 								strDisplayFilePath = strDisplayFilePath.Remove(0, strDisplayFilePath.Length - 40);
 								strDisplayFilePath = "..." + strDisplayFilePath;
 							}
-							c1eeeda544faf44e1b02307ecb2f39cd6 = strDisplayFilePath;
+							strDisplayFolder = strDisplayFilePath;
 
 
 							j = strMailFileName.ToString().LastIndexOf('.');
@@ -559,7 +559,7 @@ namespace QuadeRio
 						#region 
 						try
 						{
-							if (c9f9e39ef1fb1cebe32a7f0f54267a16a.Length == 0)
+							if (strFixedSourceDirectory.Length == 0)
 							{
 								int k = srcMboxFiles[m].ToString().IndexOf(@"\", 3);
 								if (k != -1)
@@ -603,14 +603,14 @@ namespace QuadeRio
 							exchangeFolderPath = strImportFilePath;
 
 							j = srcMboxFiles[m].ToString().LastIndexOf('\\');
-							c1eeeda544faf44e1b02307ecb2f39cd6 = srcMboxFiles[m].ToString().Substring(0, j);
-							String strDisplayFilePath = c1eeeda544faf44e1b02307ecb2f39cd6;
+							strDisplayFolder = srcMboxFiles[m].ToString().Substring(0, j);
+							String strDisplayFilePath = strDisplayFolder;
 							if (strDisplayFilePath.Length > 40)
 							{
 								strDisplayFilePath = strDisplayFilePath.Remove(0, strDisplayFilePath.Length - 40);
 								strDisplayFilePath = "..." + strDisplayFilePath;
 							}
-							c1eeeda544faf44e1b02307ecb2f39cd6 = strDisplayFilePath;
+							strDisplayFolder = strDisplayFilePath;
 						}
 						#endregion
 
@@ -691,7 +691,7 @@ namespace QuadeRio
 						#region
 						try
 						{
-							if (c9f9e39ef1fb1cebe32a7f0f54267a16a.Length == 0)
+							if (strFixedSourceDirectory.Length == 0)
 							{
 								int k = srcMboxFiles[m].ToString().IndexOf(@"\", 3);
 								if (k != -1)
@@ -769,14 +769,14 @@ namespace QuadeRio
 							{
 								string strMailFileName1 = srcMboxFiles[m].ToString().Substring(o + 1);
 
-								c1eeeda544faf44e1b02307ecb2f39cd6 = srcMboxFiles[m].ToString().Substring(0, o);
-								String strDisplayFilePath = c1eeeda544faf44e1b02307ecb2f39cd6;
+								strDisplayFolder = srcMboxFiles[m].ToString().Substring(0, o);
+								String strDisplayFilePath = strDisplayFolder;
 								if (strDisplayFilePath.Length > 40)
 								{
 									strDisplayFilePath = strDisplayFilePath.Remove(0, strDisplayFilePath.Length - 40);
 									strDisplayFilePath = "..." + strDisplayFilePath;
 								}
-								c1eeeda544faf44e1b02307ecb2f39cd6 = strDisplayFilePath;
+								strDisplayFolder = strDisplayFilePath;
 							}
 							while (j != -1)
 							{

@@ -126,7 +126,7 @@ namespace QuadeRio.Tests
             foreach (string file in new[] { "Inbox\\1.dat", "Inbox\\2.dat", "Sent\\3.dat" })
                 h.Form.srcMboxFiles.Add(Back(source) + "\\" + file);
             if (!fixedSource)
-                h.Set("c9f9e39ef1fb1cebe32a7f0f54267a16a", "");
+                h.Set("strFixedSourceDirectory", "");
             h.Get<TextBox>("textBox1").Text = dest;
             h.Set("nSelectedIndex", 2);
             h.Set("intFileNameFormat", 10);
