@@ -26,9 +26,9 @@ namespace QuadeRio
             try
             {
                 // Holds the offset of each local header, in files order. The second loop reads
-                // these back by count1a1, so both loops must walk the same array in the same
+                // these back by entryIndex, so both loops must walk the same array in the same
                 // order.
-                List<long> oo = new List<long>();
+                List<long> localHeaderOffsets = new List<long>();
 
                 string Fileout = string.Empty;
 
@@ -44,8 +44,6 @@ namespace QuadeRio
                                                  (byte)0x2d,(byte)0x00,(byte)0x00,(byte)0x08,
                                                  (byte)0x00,(byte)0x00 
                 };
-
-                int iii = 0;
 
                 foreach (string file1 in files)
                 {
@@ -75,11 +73,9 @@ namespace QuadeRio
 
                         #endregion
 
-                        iii = iii + 1;
-
                         long off1 = oFileStream.Position;
 
-                        oo.Add(off1);
+                        localHeaderOffsets.Add(off1);
 
                         oFileStream.Write(FileHeader, 0, 10);
 
@@ -88,12 +84,12 @@ namespace QuadeRio
 
                             // Fixed DOS modification time and date, the same for every entry. The
                             // central header repeats the same four bytes.
-                            byte[] file_Stam_time = {
+                            byte[] dosTimeDate = {
                                                (byte)0x23, (byte)0x3e, (byte)0xa7, (byte)0x4c
                                            };
 
 
-                            oFileStream.Write(file_Stam_time, 0, 4);
+                            oFileStream.Write(dosTimeDate, 0, 4);
 
                         }
                         catch (Exception ex)
@@ -105,7 +101,7 @@ namespace QuadeRio
 
                         string filedata = string.Empty;
 
-                        int lllll = 0;
+                        int fileLength = 0;
 
                         try
                         {
@@ -129,7 +125,7 @@ namespace QuadeRio
 
                                 oFileStream.Write(lcrs, 0, 4);
 
-                                lllll = oo1.Length;
+                                fileLength = oo1.Length;
 
                                 filedata = ASCIIEncoding.UTF8.GetString(oo1);
 
@@ -151,14 +147,14 @@ namespace QuadeRio
 
                         // Both 32-bit size fields are 0xFFFFFFFF, which tells readers to take the
                         // real sizes from the ZIP64 extra field below.
-                        byte[] lz_cm_time = {
+                        byte[] maskedSizes = {
                                            (byte)0xff, (byte)0xff,
                                            (byte)0xff, (byte)0xff,
                                            (byte)0xff, (byte)0xff,
                                            (byte)0xff, (byte)0xff
                                        };
 
-                        oFileStream.Write(lz_cm_time, 0, 8);
+                        oFileStream.Write(maskedSizes, 0, 8);
 
                         string FileName1 = XName1;
 
@@ -173,13 +169,13 @@ namespace QuadeRio
                         oFileStream.WriteByte(filezerosize1);
 
                         // Extra field length 20: a 4-byte ZIP64 header plus two 8-byte sizes.
-                        byte[] win_aaa3 = {
+                        byte[] extraFieldLength = {
 
                                      (byte)0x14,(byte)0x00
 
                                  };
 
-                        oFileStream.Write(win_aaa3, 0, 2);
+                        oFileStream.Write(extraFieldLength, 0, 2);
 
 
                         byte[] file_name1 = ASCIIEncoding.UTF8.GetBytes(FileName1);
@@ -188,20 +184,20 @@ namespace QuadeRio
 
                         // ZIP64 extra field with id 1 and 16 data bytes: the uncompressed size
                         // first, then the compressed size.
-                        byte[] iiiii_size = {
+                        byte[] zip64ExtraHeader = {
                                           (byte)0x01,(byte)0x00,(byte)0x10,(byte)0x00
                                       };
 
-                        oFileStream.Write(iiiii_size, 0, 4);
+                        oFileStream.Write(zip64ExtraHeader, 0, 4);
 
                         // Low 4 bytes of each 8-byte size, little-endian. A 70000-byte file gives
                         // 70 11 01 00, followed by four zero bytes as the high half.
                         byte[] first_file_size = new byte[4];
 
-                        first_file_size[3] = (byte)((lllll >> 24) & 0xFF);
-                        first_file_size[2] = (byte)((lllll >> 16) & 0xFF);
-                        first_file_size[1] = (byte)((lllll >> 8) & 0xFF);
-                        first_file_size[0] = (byte)((lllll & 0xFF));
+                        first_file_size[3] = (byte)((fileLength >> 24) & 0xFF);
+                        first_file_size[2] = (byte)((fileLength >> 16) & 0xFF);
+                        first_file_size[1] = (byte)((fileLength >> 8) & 0xFF);
+                        first_file_size[0] = (byte)((fileLength & 0xFF));
 
                         oFileStream.Write(first_file_size, 0, 4);
 
@@ -245,8 +241,7 @@ namespace QuadeRio
                                  (byte)0x00,(byte)0x08,(byte)0x00,(byte)0x00 
                              };
 
-                int count1a1 = 0;
-                iii = 0;
+                int entryIndex = 0;
 
                 foreach (string file1 in files)
                 {
@@ -267,18 +262,16 @@ namespace QuadeRio
                         if ((info1.Attributes & FileAttributes.Directory) != 0)
                             XName1 = XName1 + "/";
 
-                        iii = iii + 1;
-
                         oFileStream.Write(file_stamp, 0, 12);
 
                         try
                         {
-                            byte[] oFinish = {
+                            byte[] dosTimeDate = {
                                                (byte)0x23, (byte)0x3e, (byte)0xa7, (byte)0x4c
                                            };
 
 
-                            oFileStream.Write(oFinish, 0, 4);
+                            oFileStream.Write(dosTimeDate, 0, 4);
 
                         }
                         catch (Exception ex)
@@ -288,7 +281,7 @@ namespace QuadeRio
 
                         string filedata = string.Empty;
 
-                        int lllll = 0;
+                        int fileLength = 0;
 
                         try
                         {
@@ -310,7 +303,7 @@ namespace QuadeRio
 
                                 oFileStream.Write(lcrs, 0, 4);
 
-                                lllll = oo1.Length;
+                                fileLength = oo1.Length;
 
                                 filedata = ASCIIEncoding.UTF8.GetString(oo1);
 
@@ -330,14 +323,14 @@ namespace QuadeRio
                             throw;
                         }
 
-                        byte[] lz_cm_time = {
+                        byte[] maskedSizes = {
                                            (byte)0xff, (byte)0xff,
                                            (byte)0xff, (byte)0xff,
                                            (byte)0xff, (byte)0xff,
                                            (byte)0xff, (byte)0xff
                                        };
 
-                        oFileStream.Write(lz_cm_time, 0, 8);
+                        oFileStream.Write(maskedSizes, 0, 8);
 
                         string FileName1 = XName1;
 
@@ -352,31 +345,31 @@ namespace QuadeRio
 
                         // Extra length 28: a 4-byte ZIP64 header plus the uncompressed size,
                         // compressed size and local header offset, 8 bytes each.
-                        byte[] win_aaa3 = {
+                        byte[] extraFieldLength = {
                                      (byte)0x1C,(byte)0x00
                                   };
 
-                        oFileStream.Write(win_aaa3, 0, 2);
+                        oFileStream.Write(extraFieldLength, 0, 2);
 
                         // Comment length, disk number start and internal attributes, all zero,
                         // then the first two bytes of the external attributes.
-                        byte[] extra_time_stamp = {
+                        byte[] commentDiskAndAttributes = {
                                                 (byte)0x00,(byte)0x00,
                                                 (byte)0x00,(byte)0x00,
                                                 (byte)0x00,(byte)0x00,
                                                 (byte)0x00,(byte)0x00
                                             };
 
-                        oFileStream.Write(extra_time_stamp, 0, 8);
+                        oFileStream.Write(commentDiskAndAttributes, 0, 8);
 
                         // The last two bytes of the external attributes, then a 0xFFFFFFFF local
                         // header offset that sends readers to the ZIP64 extra field.
-                        byte[] aes_extra = {
+                        byte[] externalAttributesAndOffset = {
                                                (byte)0xED,(byte)0x41,(byte)0xFF,
                                                (byte)0xFF,(byte)0xFF,(byte)0xFF
                                            };
 
-                        oFileStream.Write(aes_extra, 0, 6);
+                        oFileStream.Write(externalAttributesAndOffset, 0, 6);
 
                         byte[] file_name1 = ASCIIEncoding.UTF8.GetBytes(FileName1);
 
@@ -384,19 +377,19 @@ namespace QuadeRio
 
                         // ZIP64 extra field with id 1 and 24 data bytes. The fields must follow in
                         // this order: uncompressed size, compressed size, offset.
-                        byte[] iiiii_size = {
+                        byte[] zip64ExtraHeader = {
                                           (byte)0x01,(byte)0x00,
                                           (byte)0x18,(byte)0x00
                                       };
 
-                        oFileStream.Write(iiiii_size, 0, 4);
+                        oFileStream.Write(zip64ExtraHeader, 0, 4);
 
                         byte[] first_file_size = new byte[4];
 
-                        first_file_size[3] = (byte)((lllll >> 24) & 0xFF);
-                        first_file_size[2] = (byte)((lllll >> 16) & 0xFF);
-                        first_file_size[1] = (byte)((lllll >> 8) & 0xFF);
-                        first_file_size[0] = (byte)((lllll & 0xFF));
+                        first_file_size[3] = (byte)((fileLength >> 24) & 0xFF);
+                        first_file_size[2] = (byte)((fileLength >> 16) & 0xFF);
+                        first_file_size[1] = (byte)((fileLength >> 8) & 0xFF);
+                        first_file_size[0] = (byte)((fileLength & 0xFF));
 
                         oFileStream.Write(first_file_size, 0, 4);
 
@@ -413,20 +406,20 @@ namespace QuadeRio
 
                         // Offset of this entry's local header, recorded in the first loop, written
                         // as 8 bytes little-endian.
-                        byte[] f_design = new byte[8];
+                        byte[] offsetBytes = new byte[8];
 
-                        f_design[7] = (byte)((oo[count1a1] >> 56) & 0xFF);
-                        f_design[6] = (byte)((oo[count1a1] >> 48) & 0xFF);
-                        f_design[5] = (byte)((oo[count1a1] >> 40) & 0xFF);
-                        f_design[4] = (byte)((oo[count1a1] >> 32) & 0xFF);
-                        f_design[3] = (byte)((oo[count1a1] >> 24) & 0xFF);
-                        f_design[2] = (byte)((oo[count1a1] >> 16) & 0xFF);
-                        f_design[1] = (byte)((oo[count1a1] >> 8) & 0xFF);
-                        f_design[0] = (byte)((oo[count1a1] & 0xFF));
+                        offsetBytes[7] = (byte)((localHeaderOffsets[entryIndex] >> 56) & 0xFF);
+                        offsetBytes[6] = (byte)((localHeaderOffsets[entryIndex] >> 48) & 0xFF);
+                        offsetBytes[5] = (byte)((localHeaderOffsets[entryIndex] >> 40) & 0xFF);
+                        offsetBytes[4] = (byte)((localHeaderOffsets[entryIndex] >> 32) & 0xFF);
+                        offsetBytes[3] = (byte)((localHeaderOffsets[entryIndex] >> 24) & 0xFF);
+                        offsetBytes[2] = (byte)((localHeaderOffsets[entryIndex] >> 16) & 0xFF);
+                        offsetBytes[1] = (byte)((localHeaderOffsets[entryIndex] >> 8) & 0xFF);
+                        offsetBytes[0] = (byte)((localHeaderOffsets[entryIndex] & 0xFF));
 
-                        oFileStream.Write(f_design, 0, 8);
+                        oFileStream.Write(offsetBytes, 0, 8);
 
-                        count1a1 = count1a1 + 1;
+                        entryIndex = entryIndex + 1;
                     }
                     catch
                     {
@@ -440,7 +433,7 @@ namespace QuadeRio
 
                         // ZIP64 end record: signature, record size 44 (the bytes after this
                         // 12-byte lead-in), made by 45, needs 10.
-                        byte[] manual_stamp228 = {
+                        byte[] zip64EndRecordHead = {
                             (byte)0x50,
                             (byte)0x4b,
                             (byte)0x06,
@@ -454,13 +447,13 @@ namespace QuadeRio
 
                         try
                         {
-                            oFileStream.Write(manual_stamp228, 0, manual_stamp228.Length);
+                            oFileStream.Write(zip64EndRecordHead, 0, zip64EndRecordHead.Length);
                         }
                         catch
                         {
                         }
 
-                        byte[] zz_step_zeroX = {
+                        byte[] zeroBytes = {
                                 (byte)0x00,
                                 (byte)0x00,
                                 (byte)0x00,
@@ -473,21 +466,21 @@ namespace QuadeRio
 
                         // Number of this disk and of the disk holding the central directory, both
                         // zero.
-                        oFileStream.Write(zz_step_zeroX, 0, 8);
+                        oFileStream.Write(zeroBytes, 0, 8);
 
                         byte[] z_table_of_len = new byte[4];
 
                         // Entry count, taken as one per recorded local header. It is written as 4
                         // bytes plus 4 zero bytes, once for this disk and once for the total.
-                        z_table_of_len[3] = (byte)((oo.Count >> 24) & 0xFF);
-                        z_table_of_len[2] = (byte)((oo.Count >> 16) & 0xFF);
-                        z_table_of_len[1] = (byte)((oo.Count >> 8) & 0xFF);
-                        z_table_of_len[0] = (byte)((oo.Count) & 0xFF);
+                        z_table_of_len[3] = (byte)((localHeaderOffsets.Count >> 24) & 0xFF);
+                        z_table_of_len[2] = (byte)((localHeaderOffsets.Count >> 16) & 0xFF);
+                        z_table_of_len[1] = (byte)((localHeaderOffsets.Count >> 8) & 0xFF);
+                        z_table_of_len[0] = (byte)((localHeaderOffsets.Count) & 0xFF);
 
                         oFileStream.Write(z_table_of_len, 0, 4);
-                        oFileStream.Write(zz_step_zeroX, 0, 4);
+                        oFileStream.Write(zeroBytes, 0, 4);
                         oFileStream.Write(z_table_of_len, 0, 4);
-                        oFileStream.Write(zz_step_zeroX, 0, 4);
+                        oFileStream.Write(zeroBytes, 0, 4);
 
                         // Central directory size in bytes, written as 8 bytes little-endian.
                         byte[] z_table_of_size = new byte[8];
@@ -519,20 +512,20 @@ namespace QuadeRio
 
                         // ZIP64 end locator: signature, then the disk holding the ZIP64 end record
                         // (zero), its offset xoff2, and a total disk count of 1.
-                        byte[] fragregal_it = {
+                        byte[] zip64LocatorSignature = {
                                           (byte)0x50, (byte)0x4B,
                                           (byte)0x06, (byte)0x07
                                       };
 
                         try
                         {
-                            oFileStream.Write(fragregal_it, 0, fragregal_it.Length);
+                            oFileStream.Write(zip64LocatorSignature, 0, zip64LocatorSignature.Length);
                         }
                         catch
                         {
                         }
 
-                        oFileStream.Write(zz_step_zeroX, 0, 4);
+                        oFileStream.Write(zeroBytes, 0, 4);
 
                         xoff1_stamp[7] = (byte)((xoff2 >> 56) & 0xFF);
                         xoff1_stamp[6] = (byte)((xoff2 >> 48) & 0xFF);
@@ -547,25 +540,25 @@ namespace QuadeRio
 
                         oFileStream.Write(new byte[] { 0x01 }, 0, 1);
 
-                        oFileStream.Write(zz_step_zeroX, 0, 3);
+                        oFileStream.Write(zeroBytes, 0, 3);
 
                         // Classic end record. Every count, size and offset field is 0xFFFF or
                         // 0xFFFFFFFF so readers use the ZIP64 values, and the last two zero bytes
                         // are the comment length.
-                        byte[] fragregal_it1 = {
+                        byte[] endRecordSignature = {
                                           (byte)0x50, (byte)0x4B,
                                           (byte)0x05, (byte)0x06
                                       };
 
                         try
                         {
-                            oFileStream.Write(fragregal_it1, 0, fragregal_it1.Length);
+                            oFileStream.Write(endRecordSignature, 0, endRecordSignature.Length);
                         }
                         catch
                         {
                         }
 
-                        byte[] qer1234 = new byte[] {
+                        byte[] endRecordFields = new byte[] {
                                        0xFF, 0xFF, 0xFF, 0xFF, 0xFF, 0xFF, 0xFF, 0xFF, 0xFF, 0xFF, 0xFF,
                                        0xFF, 0xFF, 0xFF, 0xFF, 0xFF,
                                        0x00, 0x00
@@ -573,7 +566,7 @@ namespace QuadeRio
 
                         try
                         {
-                            oFileStream.Write(qer1234, 0, qer1234.Length);
+                            oFileStream.Write(endRecordFields, 0, endRecordFields.Length);
                         }
                         catch
                         {
