@@ -23,8 +23,8 @@ namespace QuadeRio
                 int iFailedCounter = 0;
 
                 int iCurIndex;
-                int iTLN_theFirstBackSlash;
-                String strTmpit1;
+                int iRootEnd;
+                String strRoot;
 
                 for (iCurIndex = 0; iCurIndex < srcMboxFiles.Count; iCurIndex++)
                 {
@@ -47,11 +47,11 @@ namespace QuadeRio
                             // at 7, giving "C:\Mail". A file directly on the drive gives "C:\".
                             if (strFixedSourceDirectory.Length == 0)
                             {
-                                iTLN_theFirstBackSlash = srcMboxFiles[iCurIndex].ToString().IndexOf(@"\", 3);
-                                if (iTLN_theFirstBackSlash != -1)
+                                iRootEnd = srcMboxFiles[iCurIndex].ToString().IndexOf(@"\", 3);
+                                if (iRootEnd != -1)
                                 {
-                                    strTmpit1 = srcMboxFiles[iCurIndex].ToString().Substring(0, iTLN_theFirstBackSlash);
-                                    strSourceDirectory = strTmpit1;
+                                    strRoot = srcMboxFiles[iCurIndex].ToString().Substring(0, iRootEnd);
+                                    strSourceDirectory = strRoot;
                                     lenOfSourceFolderFullPath = strSourceDirectory.Length;
                                     
                                 }
@@ -70,11 +70,11 @@ namespace QuadeRio
 
                         // Get the mbox file part
                         String strMboxFileOnly = String.Empty;
-                        int iTmpit1 = srcMboxFiles[iCurIndex].ToString().LastIndexOf('\\');
-                        if (iTmpit1 != -1)
+                        int iPosition = srcMboxFiles[iCurIndex].ToString().LastIndexOf('\\');
+                        if (iPosition != -1)
                         {
-                            strMboxFileOnly = srcMboxFiles[iCurIndex].ToString().Substring(iTmpit1 + 1);
-                            strDisplayFolder = srcMboxFiles[iCurIndex].ToString().Substring(0, iTmpit1);
+                            strMboxFileOnly = srcMboxFiles[iCurIndex].ToString().Substring(iPosition + 1);
+                            strDisplayFolder = srcMboxFiles[iCurIndex].ToString().Substring(0, iPosition);
 
                             String strShortPath = strDisplayFolder;
                             // Keeps only the last 40 characters of the folder path, with "..." in
@@ -88,17 +88,17 @@ namespace QuadeRio
                             strDisplayFolder = strShortPath;
                             
                             // Drops the extension after the last dot, so "a.mbox" becomes "a".
-                            iTmpit1 = strMboxFileOnly.ToString().LastIndexOf('.');
-                            if (iTmpit1 != -1)
-                                strMboxFileOnly = strMboxFileOnly.ToString().Substring(0, iTmpit1);
+                            iPosition = strMboxFileOnly.ToString().LastIndexOf('.');
+                            if (iPosition != -1)
+                                strMboxFileOnly = strMboxFileOnly.ToString().Substring(0, iPosition);
                         }
 
                         String strTargetPath = String.Empty;
                         String strDirName = String.Empty;
-                        iTmpit1 = strSourceDirectory.ToString().LastIndexOf('\\');
-                        if (iTmpit1 != -1)
+                        iPosition = strSourceDirectory.ToString().LastIndexOf('\\');
+                        if (iPosition != -1)
                         {
-                            strDirName = strSourceDirectory.ToString().Substring(iTmpit1 + 1);
+                            strDirName = strSourceDirectory.ToString().Substring(iPosition + 1);
                             strTargetPath = strDirName;
                             try
                             {
@@ -122,31 +122,31 @@ namespace QuadeRio
                         // already ends in the separator, so the cut starts right after it.
                         if (lenOfSourceFolderFullPath == 3)
                             lenOfSourceFolderFullPath = 2;
-                        String strTmpit2 = srcMboxFiles[iCurIndex].ToString().Substring(lenOfSourceFolderFullPath + 1);
-                        iTmpit1 = strSourceDirectory.ToString().LastIndexOf('\\');
-                        if (iTmpit1 != -1) 
+                        String strRelativePath = srcMboxFiles[iCurIndex].ToString().Substring(lenOfSourceFolderFullPath + 1);
+                        iPosition = strSourceDirectory.ToString().LastIndexOf('\\');
+                        if (iPosition != -1) 
                         {
                             // Each segment before a backslash is a folder, created under the
                             // target if missing. The file name has no backslash, so the loop stops
                             // there.
-                            while (iTmpit1 != -1)
+                            while (iPosition != -1)
                             {
-                                iTmpit1 = strTmpit2.IndexOf('\\');
-                                if (iTmpit1 == -1)
+                                iPosition = strRelativePath.IndexOf('\\');
+                                if (iPosition == -1)
                                 {
                                     break;
                                 }
-                                String strTmpit3 = strTmpit2.Substring(0, iTmpit1);
-                                if (!System.IO.Directory.Exists(strTargetPath + '\\' + strTmpit3))
+                                String strSubFolder = strRelativePath.Substring(0, iPosition);
+                                if (!System.IO.Directory.Exists(strTargetPath + '\\' + strSubFolder))
                                 {
-                                    strTargetPath = strTargetPath + '\\' + strTmpit3;
+                                    strTargetPath = strTargetPath + '\\' + strSubFolder;
 
                                     System.IO.DirectoryInfo di1 = System.IO.Directory.CreateDirectory(strTargetPath);
                                 }
                                 else
-                                    strTargetPath = strTargetPath + '\\' + strTmpit3;
+                                    strTargetPath = strTargetPath + '\\' + strSubFolder;
 
-                                strTmpit2 = strTmpit2.Remove(0, iTmpit1 + 1);
+                                strRelativePath = strRelativePath.Remove(0, iPosition + 1);
                             }
 
                         }
@@ -178,10 +178,7 @@ namespace QuadeRio
                             iMailBoxCounter = iCurIndex;
                         }
 
-                        int iNestedLevel = 3;
-
-
-                        ReadFolderStructure(iMailBoxCounter, iNestedLevel, null, strTargetPath, srcMboxFiles[iCurIndex].ToString(), "");
+                        ReadFolderStructure(iMailBoxCounter, 3, null, strTargetPath, srcMboxFiles[iCurIndex].ToString(), "");
                     }
                     catch
                     {
