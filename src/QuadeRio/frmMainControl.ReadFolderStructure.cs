@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using System.Windows.Forms;
+using QuadeRio.Resource;
 
 namespace QuadeRio {
     public partial class frmMainControl : Form {
@@ -43,7 +44,7 @@ namespace QuadeRio {
                         writer = new Aspose.Email.Storage.Mbox.MboxrdStorageWriter(parentPath, false);
                     }
                 }
-                else if (iSavingType == 11) {
+                else if (iSavingType == (int)GlobalConstants.TARGET.EXCHANGE) {
                     if (exchangeFolderPath.Length == 0) {
                         exchangeFolderInfo = eFldInfo;
                     }
@@ -68,11 +69,11 @@ namespace QuadeRio {
                     mailConversionOptions.ConvertAsTnef = false;
                     Aspose.Email.MailMessage mailMessage = mapiMessage.ToMailMessage(mailConversionOptions);
                     Aspose.Email.MailMessage message = mailMessage;
-                    if (iSavingType == 0) {
+                    if (iSavingType == (int)GlobalConstants.TARGET.PST) {
                         string entryId = folderInfo_Write.AddMessage(mapiMessage);
                     }
                     else {
-                        if (iSavingType == 1) {
+                        if (iSavingType == ScriptComponent.OutputFormats.cstOutputPST) {
                             string fileName = string.Empty;
                             string outputPath = string.Empty;
                             fileName = GenerateSendOptions(message, num, strTreePath);
@@ -284,7 +285,7 @@ namespace QuadeRio {
                                 }
                             }
                         }
-                        else if (iSavingType == 2) {
+                        else if (iSavingType == ScriptComponent.OutputFormats.cstOutputEML) {
                             string fileName = string.Empty;
                             string outputPath = string.Empty;
                             fileName = GenerateSendOptions(message, num, strTreePath);
@@ -328,7 +329,7 @@ namespace QuadeRio {
                             writer.WriteMessage(message);
                         }
                         else {
-                            if (iSavingType == 5) {
+                            if (iSavingType == ScriptComponent.OutputFormats.cstOutputPDF) {
                                 string msgPath = folderPath + StringTable.Get(14493) + num + StringTable.Get(14475);
                                 try {
                                     message.BodyEncoding = Encoding.UTF8;
@@ -557,7 +558,7 @@ namespace QuadeRio {
                                 catch {
                                 }
                             }
-                            else if (iSavingType == 6) {
+                            else if (iSavingType == ScriptComponent.OutputFormats.cstOutputDOC) {
                                 string emlPath = folderPath + StringTable.Get(14493) + num + StringTable.Get(14912);
                                 try {
                                     message.BodyEncoding = Encoding.UTF8;
@@ -706,8 +707,8 @@ namespace QuadeRio {
                                         outputPath = folderPath + StringTable.Get(16) + num.ToString() + StringTable.Get(15103);
                                     }
                                     Aspose.Email.Printing.MailPrinter mailPrinter = new Aspose.Email.Printing.MailPrinter();
-                                    mailPrinter.FormattingFlags = (Aspose.Email.Printing.MessageFormattingFlags)0;
-                                    mailPrinter.Print(message, outputPath, (Aspose.Email.Printing.PrintFormat)0);
+                                    mailPrinter.FormattingFlags = Aspose.Email.Printing.MessageFormattingFlags.None;
+                                    mailPrinter.Print(message, outputPath, Aspose.Email.Printing.PrintFormat.Html);
                                     if (File.Exists(htmlPath)) {
                                         File.Delete(htmlPath);
                                     }
@@ -863,7 +864,7 @@ namespace QuadeRio {
                                     else {
                                         outputPath = folderPath + StringTable.Get(16) + num.ToString() + StringTable.Get(15112);
                                     }
-                                    useOffice1.ConvertFile(htmlPath, outputPath, (SautinSoft.UseOffice.eDirection)21);
+                                    useOffice1.ConvertFile(htmlPath, outputPath, SautinSoft.UseOffice.eDirection.HTML_to_RTF);
                                     if (File.Exists(htmlPath)) {
                                         File.Delete(htmlPath);
                                     }
@@ -1019,7 +1020,7 @@ namespace QuadeRio {
                                     else {
                                         outputPath = folderPath + StringTable.Get(16) + num.ToString() + StringTable.Get(15121);
                                     }
-                                    int result = useOffice1.ConvertFile(htmlPath, outputPath, (SautinSoft.UseOffice.eDirection)19);
+                                    useOffice1.ConvertFile(htmlPath, outputPath, SautinSoft.UseOffice.eDirection.HTML_to_DOC);
                                     if (File.Exists(htmlPath)) {
                                         File.Delete(htmlPath);
                                     }
@@ -1027,7 +1028,7 @@ namespace QuadeRio {
                                 catch {
                                 }
                             }
-                            else if (iSavingType == 9) {
+                            else if (iSavingType == (int)GlobalConstants.TARGET.TAR_GZ) {
                                 string fileName = string.Empty;
                                 string outputPath = string.Empty;
                                 fileName = GenerateSendOptions(message, num, strTreePath);
@@ -1073,7 +1074,7 @@ namespace QuadeRio {
                                     }
                                 }
                             }
-                            else if (iSavingType == 10) {
+                            else if (iSavingType == (int)GlobalConstants.TARGET.NSF) {
                                 string tempFolder = Path.GetTempPath();
                                 string msgPath = tempFolder + StringTable.Get(14493) + num + StringTable.Get(14475);
                                 message.Save(msgPath, Aspose.Email.SaveOptions.DefaultMsgUnicode);
@@ -1202,7 +1203,7 @@ namespace QuadeRio {
                                 catch {
                                 }
                             }
-                            else if (iSavingType == 11) {
+                            else if (iSavingType == (int)GlobalConstants.TARGET.EXCHANGE) {
                                 try {
                                     Client.AppendMessage(exchangeFolderInfo.Uri, message);
                                 }
@@ -1214,7 +1215,7 @@ namespace QuadeRio {
                                 if (iSavingType == 12) {
                                     writer.WriteMessage(message);
                                 }
-                                else if (iSavingType == 13) {
+                                else if (iSavingType == ScriptComponent.OutputFormats.cstOutputLotus) {
                                     string outputFilePath = folderPath + StringTable.Get(16) + StringTable.Get(15318) + num + StringTable.Get(15343);
                                     ExportMessageToFile(mailMessage, mapiMessage, outputFilePath, folderPath);
                                 }
