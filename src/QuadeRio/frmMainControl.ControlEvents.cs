@@ -24,21 +24,21 @@ namespace QuadeRio
         {
             // Cleared first so a path from the previous conversion never carries over when a
             // branch sets no path of its own.
-            textBox1.Text = "";
+            txtDestination.Text = "";
             nSelectedIndex = cmbSaveAs.SelectedIndex;
             if (nSelectedIndex == 0)
             {
-                labelReadme1.Visible = false;
+                lblOffice365Email.Visible = false;
                 user365EmailTb.Visible = false;
                 label8.Visible = false;
                 user365PassTb.Visible = false;
                 lblDestination.Visible = true;
-                textBox1.Visible = true;
+                txtDestination.Visible = true;
                 btnBrowseDest.Visible = true;
                 chkIsChoose.Enabled = false;
                 // InitialDirectory takes the bare Desktop path here, before the file name is
-                // appended to textBox1 below.
-                textBox1.Text = Environment.GetFolderPath(Environment.SpecialFolder.Desktop); saveFileDialog1.InitialDirectory = textBox1.Text;
+                // appended to txtDestination below.
+                txtDestination.Text = Environment.GetFolderPath(Environment.SpecialFolder.Desktop); saveFileDialog1.InitialDirectory = txtDestination.Text;
                 strCrDestClientType = "Document";
                 DateTime dt = DateTime.Now;
                 // The time uses hyphens instead of colons because colons are not allowed in
@@ -49,53 +49,53 @@ namespace QuadeRio
                 saveFileDialog1.Filter = "MSG Files (*.MSG)|*.msg";
                 // The result is Desktop\Converted to MSG<timestamp>.msg, with no space between
                 // "MSG" and the timestamp.
-                textBox1.Text = textBox1.Text + @"\" + filename + ".msg";
+                txtDestination.Text = txtDestination.Text + @"\" + filename + ".msg";
                 return;
             }
             else if (nSelectedIndex == 12)
             {
-                labelReadme1.Visible = true;
+                lblOffice365Email.Visible = true;
                 user365EmailTb.Visible = true;
                 label8.Visible = true;
                 user365PassTb.Visible = true;
                 strCrDestClientType = "Email";
                 lblDestination.Visible = false;
-                textBox1.Visible = false;
+                txtDestination.Visible = false;
                 btnBrowseDest.Visible = false;
                 chkIsChoose.Enabled = false;
                 DateTime dt = DateTime.Now;
                 String mDatestr = dt.ToString("yyyy-MM-dd HH-mm-ss");
                 // The destination box is hidden for this conversion and only holds a timestamp.
-                textBox1.Text = mDatestr;
+                txtDestination.Text = mDatestr;
                 return;
             }
             else if(nSelectedIndex == 13)
             {
-                labelReadme1.Visible = false;
+                lblOffice365Email.Visible = false;
                 user365EmailTb.Visible = false;
                 label8.Visible = false;
                 user365PassTb.Visible = false;
                 lblDestination.Visible = true;
-                textBox1.Visible = true;
+                txtDestination.Visible = true;
                 btnBrowseDest.Visible = true;
                 chkIsChoose.Enabled = false;
-                textBox1.Text = Environment.GetFolderPath(Environment.SpecialFolder.Desktop); saveFileDialog1.InitialDirectory = textBox1.Text;
+                txtDestination.Text = Environment.GetFolderPath(Environment.SpecialFolder.Desktop); saveFileDialog1.InitialDirectory = txtDestination.Text;
                 strCrDestClientType = "Document";
                 DateTime dt = DateTime.Now;
                 String mDatestr = dt.ToString("yyyy-MM-dd HH-mm-ss");
                 String filename = "Converted to MSG" + mDatestr;
                 saveFileDialog1.FileName = filename;
                 saveFileDialog1.Filter = "PDF Files (*.pdf)|*.pdf";
-                textBox1.Text = textBox1.Text + @"\" + filename + ".pdf";
+                txtDestination.Text = txtDestination.Text + @"\" + filename + ".pdf";
                 return;
             }
             else
             {
                 chkIsChoose.Enabled = true;
                 lblDestination.Visible = true;
-                textBox1.Visible = true;
+                txtDestination.Visible = true;
                 btnBrowseDest.Visible = true;
-                labelReadme1.Visible = false;
+                lblOffice365Email.Visible = false;
                 user365EmailTb.Visible = false;
                 label8.Visible = false;
                 user365PassTb.Visible = false;
@@ -144,7 +144,7 @@ namespace QuadeRio
 
                         // The destination becomes a .pst path, not a folder. btnConvert_Click
                         // therefore skips creating a directory for index 15.
-                        textBox1.Text = strDestPSTOLK;
+                        txtDestination.Text = strDestPSTOLK;
                         return;
                     }
                     else
@@ -168,7 +168,7 @@ namespace QuadeRio
             String mDatestr1 = dt1.ToString("yyyy-MM-dd HH-mm-ss");
             string strDestinationDefaultDir = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
             strDestinationDefaultDir = strDestinationDefaultDir + @"\Converted " + mDatestr1;
-            textBox1.Text = strDestinationDefaultDir;
+            txtDestination.Text = strDestinationDefaultDir;
             strCrDestClientType = "Email";
         }
 
@@ -224,7 +224,7 @@ namespace QuadeRio
                     {
                         DateTime dt = DateTime.Now;
                         string mDatestr = dt.ToString("yyyy-MM-dd HH-mm-ss");
-                        textBox1.Text = mDatestr;
+                        txtDestination.Text = mDatestr;
                         btnConvert.Enabled = false;
                         user365EmailTb.Enabled = false;
                         user365PassTb.Enabled = false;
@@ -232,15 +232,15 @@ namespace QuadeRio
                         backgroundWorker1.RunWorkerAsync();
                         return;
                     }
-                    else if (textBox1.Text.Trim() != string.Empty)
+                    else if (txtDestination.Text.Trim() != string.Empty)
                     {
                         if (strCrDestClientType == "Email")
                         {
                             // Index 15 is left out because its destination is a .pst file path,
                             // not a folder.
-                            if (!Directory.Exists(textBox1.Text) && nSelectedIndex != 15)
+                            if (!Directory.Exists(txtDestination.Text) && nSelectedIndex != 15)
                             {
-                                DirectoryInfo dirs = Directory.CreateDirectory(textBox1.Text);
+                                DirectoryInfo dirs = Directory.CreateDirectory(txtDestination.Text);
                             }
                             // Maps each conversion index to its worker method. Indexes 2 and 3
                             // share one method, and so do 6 and 7.
@@ -268,10 +268,10 @@ namespace QuadeRio
                                 string mDatestr = dt.ToString("yyyy-MM-dd HH-mm-ss");
                                 // strTarGzPath becomes <destination>\<timestamp>_output, while
                                 // the conversion itself writes into <destination>\output.
-                                strTarGzPath = textBox1.Text;
+                                strTarGzPath = txtDestination.Text;
                                 strTarGzPath = strTarGzPath + @"\" + mDatestr + "_output";
-                                textBox1.Text = textBox1.Text + @"\output";
-                                DirectoryInfo dirs = Directory.CreateDirectory(textBox1.Text);
+                                txtDestination.Text = txtDestination.Text + @"\output";
+                                DirectoryInfo dirs = Directory.CreateDirectory(txtDestination.Text);
                                 myThread = new Thread(new ThreadStart(this.startTarGz));
                             }
                             else if (nSelectedIndex == 15)
@@ -293,7 +293,7 @@ namespace QuadeRio
                                 // The new folder goes beside Outlook's own Outlook.pst, not below it.
                                 strChkDestPSTOLK = strDestPSTOLK.Substring(0, strDestPSTOLK.LastIndexOf('\\')) + @"\" + "New-PST-File-" + date_ + @"\Outlook.pst";
                                 DirectoryInfo dirs = Directory.CreateDirectory(strChkDestPSTOLK);
-                                textBox1.Text = strChkDestPSTOLK;
+                                txtDestination.Text = strChkDestPSTOLK;
                                 myThread = new Thread(new ThreadStart(this.BrowseFilesReadFolderStructurePST));
                             }
 
@@ -358,7 +358,7 @@ namespace QuadeRio
                 {
                     return;
                 }
-                textBox1.Text = saveFileDialog1.FileName;
+                txtDestination.Text = saveFileDialog1.FileName;
                 strCrDestClientType = "Document";
                 return;
             }
@@ -372,7 +372,7 @@ namespace QuadeRio
                 saveFileDialog1.Filter = "PDF Files (*.pdf)|*.pdf";
                 if (saveFileDialog1.ShowDialog() == DialogResult.OK)
                 {
-                    textBox1.Text = saveFileDialog1.FileName;
+                    txtDestination.Text = saveFileDialog1.FileName;
                     strCrDestClientType = "Document";
                 }
             }
@@ -389,20 +389,20 @@ namespace QuadeRio
                 // it. Output never lands directly in the chosen folder.
                 strOutDir = folderBrowserDialog1.SelectedPath + @"\Converted " + mDatestr;
                 Directory.CreateDirectory(strOutDir);
-                textBox1.Text = strOutDir;
+                txtDestination.Text = strOutDir;
                 strCrDestClientType = "Email";
             }
         }
 
         void lnklbl_365Option_Click(object sender, EventArgs e)
         {
-            if (this.panel1.Visible)
+            if (this.pnl365Option.Visible)
             {
-                this.panel1.Visible = false;
+                this.pnl365Option.Visible = false;
             }
             else
             {
-                this.panel1.Visible = true;
+                this.pnl365Option.Visible = true;
             }
         }
 

@@ -10,7 +10,7 @@ namespace QuadeRio
         private System.Windows.Forms.Label lblProcess;
         private System.Windows.Forms.Label lblStatus;
         private System.Windows.Forms.Label lblFolderInfo;
-        private System.Windows.Forms.Label labelReadme1;
+        private System.Windows.Forms.Label lblOffice365Email;
         private System.Windows.Forms.TextBox user365EmailTb;
         private System.Windows.Forms.TextBox user365PassTb;
         private System.Windows.Forms.LinkLabel lnklbl_365Option;
@@ -24,23 +24,23 @@ namespace QuadeRio
         {
             this.components = new System.ComponentModel.Container();
             this.lblSource = new System.Windows.Forms.Label();
-            this.textBox2 = new System.Windows.Forms.TextBox();
+            this.txtSource = new System.Windows.Forms.TextBox();
             this.btnBrowseSource = new System.Windows.Forms.Button();
             this.lblFilesFound = new System.Windows.Forms.Label();
             this.lblPercent = new System.Windows.Forms.Label();
             this.label1 = new System.Windows.Forms.Label();
             this.cmbSaveAs = new System.Windows.Forms.ComboBox();
             this.chkIsChoose = new System.Windows.Forms.CheckBox();
-            this.cmbLogs = new ComboxExtended.ImagedComboBox();
+            this.cmbFileNameFormat = new ComboxExtended.ImagedComboBox();
             this.lblDestination = new System.Windows.Forms.Label();
-            this.textBox1 = new System.Windows.Forms.TextBox();
+            this.txtDestination = new System.Windows.Forms.TextBox();
             this.btnBrowseDest = new System.Windows.Forms.Button();
-            this.labelReadme1 = new System.Windows.Forms.Label();
+            this.lblOffice365Email = new System.Windows.Forms.Label();
             this.user365EmailTb = new System.Windows.Forms.TextBox();
             this.label8 = new System.Windows.Forms.Label();
             this.user365PassTb = new System.Windows.Forms.TextBox();
             this.lnklbl_365Option = new System.Windows.Forms.LinkLabel();
-            this.panel1 = new System.Windows.Forms.Panel();
+            this.pnl365Option = new System.Windows.Forms.Panel();
             this.label5 = new System.Windows.Forms.Label();
             this.lblProcess = new System.Windows.Forms.Label();
             this.progressBar2 = new System.Windows.Forms.ProgressBar();
@@ -53,7 +53,7 @@ namespace QuadeRio
             this.folderBrowserDialog1 = new System.Windows.Forms.FolderBrowserDialog();
             this.saveFileDialog1 = new System.Windows.Forms.SaveFileDialog();
             this.backgroundWorker1 = new System.ComponentModel.BackgroundWorker();
-            this.panel1.SuspendLayout();
+            this.pnl365Option.SuspendLayout();
             this.SuspendLayout();
             //
             // lblSource
@@ -62,11 +62,11 @@ namespace QuadeRio
             this.lblSource.Size = new System.Drawing.Size(440, 20);
             this.lblSource.Text = "Source folder (winmail.dat files):";
             //
-            // textBox2
+            // txtSource
             //
-            this.textBox2.Location = new System.Drawing.Point(12, 34);
-            this.textBox2.ReadOnly = true;
-            this.textBox2.Size = new System.Drawing.Size(440, 20);
+            this.txtSource.Location = new System.Drawing.Point(12, 34);
+            this.txtSource.ReadOnly = true;
+            this.txtSource.Size = new System.Drawing.Size(440, 20);
             //
             // btnBrowseSource
             //
@@ -123,11 +123,11 @@ namespace QuadeRio
             this.chkIsChoose.Text = "Choose file names:";
             this.chkIsChoose.CheckedChanged += new System.EventHandler(this.chkIsChoose_CheckedChanged);
             //
-            // cmbLogs
+            // cmbFileNameFormat
             //
-            this.cmbLogs.Location = new System.Drawing.Point(160, 120);
-            this.cmbLogs.Size = new System.Drawing.Size(388, 21);
-            this.cmbLogs.SelectedIndexChanged += new System.EventHandler(this.WebIndexChanged);
+            this.cmbFileNameFormat.Location = new System.Drawing.Point(160, 120);
+            this.cmbFileNameFormat.Size = new System.Drawing.Size(388, 21);
+            this.cmbFileNameFormat.SelectedIndexChanged += new System.EventHandler(this.cmbFileNameFormat_SelectedIndexChanged);
             //
             // lblDestination
             //
@@ -135,10 +135,10 @@ namespace QuadeRio
             this.lblDestination.Size = new System.Drawing.Size(440, 20);
             this.lblDestination.Text = "Destination:";
             //
-            // textBox1
+            // txtDestination
             //
-            this.textBox1.Location = new System.Drawing.Point(12, 178);
-            this.textBox1.Size = new System.Drawing.Size(440, 20);
+            this.txtDestination.Location = new System.Drawing.Point(12, 178);
+            this.txtDestination.Size = new System.Drawing.Size(440, 20);
             //
             // btnBrowseDest
             //
@@ -147,12 +147,12 @@ namespace QuadeRio
             this.btnBrowseDest.Text = "Browse...";
             this.btnBrowseDest.Click += new System.EventHandler(this.btnBrowseDest_Click);
             //
-            // labelReadme1
+            // lblOffice365Email
             //
-            this.labelReadme1.Location = new System.Drawing.Point(12, 158);
-            this.labelReadme1.Size = new System.Drawing.Size(140, 20);
-            this.labelReadme1.Text = "Office 365 e-mail:";
-            this.labelReadme1.Visible = false;
+            this.lblOffice365Email.Location = new System.Drawing.Point(12, 158);
+            this.lblOffice365Email.Size = new System.Drawing.Size(140, 20);
+            this.lblOffice365Email.Text = "Office 365 e-mail:";
+            this.lblOffice365Email.Visible = false;
             //
             // user365EmailTb
             //
@@ -182,13 +182,13 @@ namespace QuadeRio
             this.lnklbl_365Option.Text = "About the Office 365 option";
             this.lnklbl_365Option.Click += new System.EventHandler(this.lnklbl_365Option_Click);
             //
-            // panel1
+            // pnl365Option
             //
-            this.panel1.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
-            this.panel1.Controls.Add(this.label5);
-            this.panel1.Location = new System.Drawing.Point(12, 234);
-            this.panel1.Size = new System.Drawing.Size(536, 50);
-            this.panel1.Visible = false;
+            this.pnl365Option.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
+            this.pnl365Option.Controls.Add(this.label5);
+            this.pnl365Option.Location = new System.Drawing.Point(12, 234);
+            this.pnl365Option.Size = new System.Drawing.Size(536, 50);
+            this.pnl365Option.Visible = false;
             //
             // label5
             //
@@ -252,23 +252,23 @@ namespace QuadeRio
             //
             this.ClientSize = new System.Drawing.Size(560, 430);
             this.Controls.Add(this.lblSource);
-            this.Controls.Add(this.textBox2);
+            this.Controls.Add(this.txtSource);
             this.Controls.Add(this.btnBrowseSource);
             this.Controls.Add(this.lblFilesFound);
             this.Controls.Add(this.lblPercent);
             this.Controls.Add(this.label1);
             this.Controls.Add(this.cmbSaveAs);
             this.Controls.Add(this.chkIsChoose);
-            this.Controls.Add(this.cmbLogs);
+            this.Controls.Add(this.cmbFileNameFormat);
             this.Controls.Add(this.lblDestination);
-            this.Controls.Add(this.textBox1);
+            this.Controls.Add(this.txtDestination);
             this.Controls.Add(this.btnBrowseDest);
-            this.Controls.Add(this.labelReadme1);
+            this.Controls.Add(this.lblOffice365Email);
             this.Controls.Add(this.user365EmailTb);
             this.Controls.Add(this.label8);
             this.Controls.Add(this.user365PassTb);
             this.Controls.Add(this.lnklbl_365Option);
-            this.Controls.Add(this.panel1);
+            this.Controls.Add(this.pnl365Option);
             this.Controls.Add(this.lblProcess);
             this.Controls.Add(this.progressBar2);
             this.Controls.Add(this.lblStatus);
@@ -281,8 +281,8 @@ namespace QuadeRio
             this.MaximizeBox = false;
             this.Name = "frmMainControl";
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
-            this.Load += new System.EventHandler(this.Form1_Load);
-            this.panel1.ResumeLayout(false);
+            this.Load += new System.EventHandler(this.frmMainControl_Load);
+            this.pnl365Option.ResumeLayout(false);
             this.ResumeLayout(false);
             this.PerformLayout();
         }

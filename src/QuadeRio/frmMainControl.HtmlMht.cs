@@ -102,7 +102,7 @@ namespace QuadeRio
                             strTargetPath = strDirName;
                             try
                             {
-                                strTargetPath = textBox1.Text + '\\' + strTargetPath;
+                                strTargetPath = txtDestination.Text + '\\' + strTargetPath;
                                 if (!System.IO.Directory.Exists(strTargetPath))
                                 {
                                     System.IO.DirectoryInfo di1 = System.IO.Directory.CreateDirectory(strTargetPath);
@@ -114,7 +114,7 @@ namespace QuadeRio
                             }
                         }
                         else
-                            strTargetPath = textBox1.Text;
+                            strTargetPath = txtDestination.Text;
 
                         // Part of the path below the source root. With root "C:\Mail" (length 7),
                         // "C:\Mail\Sub\a.mbox" gives "Sub\a.mbox". If the path is shorter than the
@@ -197,8 +197,8 @@ namespace QuadeRio
 
                 string strDisplayText = strDisplayTextHead + "\r\n" +
                     "Random-unique folder name begins with [" +
-                    textBox1.Text.Trim();
-                string strSaved = textBox1.Text;
+                    txtDestination.Text.Trim();
+                string strSaved = txtDestination.Text;
 
 
                 this.controlEnabledConvertUpload();

@@ -97,7 +97,7 @@ namespace QuadeRio
 
         private void chkIsChoose_CheckedChanged(object sender, EventArgs e)
         {
-            cmbLogs.Enabled = chkIsChoose.Checked;
+            cmbFileNameFormat.Enabled = chkIsChoose.Checked;
         }
 
         private void backgroundWorker1_DoWork(object sender, DoWorkEventArgs e)
@@ -118,7 +118,7 @@ namespace QuadeRio
         /// </summary>
         private void SelectSourceFolder(string strFolder)
         {
-            textBox2.Text = strFolder;
+            txtSource.Text = strFolder;
             strSourceDirectory = strFolder.Replace('/', '\\');
             strFixedSourceDirectory = strSourceDirectory;
             srcMboxFiles.Clear();

@@ -115,7 +115,7 @@ namespace QuadeRio
 							{
 								// A failure creating the base folder is ignored. The folder loop
 								// below may still create it as part of a deeper path.
-								strSubDirectory = textBox1.Text + "\\" + strSubDirectory;
+								strSubDirectory = txtDestination.Text + "\\" + strSubDirectory;
 								if (!Directory.Exists(strSubDirectory))
 								{
 									DirectoryInfo di = Directory.CreateDirectory(strSubDirectory);
@@ -128,7 +128,7 @@ namespace QuadeRio
 						}
 						else
 						{
-							strSubDirectory = textBox1.Text;
+							strSubDirectory = txtDestination.Text;
 						}
 
 						// Extract the folder structure from the original message path
@@ -205,8 +205,8 @@ namespace QuadeRio
 					strMessageBox = nFailed + strFilesFailed;
 				else
 					strMessageBox = "File conversion process is complete. " + "Converted PDF files are successfully saved in the following folder:";
-				strMessageBox = strMessageBox + "\n"  + textBox1.Text.Trim();
-				string Patha = textBox1.Text;
+				strMessageBox = strMessageBox + "\n"  + txtDestination.Text.Trim();
+				string Patha = txtDestination.Text;
 				controlEnabledConvertUpload();
 				
 				DialogResult result = TopMostMessageBox.Show(strMessageBox, strMessageBoxCaption);
@@ -242,7 +242,7 @@ namespace QuadeRio
 
 		/// <summary>
 		/// Word variant of the PDF routine. It adds a fixed prefix to the base folder, adjusts the
-		/// offset for a drive-root source, writes a timestamped summary file, and removes a work
+		/// offset for a drive-root source, writes a timestamped ZIP file, and removes a work
 		/// folder before reporting.
 		/// </summary>
 		private void BrowseFilesReadFolderStructureWord()
@@ -316,7 +316,7 @@ namespace QuadeRio
 							{
 								// The base folder name gets a fixed prefix in front of the root's
 								// last segment.
-								strSubDirectory = textBox1.Text + "\\" + "PREFIX_PLACEHOLDER" + strSubDirectory;
+								strSubDirectory = txtDestination.Text + "\\" + "PREFIX_PLACEHOLDER" + strSubDirectory;
 								if (!Directory.Exists(strSubDirectory))
 								{
 									Directory.CreateDirectory(strSubDirectory);
@@ -328,7 +328,7 @@ namespace QuadeRio
 						}
 						else
 						{
-							strSubDirectory = textBox1.Text;
+							strSubDirectory = txtDestination.Text;
 						}
 
 						// A drive-root source such as "C:\" (length 3) already ends in a
@@ -389,23 +389,23 @@ namespace QuadeRio
 						nFailed++;
 					}
 				}
-				// The summary file is named from the current time and written into the
-				// destination. CreateApkFileCurrent shows its own failure, and the completion
+				// The ZIP file is named from the current time and written into the
+				// destination. CreateZipFile shows its own failure, and the completion
 				// report still appears.
 				try
 				{
 					DateTime dtNow = DateTime.Now;
 					string strTimeStamp = dtNow.ToString("DATE_FORMAT_PLACEHOLDER");
-					string strSummaryName = "NAME_PREFIX_PLACEHOLDER" + strTimeStamp + "NAME_SUFFIX_PLACEHOLDER";
-					string strSummaryPath = textBox1.Text.ToString() + "\\" + strSummaryName;
-					CreateApkFileCurrent(textBox1.Text.ToString(), strSummaryPath);
+					string strZipName = "NAME_PREFIX_PLACEHOLDER" + strTimeStamp + "NAME_SUFFIX_PLACEHOLDER";
+					string strZipPath = txtDestination.Text.ToString() + "\\" + strZipName;
+					CreateZipFile(txtDestination.Text.ToString(), strZipPath);
 				}
 				catch
 				{
 				}
 				try
 				{
-					string strWorkFolder = textBox1.Text.ToString() + "\\" + "FOLDER_PLACEHOLDER";
+					string strWorkFolder = txtDestination.Text.ToString() + "\\" + "FOLDER_PLACEHOLDER";
 					// The conversion state is set before the work folder is removed. Delete is
 					// recursive and takes everything beneath it; a missing or locked folder is
 					// ignored.
@@ -422,10 +422,10 @@ namespace QuadeRio
 					strMessageBox = nFailed + strFilesFailed;
 				else
 					strMessageBox = "File conversion process is complete. " + "Converted PDF files are successfully saved in the following folder:";
-				strMessageBox = strMessageBox + "\n"  + textBox1.Text.Trim();
+				strMessageBox = strMessageBox + "\n"  + txtDestination.Text.Trim();
 				// Captured before controlEnabledConvertUpload, like the message text, so later steps see the
 				// destination as it was at the end of the loop.
-				string DestPath = textBox1.Text;
+				string DestPath = txtDestination.Text;
 				controlEnabledConvertUpload();
 				DialogResult result = TopMostMessageBox.Show(strMessageBox, strMessageBoxCaption);
 				
@@ -535,7 +535,7 @@ namespace QuadeRio
 							strSubDirectory = strSubDirectory2;
 							try
 							{
-								strSubDirectory = textBox1.Text + "\\" + strSubDirectory;
+								strSubDirectory = txtDestination.Text + "\\" + strSubDirectory;
 								if (!Directory.Exists(strSubDirectory))
 								{
 									DirectoryInfo di = Directory.CreateDirectory(strSubDirectory);
@@ -548,7 +548,7 @@ namespace QuadeRio
 						}
 						else
 						{
-							strSubDirectory = textBox1.Text;
+							strSubDirectory = txtDestination.Text;
 						}
 
 						// Extract the folder structure from the original message path
@@ -617,8 +617,8 @@ namespace QuadeRio
 					strMessageBox = nFailed + strFilesFailed;
 				else
 					strMessageBox = "File conversion process is complete. " + "Converted PDF files are successfully saved in the following folder:";
-				strMessageBox = strMessageBox + "\n"  + textBox1.Text.Trim();
-				string Path = textBox1.Text;
+				strMessageBox = strMessageBox + "\n"  + txtDestination.Text.Trim();
+				string Path = txtDestination.Text;
 				controlEnabledConvertUpload();
 				DialogResult result = TopMostMessageBox.Show(strMessageBox, strMessageBoxCaption);
 				if (blDemo)
@@ -721,7 +721,7 @@ namespace QuadeRio
 							strSubDirectory = strSubDirectory2;
 							try
 							{
-								strSubDirectory = textBox1.Text + "\\" + strSubDirectory;
+								strSubDirectory = txtDestination.Text + "\\" + strSubDirectory;
 								if (!Directory.Exists(strSubDirectory))
 								{
 									Directory.CreateDirectory(strSubDirectory);
@@ -735,7 +735,7 @@ namespace QuadeRio
 						}
 						else
 						{
-							strSubDirectory = textBox1.Text;
+							strSubDirectory = txtDestination.Text;
 						}
 
 						// Extract the folder structure from the original message path
@@ -804,8 +804,8 @@ namespace QuadeRio
 					strMessageBox = nFailed + strFilesFailed;
 				else
 					strMessageBox = "File conversion process is complete. " + "Converted PDF files are successfully saved in the following folder:";
-				strMessageBox = strMessageBox + "\n"  + textBox1.Text.Trim();
-				string Path = textBox1.Text;
+				strMessageBox = strMessageBox + "\n"  + txtDestination.Text.Trim();
+				string Path = txtDestination.Text;
 				controlEnabledConvertUpload();
 				TopMostMessageBox.Show(strMessageBox, strMessageBoxCaption);
 				if (blDemo)
@@ -908,7 +908,7 @@ namespace QuadeRio
 							strSubDirectory = strSubDirectory2;
 							try
 							{
-								strSubDirectory = textBox1.Text + "\\" + strSubDirectory;
+								strSubDirectory = txtDestination.Text + "\\" + strSubDirectory;
 								if (!Directory.Exists(strSubDirectory))
 								{
 									DirectoryInfo di = Directory.CreateDirectory(strSubDirectory);
@@ -921,7 +921,7 @@ namespace QuadeRio
 						}
 						else
 						{
-							strSubDirectory = textBox1.Text;
+							strSubDirectory = txtDestination.Text;
 						}
 						// Extract the folder structure from the original message path
 						// strip the UNC path and filename
@@ -989,8 +989,8 @@ namespace QuadeRio
 					strMessageBox = nFailed + strFilesFailed;
 				else
 					strMessageBox = "File conversion process is complete. " + "Converted PDF files are successfully saved in the following folder:";
-				strMessageBox = strMessageBox + "\n"  + textBox1.Text.Trim();
-				string Path = textBox1.Text;
+				strMessageBox = strMessageBox + "\n"  + txtDestination.Text.Trim();
+				string Path = txtDestination.Text;
 				controlEnabledConvertUpload();
 				DialogResult result = TopMostMessageBox.Show(strMessageBox, strMessageBoxCaption);
 				if (blDemo)

@@ -259,13 +259,13 @@ namespace QuadeRio
         {
             try
             {
-                if (!textBox2.InvokeRequired)
+                if (!txtSource.InvokeRequired)
                 {
                     btnConvert.Enabled = true;
                     srcMboxFiles.Clear();
                     lblStatus.Focus();
-                    textBox2.Text = string.Empty;
-                    textBox1.Text = string.Empty;
+                    txtSource.Text = string.Empty;
+                    txtDestination.Text = string.Empty;
                     progressBar2.Value = 0;
                     progressBar2.Visible = false;
                     lblFolderInfo.Visible = false;
@@ -280,9 +280,9 @@ namespace QuadeRio
                     cmbSaveAs.Enabled = true;
                     // Indexes 0, 5, 11 and 14 have no target options to choose from.
                     if (nSelectedIndex == 0 || nSelectedIndex == 5 || nSelectedIndex == 11 || nSelectedIndex == 14)
-                        cmbLogs.Enabled = false;
+                        cmbFileNameFormat.Enabled = false;
                     else
-                        cmbLogs.Enabled = true;
+                        cmbFileNameFormat.Enabled = true;
 
                     // Index 12 drops Client and shows the server URI and user fields in place of
                     // the destination folder controls.
@@ -290,18 +290,18 @@ namespace QuadeRio
                     {
                         Client = null;
                         straction = strConverting;
-                        cmbLogs.Enabled = false;
+                        cmbFileNameFormat.Enabled = false;
                         lblDestination.Visible = false;
-                        textBox1.Visible = false;
+                        txtDestination.Visible = false;
                         btnBrowseDest.Visible = false;
-                        labelReadme1.Visible = true;
+                        lblOffice365Email.Visible = true;
                         user365PassTb.Visible = true;
                         label8.Visible = true;
                         user365EmailTb.Visible = true;
                         user365PassTb.Enabled = true;
                         user365EmailTb.Enabled = true;
                     }
-                    textBox1.Enabled = true;
+                    txtDestination.Enabled = true;
                     btnBrowseDest.Enabled = true;
                 }
                 else
@@ -392,7 +392,7 @@ namespace QuadeRio
             {
                 // The path is cleared first, so cancelling the dialog leaves the destination
                 // empty.
-                textBox1.Text = string.Empty;
+                txtDestination.Text = string.Empty;
                 folderBrowserDialog1.SelectedPath = string.Empty;
                 if (folderBrowserDialog1.ShowDialog() != System.Windows.Forms.DialogResult.OK)
                 {
@@ -405,19 +405,19 @@ namespace QuadeRio
                 // The dated subfolder is created as soon as a folder is picked, even if no
                 // conversion is started afterwards.
                 System.IO.DirectoryInfo di = System.IO.Directory.CreateDirectory(umngdir);
-                textBox1.Text = umngdir;
+                txtDestination.Text = umngdir;
                 straction = strConverting;
             }
             else if (nSelectedIndex == 0)
             {
-                textBox1.Text = string.Empty;
+                txtDestination.Text = string.Empty;
                 DateTime dt = DateTime.Now;
                 String sDate = dt.ToString("MMM-dd-yyyy-HH-mm-ss");
                 string strfilename = strNewPrefix + sDate;
                 saveFileDialog1.FileName = strfilename;
                 if (saveFileDialog1.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
-                    textBox1.Text = saveFileDialog1.FileName;
+                    txtDestination.Text = saveFileDialog1.FileName;
                     straction = strUploading;
                 }
             }
@@ -459,7 +459,7 @@ namespace QuadeRio
                         return;
                     }
                     // A path of only spaces counts as no destination.
-                    if (textBox1.Text.Trim() != string.Empty)
+                    if (txtDestination.Text.Trim() != string.Empty)
                     {
                         if (straction == strConverting)
                         {
@@ -489,9 +489,9 @@ namespace QuadeRio
                             if (myThread != null)
                             {
                                 btnConvert.Text = strCancel;
-                                textBox1.Enabled = false;
+                                txtDestination.Enabled = false;
                                 btnBrowseDest.Enabled = false;
-                                cmbLogs.Enabled = false;
+                                cmbFileNameFormat.Enabled = false;
                                 cmbSaveAs.Enabled = false;
                                 myThread.Start();
                             }
@@ -502,9 +502,9 @@ namespace QuadeRio
                             if (myThread != null)
                             {
                                 btnConvert.Text = strCancel;
-                                textBox1.Enabled = false;
+                                txtDestination.Enabled = false;
                                 btnBrowseDest.Enabled = false;
-                                cmbLogs.Enabled = false;
+                                cmbFileNameFormat.Enabled = false;
                                 cmbSaveAs.Enabled = false;
                             }
 
@@ -553,9 +553,9 @@ namespace QuadeRio
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void WebIndexChanged(System.Object sender, System.EventArgs e)
+        private void cmbFileNameFormat_SelectedIndexChanged(System.Object sender, System.EventArgs e)
         {
-            intFileNameFormat = cmbLogs.SelectedIndex;
+            intFileNameFormat = cmbFileNameFormat.SelectedIndex;
         }
     }
 }

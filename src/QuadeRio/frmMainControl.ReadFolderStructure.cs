@@ -76,7 +76,7 @@ namespace QuadeRio {
                         if (iSavingType == ScriptComponent.OutputFormats.cstOutputPST) {
                             string fileName = string.Empty;
                             string outputPath = string.Empty;
-                            fileName = GenerateSendOptions(message, num, strTreePath);
+                            fileName = GetOutputFileName(message, num, strTreePath);
                             outputPath = folderPath + StringTable.Get(16) + fileName + StringTable.Get(14475);
                             if (File.Exists(outputPath)) {
                                 string[] values = new string[6] {
@@ -114,7 +114,7 @@ namespace QuadeRio {
                             if (nSelectedIndex == 7) {
                                 string fileName = string.Empty;
                                 string outputPath = string.Empty;
-                                fileName = GenerateSendOptions(message, num, strTreePath);
+                                fileName = GetOutputFileName(message, num, strTreePath);
                                 outputPath = folderPath + StringTable.Get(16) + fileName + StringTable.Get(14484);
                                 if (File.Exists(outputPath)) {
                                     string[] values = new string[6] {
@@ -159,7 +159,7 @@ namespace QuadeRio {
                                     string fileName = string.Empty;
                                     string htmlPath = string.Empty;
                                     string outputPath = string.Empty;
-                                    fileName = GenerateSendOptions(message, num, strTreePath);
+                                    fileName = GetOutputFileName(message, num, strTreePath);
                                     htmlPath = folderPath + StringTable.Get(16) + fileName + StringTable.Get(14502);
                                     if (File.Exists(htmlPath)) {
                                         string[] values = new string[6] {
@@ -288,7 +288,7 @@ namespace QuadeRio {
                         else if (iSavingType == ScriptComponent.OutputFormats.cstOutputEML) {
                             string fileName = string.Empty;
                             string outputPath = string.Empty;
-                            fileName = GenerateSendOptions(message, num, strTreePath);
+                            fileName = GetOutputFileName(message, num, strTreePath);
                             outputPath = folderPath + StringTable.Get(16) + fileName + StringTable.Get(14912);
                             if (File.Exists(outputPath)) {
                                 string[] values = new string[6] {
@@ -428,7 +428,7 @@ namespace QuadeRio {
                                     File.WriteAllBytes(htmlPath, Encoding.UTF8.GetBytes(header));
                                     string fileName = string.Empty;
                                     string pdfPath = string.Empty;
-                                    fileName = GenerateSendOptions(message, num, strTreePath);
+                                    fileName = GetOutputFileName(message, num, strTreePath);
                                     pdfPath = folderPath + StringTable.Get(16) + fileName + StringTable.Get(14924);
                                     if (File.Exists(pdfPath)) {
                                         string[] values = new string[6] {
@@ -674,7 +674,7 @@ namespace QuadeRio {
                                     File.WriteAllBytes(htmlPath, Encoding.UTF8.GetBytes(header));
                                     string fileName = string.Empty;
                                     string outputPath = string.Empty;
-                                    fileName = GenerateSendOptions(message, num, strTreePath);
+                                    fileName = GetOutputFileName(message, num, strTreePath);
                                     outputPath = folderPath + StringTable.Get(16) + fileName + StringTable.Get(15103);
                                     if (File.Exists(outputPath)) {
                                         string[] values = new string[6] {
@@ -832,7 +832,7 @@ namespace QuadeRio {
                                     File.WriteAllBytes(htmlPath, Encoding.UTF8.GetBytes(header));
                                     string fileName = string.Empty;
                                     string outputPath = string.Empty;
-                                    fileName = GenerateSendOptions(message, num, strTreePath);
+                                    fileName = GetOutputFileName(message, num, strTreePath);
                                     outputPath = folderPath + StringTable.Get(16) + fileName + StringTable.Get(15112);
                                     if (File.Exists(outputPath)) {
                                         string[] values = new string[6] {
@@ -988,7 +988,7 @@ namespace QuadeRio {
                                     File.WriteAllBytes(htmlPath, Encoding.UTF8.GetBytes(header));
                                     string fileName = string.Empty;
                                     string outputPath = string.Empty;
-                                    fileName = GenerateSendOptions(message, num, strTreePath);
+                                    fileName = GetOutputFileName(message, num, strTreePath);
                                     outputPath = folderPath + StringTable.Get(16) + fileName + StringTable.Get(15121);
                                     if (File.Exists(outputPath)) {
                                         string[] values = new string[6] {
@@ -1031,7 +1031,7 @@ namespace QuadeRio {
                             else if (iSavingType == (int)GlobalConstants.TARGET.TAR_GZ) {
                                 string fileName = string.Empty;
                                 string outputPath = string.Empty;
-                                fileName = GenerateSendOptions(message, num, strTreePath);
+                                fileName = GetOutputFileName(message, num, strTreePath);
                                 outputPath = folderPath + StringTable.Get(16) + fileName + StringTable.Get(14912);
                                 if (File.Exists(outputPath)) {
                                     string[] values = new string[6] {

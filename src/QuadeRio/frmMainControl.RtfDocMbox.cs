@@ -126,7 +126,7 @@ namespace QuadeRio
                             outputFolder = rootName;
                             try
                             {
-                                outputFolder = this.textBox1.Text + '\\' + outputFolder;
+                                outputFolder = this.txtDestination.Text + '\\' + outputFolder;
                                 if (!Directory.Exists(outputFolder))
                                 {
                                     Directory.CreateDirectory(outputFolder);
@@ -138,7 +138,7 @@ namespace QuadeRio
                         }
                         else
                         {
-                            outputFolder = this.textBox1.Text;
+                            outputFolder = this.txtDestination.Text;
                         }
                         // Expects the file path to begin with strSourceDirectory plus one
                         // separator. If the path is too short, Substring throws and the per-file
@@ -236,8 +236,8 @@ namespace QuadeRio
                 }
                 // The message shows the trimmed output text, while outputDirectory keeps the
                 // untrimmed text for the Directory.Exists check and explorer.
-                message += "\r\n保存先ディレクトリ：" + this.textBox1.Text.Trim();
-                string outputDirectory = this.textBox1.Text;
+                message += "\r\n保存先ディレクトリ：" + this.txtDestination.Text.Trim();
+                string outputDirectory = this.txtDestination.Text;
                 this.controlEnabledConvertUpload();
                 TopMostMessageBox.Show(message, this.strMessageBoxCaption);
                 
@@ -360,7 +360,7 @@ namespace QuadeRio
                             outputFolder = rootName;
                             try
                             {
-                                outputFolder = this.textBox1.Text + '\\' + outputFolder;
+                                outputFolder = this.txtDestination.Text + '\\' + outputFolder;
                                 if (!Directory.Exists(outputFolder))
                                 {
                                     DirectoryInfo directoryInfo = Directory.CreateDirectory(outputFolder);
@@ -372,7 +372,7 @@ namespace QuadeRio
                         }
                         else
                         {
-                            outputFolder = this.textBox1.Text;
+                            outputFolder = this.txtDestination.Text;
                         }
                         // A path shorter than the root plus one separator throws here, and that
                         // file is skipped.
@@ -457,8 +457,8 @@ namespace QuadeRio
                 {
                     message = "MBOXファイルの変換作業が完了しました";
                 }
-                message += "\r\n保存先ディレクトリ：" + this.textBox1.Text.Trim();
-                string outputDirectory = this.textBox1.Text;
+                message += "\r\n保存先ディレクトリ：" + this.txtDestination.Text.Trim();
+                string outputDirectory = this.txtDestination.Text;
                 this.controlEnabledConvertUpload();
                 TopMostMessageBox.Show(message, this.strMessageBoxCaption);
                 
@@ -554,11 +554,11 @@ namespace QuadeRio
                                 // is the same name without it: output "D:\Out" and root name
                                 // "Mail" give folder "D:\Out\Mail.pst" and writer path
                                 // "D:\Out\Mail".
-                                outputFolder = this.textBox1.Text + '\\' + outputFolder + ".pst";
+                                outputFolder = this.txtDestination.Text + '\\' + outputFolder + ".pst";
                                 if (!Directory.Exists(outputFolder))
                                 {
                                     Directory.CreateDirectory(outputFolder);
-                                    this.strMboxPath = this.textBox1.Text + '\\' + rootName;
+                                    this.strMboxPath = this.txtDestination.Text + '\\' + rootName;
                                     // A writer is opened only when the ".pst" folder was just
                                     // created and no file exists at the bare path. Any earlier
                                     // writer is disposed and cleared first, so at most one is open
@@ -580,7 +580,7 @@ namespace QuadeRio
                         }
                         else
                         {
-                            outputFolder = this.textBox1.Text;
+                            outputFolder = this.txtDestination.Text;
                         }
                         if (length == 3)
                             length = 2;
@@ -674,9 +674,9 @@ namespace QuadeRio
                 }
                 // The trimmed text goes into the message, and the untrimmed text is used for the
                 // folder check and explorer.
-                string trimmedOutput = this.textBox1.Text.Trim();
+                string trimmedOutput = this.txtDestination.Text.Trim();
                 message = message + "\r\n保存先ディレクトリ：" + trimmedOutput;
-                string outputDirectory = this.textBox1.Text;
+                string outputDirectory = this.txtDestination.Text;
                 this.controlEnabledConvertUpload();
                 TopMostMessageBox.Show(message, this.strMessageBoxCaption);
                 if (this.blDemo)
@@ -769,7 +769,7 @@ namespace QuadeRio
                             outputFolder = rootName;
                             try
                             {
-                                outputFolder = this.textBox1.Text + '\\' + outputFolder;
+                                outputFolder = this.txtDestination.Text + '\\' + outputFolder;
                                 if (!Directory.Exists(outputFolder))
                                 {
                                     DirectoryInfo directoryInfo = Directory.CreateDirectory(outputFolder);
@@ -781,7 +781,7 @@ namespace QuadeRio
                         }
                         else
                         {
-                            outputFolder = this.textBox1.Text;
+                            outputFolder = this.txtDestination.Text;
                         }
                         // Expects each path to start with the root plus one separator; otherwise
                         // this throws and the file is skipped.
@@ -862,8 +862,8 @@ namespace QuadeRio
                 {
                     message = "MBOXファイルの変換作業が完了しました";
                 }
-                message += "\r\n保存先ディレクトリ：" + this.textBox1.Text.Trim();
-                string outputDirectory = this.textBox1.Text;
+                message += "\r\n保存先ディレクトリ：" + this.txtDestination.Text.Trim();
+                string outputDirectory = this.txtDestination.Text;
                 this.controlEnabledConvertUpload();
                 DialogResult dialogResult = TopMostMessageBox.Show(message, this.strMessageBoxCaption);
                 if (this.blDemo)

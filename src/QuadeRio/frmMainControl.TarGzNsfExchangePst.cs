@@ -29,7 +29,7 @@ namespace QuadeRio
 
 		/// <summary>
 		/// Converts every source file into a folder tree under
-		/// textBox1.Text and restores the file times. It then packs that
+		/// txtDestination.Text and restores the file times. It then packs that
 		/// tree into a .tar.gz at strTarGzPath and removes the tree.
 		/// </summary>
 		private void startTarGz()
@@ -125,7 +125,7 @@ namespace QuadeRio
 							strParentFoldername = strSrcDestPath;
 							try
 							{
-								strParentFoldername = textBox1.Text + '\\' + strParentFoldername;
+								strParentFoldername = txtDestination.Text + '\\' + strParentFoldername;
 								if (!Directory.Exists(strParentFoldername))
 									Directory.CreateDirectory(strParentFoldername);
 							}
@@ -135,7 +135,7 @@ namespace QuadeRio
 						}
 						else
 						{
-							strParentFoldername = textBox1.Text;
+							strParentFoldername = txtDestination.Text;
 						}
 
 
@@ -229,7 +229,7 @@ namespace QuadeRio
 				bool blTarWritten = false;
 				try
 				{
-					string SourceDirName = textBox1.Text;
+					string SourceDirName = txtDestination.Text;
 					setStatusText(-1);
 
 					Chilkat.Tar tar = new Chilkat.Tar();
@@ -358,7 +358,7 @@ namespace QuadeRio
 				{
 					ndbTemp = null;
 					ndbTarget = null;
-					strTargetNSF = textBox1.Text;
+					strTargetNSF = txtDestination.Text;
 					// The template is looked up in a subfolder named after the trimmed version. It
 					// must exist at TEMPLATE_DIRECTORY\<version>/<MAIL_TEMPLATE_NAME>.NTF.
 					pubImportNsfDatabase = notesSession.GetDatabase("", GlobalVariables._AppMain.TEMPLATE_DIRECTORY + "\\" + strLDominoVersion + @"/" + GlobalVariables._AppMain.MAIL_TEMPLATE_NAME + ".NTF", true);
@@ -475,15 +475,15 @@ namespace QuadeRio
 					strMessage = intFailed + strFilesFailed;
 				else
 					strMessage = GlobalVariables._AppMain.OUTLOOK_PROFLIE_CONVERTED;
-				string strNSFFileName = textBox1.Text.Trim();
+				string strNSFFileName = txtDestination.Text.Trim();
 				strMessage += GlobalVariables._AppMain.EXCHANGE_EMAIL_ID + strNSFFileName;
 
 				#region here we are opening explorer for showing the folder and file
 				string strParentFolder = string.Empty;
-				j = textBox1.Text.LastIndexOf('\\');
+				j = txtDestination.Text.LastIndexOf('\\');
 				if (j != -1)
 				{
-					strParentFolder = textBox1.Text.Substring(0);
+					strParentFolder = txtDestination.Text.Substring(0);
 					strParentFolder = strParentFolder.Remove(j + 1);
 				}
 
@@ -523,7 +523,7 @@ namespace QuadeRio
 			try
 			{
 
-				string strTempMessageCollectionFolderName = textBox1.Text.ToString();
+				string strTempMessageCollectionFolderName = txtDestination.Text.ToString();
 
 				string strFolerName = string.Empty;
 				int j = strSourceDirectory.ToString().LastIndexOf('\\');
@@ -645,7 +645,7 @@ namespace QuadeRio
 					strMessage = intFailed + strFilesFailed;
 				else
 					strMessage = GlobalVariables._AppMain.OUTLOOK_PROFLIE_CONVERTED;
-				strMessage += GlobalVariables._AppMain.OUTLOOK_EXCHANGE_PROFLIE_CONVERTED + textBox1.Text.Trim();
+				strMessage += GlobalVariables._AppMain.OUTLOOK_EXCHANGE_PROFLIE_CONVERTED + txtDestination.Text.Trim();
 				controlEnabledConvertUpload();
 
 				DialogResult result = TopMostMessageBox.Show(strMessage, strMessageBoxCaption);
@@ -669,7 +669,7 @@ namespace QuadeRio
 		{
 			try
 			{
-				PersonalStorage newPST = PersonalStorage.Create(textBox1.Text.Trim(), FileFormatVersion.Unicode);
+				PersonalStorage newPST = PersonalStorage.Create(txtDestination.Text.Trim(), FileFormatVersion.Unicode);
 				newPST.Store.ChangeDisplayName(saveFileDialog1.FileName);
 
 				int i = strSourceDirectory.Length;
@@ -836,19 +836,19 @@ namespace QuadeRio
 					strMessage = intFailed + strFilesFailed;
 				else
 					strMessage = GlobalVariables._AppMain.OUTLOOK_PROFLIE_CONVERTED;
-				strMessage += GlobalVariables._AppMain.EXCHANGE_EMAIL_ID + textBox1.Text.Trim();
+				strMessage += GlobalVariables._AppMain.EXCHANGE_EMAIL_ID + txtDestination.Text.Trim();
 
 				string strParentFolder = string.Empty;
 				// Keeps the target path up to and including its last backslash, so
 				// "D:\Out\mail.pst" gives "D:\Out\". Without a backslash it stays empty and
 				// Explorer is not opened.
-				int n = textBox1.Text.LastIndexOf('\\');
+				int n = txtDestination.Text.LastIndexOf('\\');
 				if (n != -1)
 				{
-					strParentFolder = textBox1.Text.Substring(0);
+					strParentFolder = txtDestination.Text.Substring(0);
 					strParentFolder = strParentFolder.Remove(n + 1);
 				}
-				string strSaved = textBox1.Text.Trim();
+				string strSaved = txtDestination.Text.Trim();
 				controlEnabledConvertUpload();
 
 				DialogResult result = TopMostMessageBox.Show(strMessage, strMessageBoxCaption);

@@ -128,7 +128,7 @@ namespace QuadeRio
                                     strAttachment += "  <content-location>" + (char)0X3E + attachmentName +
                                         (char)0X3E + (char)0xA;
 
-                                    // Builds the path relative to the folder typed in textBox1. It
+                                    // Builds the path relative to the folder typed in txtDestination. It
                                     // drops that text's length plus one separator from the front.
                                     // For example, "C:\out" (6 chars) turns "C:\out\files\a.png"
                                     // into "files\a.png". A saved path shorter than that throws,
@@ -136,7 +136,7 @@ namespace QuadeRio
                                     String strAdcRel = String.Empty;
                                     String strTemp = savedAttachmentPath;
                                     //去掉前面的目录
-                                    strAdcRel = strTemp.Remove(0, textBox1.Text.ToString().Length + 1);
+                                    strAdcRel = strTemp.Remove(0, txtDestination.Text.ToString().Length + 1);
                                     strAdcRel = strAdcRel.Replace((char)0x5C, (char)0x237F);
 
                                     strAttachment += "  <embedded-data>" + (char)0X3E + strAdcRel + (char)0X3E + (char)0xA;
@@ -182,11 +182,11 @@ namespace QuadeRio
                                     (char)0X3E + (char)0xA;
 
                                 // Same relative-path rule as for the MAPI attachments: the
-                                // textBox1 prefix plus one separator is dropped.
+                                // txtDestination prefix plus one separator is dropped.
                                 String strAdcRel = String.Empty;
                                 String strTemp = savedAttachmentPath;
                                 //去掉前面的目录
-                                strAdcRel = strTemp.Remove(0, textBox1.Text.ToString().Length + 1);
+                                strAdcRel = strTemp.Remove(0, txtDestination.Text.ToString().Length + 1);
                                 strAdcRel = strAdcRel.Replace((char)0x5C, (char)0x237F);
 
                                 strAttachment += "  <embedded-data>" + (char)0X3E + strAdcRel + (char)0X3E + (char)0xA;

@@ -20,7 +20,7 @@ namespace QuadeRio
         /// separator, because each entry name is cut at dir.Length + 1. An entry that cannot be
         /// read or written fails the whole archive: the file is removed and the error shown.
         /// </summary>
-        private void CreateApkFileCurrent(string dir, string zip_file_path)
+        private void CreateZipFile(string dir, string zip_file_path)
         {
             FileStream oFileStream = null;
             try

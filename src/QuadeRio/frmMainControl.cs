@@ -58,10 +58,10 @@ namespace QuadeRio
 		#region Designed Declaration
         private System.Windows.Forms.ProgressBar progressBar2;
         private System.Windows.Forms.OpenFileDialog openFileDialog1;
-        private System.Windows.Forms.TextBox textBox1;
+        private System.Windows.Forms.TextBox txtDestination;
         private System.Windows.Forms.SaveFileDialog saveFileDialog1;
         private System.Windows.Forms.RadioButton radioButton1;
-        private System.Windows.Forms.TextBox textBox2;
+        private System.Windows.Forms.TextBox txtSource;
         private System.Windows.Forms.Label lblSource;
         private System.Windows.Forms.Label lblDestination;
         private System.Windows.Forms.Button btnConvert;
@@ -87,9 +87,9 @@ namespace QuadeRio
         private System.Diagnostics.EventLog eventLog1;
         public string strApplicationTitle;
         public string strMessageBoxCaption;
-        private Panel panel1;
+        private Panel pnl365Option;
         private Label label5;
-        private ImagedComboBox cmbLogs;
+        private ImagedComboBox cmbFileNameFormat;
         private BackgroundWorker backgroundWorker1;
         private Label label2;
         private TextBox txtDomain;
@@ -104,17 +104,17 @@ namespace QuadeRio
             // Required for Windows Form Designer support
             //
             InitializeComponent();
-            int intItem1 = cmbLogs.Items.Add(new ComboBoxItem(StringTable.Get(19048), System.Drawing.SystemIcons.Information.ToBitmap()));
-            cmbLogs.Items.Add(new ComboBoxItem(StringTable.Get(19085), System.Drawing.SystemIcons.Information.ToBitmap()));
-            int intItem2 = cmbLogs.Items.Add(new ComboBoxItem(StringTable.Get(19140), System.Drawing.SystemIcons.Information.ToBitmap()));
-            int intItem3 = cmbLogs.Items.Add(new ComboBoxItem(StringTable.Get(19209), System.Drawing.SystemIcons.Information.ToBitmap()));
-            int intItem4 = cmbLogs.Items.Add(new ComboBoxItem(StringTable.Get(19278), System.Drawing.SystemIcons.Information.ToBitmap()));
-            int intItem5 = cmbLogs.Items.Add(new ComboBoxItem(StringTable.Get(19347), System.Drawing.SystemIcons.Information.ToBitmap()));
-            int intItem6 = cmbLogs.Items.Add(new ComboBoxItem(StringTable.Get(19434), System.Drawing.SystemIcons.Information.ToBitmap()));
-            int intItem7 = cmbLogs.Items.Add(new ComboBoxItem(StringTable.Get(19479), System.Drawing.SystemIcons.Information.ToBitmap()));
-            int intItem8 = cmbLogs.Items.Add(new ComboBoxItem(StringTable.Get(19536), System.Drawing.SystemIcons.Information.ToBitmap()));         
-            cmbLogs.Items.Add(new ComboBoxItem(StringTable.Get(19605), System.Drawing.SystemIcons.Information.ToBitmap()));
-            cmbLogs.Items.Add(new ComboBoxItem(StringTable.Get(19674), System.Drawing.SystemIcons.Information.ToBitmap()));
+            int intItem1 = cmbFileNameFormat.Items.Add(new ComboBoxItem(StringTable.Get(19048), System.Drawing.SystemIcons.Information.ToBitmap()));
+            cmbFileNameFormat.Items.Add(new ComboBoxItem(StringTable.Get(19085), System.Drawing.SystemIcons.Information.ToBitmap()));
+            int intItem2 = cmbFileNameFormat.Items.Add(new ComboBoxItem(StringTable.Get(19140), System.Drawing.SystemIcons.Information.ToBitmap()));
+            int intItem3 = cmbFileNameFormat.Items.Add(new ComboBoxItem(StringTable.Get(19209), System.Drawing.SystemIcons.Information.ToBitmap()));
+            int intItem4 = cmbFileNameFormat.Items.Add(new ComboBoxItem(StringTable.Get(19278), System.Drawing.SystemIcons.Information.ToBitmap()));
+            int intItem5 = cmbFileNameFormat.Items.Add(new ComboBoxItem(StringTable.Get(19347), System.Drawing.SystemIcons.Information.ToBitmap()));
+            int intItem6 = cmbFileNameFormat.Items.Add(new ComboBoxItem(StringTable.Get(19434), System.Drawing.SystemIcons.Information.ToBitmap()));
+            int intItem7 = cmbFileNameFormat.Items.Add(new ComboBoxItem(StringTable.Get(19479), System.Drawing.SystemIcons.Information.ToBitmap()));
+            int intItem8 = cmbFileNameFormat.Items.Add(new ComboBoxItem(StringTable.Get(19536), System.Drawing.SystemIcons.Information.ToBitmap()));         
+            cmbFileNameFormat.Items.Add(new ComboBoxItem(StringTable.Get(19605), System.Drawing.SystemIcons.Information.ToBitmap()));
+            cmbFileNameFormat.Items.Add(new ComboBoxItem(StringTable.Get(19674), System.Drawing.SystemIcons.Information.ToBitmap()));
 			this.FormClosing += new FormClosingEventHandler(frm_FormClosing_YesOrNo);
         }
 
@@ -156,7 +156,7 @@ namespace QuadeRio
         /// <summary>
         /// The result of UserDetails is ignored; it always returns true.
         /// </summary>
-        private void Form1_Load(object sender, System.EventArgs e)
+        private void frmMainControl_Load(object sender, System.EventArgs e)
         {
 			bool bn = UserDetails();
 			SetAsposeEmaiLicence();
@@ -183,16 +183,16 @@ namespace QuadeRio
 
                 // Index 0 is the first item the constructor adds, so the constructor's add order
                 // decides the default log entry.
-                cmbLogs.SelectedIndex = 0;
+                cmbFileNameFormat.SelectedIndex = 0;
                 cmbSaveAs.SelectedIndex = 0;
                 Separated = 0;
 
-                cmbLogs.Enabled = false;
+                cmbFileNameFormat.Enabled = false;
 
                 // The desktop folder is stored before the file name is appended, so the dialog's
                 // InitialDirectory gets the bare folder.
-                textBox1.Text = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
-                saveFileDialog1.InitialDirectory = textBox1.Text;
+                txtDestination.Text = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
+                saveFileDialog1.InitialDirectory = txtDestination.Text;
                 strDestinationPath = StringTable.Get(11196);
                 
                 string strdt = System.DateTime.Now.ToString(StringTable.Get(11209));
@@ -200,7 +200,7 @@ namespace QuadeRio
                 string str = StringTable.Get(11242) + strdt;
                 saveFileDialog1.FileName = str;
 
-                textBox1.Text = textBox1.Text + StringTable.Get(16) + str + StringTable.Get(11263);
+                txtDestination.Text = txtDestination.Text + StringTable.Get(16) + str + StringTable.Get(11263);
 
                 if (blProfessionalEd)
                 {
@@ -247,7 +247,7 @@ namespace QuadeRio
         /// Builds an output base name, without extension, in the pattern chosen by
         /// intFileNameFormat (0 to 10). Any other value returns an empty string.
         /// </summary>
-        private string GenerateSendOptions(Aspose.Email.MailMessage mailMsg, int intItemSaveAs, string strFileName)
+        private string GetOutputFileName(Aspose.Email.MailMessage mailMsg, int intItemSaveAs, string strFileName)
         {
             string strSaveOptionPath = string.Empty;
             string strToonp = string.Empty;

@@ -114,7 +114,7 @@ namespace QuadeRio.Tests
             Call("SelectSourceFolder", source);
             Get<ComboBox>("cmbSaveAs").SelectedIndex = entry;
             if (destination != null)
-                Get<TextBox>("textBox1").Text = destination;
+                Get<TextBox>("txtDestination").Text = destination;
         }
 
         /// <summary>Presses Convert and pumps messages until the worker has ended.</summary>

@@ -49,12 +49,12 @@ namespace QuadeRio.Tests
             using (FormHarness h = new FormHarness())
             {
                 Assert.Equal(4, h.Get<ComboBox>("cmbSaveAs").Items.Count);
-                ComboxExtended.ImagedComboBox patterns = h.Get<ComboxExtended.ImagedComboBox>("cmbLogs");
+                ComboxExtended.ImagedComboBox patterns = h.Get<ComboxExtended.ImagedComboBox>("cmbFileNameFormat");
                 Assert.Equal(11, patterns.Items.Count);
                 Assert.Equal(11, patterns.Items.Cast<ComboxExtended.ComboBoxItem>().Count());
                 Assert.False(patterns.Enabled);
                 Assert.EndsWith("QuadeRio", h.Form.Text);
-                Assert.StartsWith(Environment.GetFolderPath(Environment.SpecialFolder.Desktop), h.Get<TextBox>("textBox1").Text);
+                Assert.StartsWith(Environment.GetFolderPath(Environment.SpecialFolder.Desktop), h.Get<TextBox>("txtDestination").Text);
                 patterns.Items.RemoveAt(10);
                 Assert.Equal(10, ((ComboBox)patterns).Items.Count);
                 patterns.Items.Clear();
@@ -86,14 +86,14 @@ namespace QuadeRio.Tests
                 h.Get<ComboBox>("cmbSaveAs").SelectedIndex = 2;
                 h.Get<FolderBrowserDialog>("folderBrowserDialog1").SelectedPath = h.Root;
                 h.Get<Button>("btnBrowseDest").PerformClick();
-                string dest = h.Get<TextBox>("textBox1").Text;
+                string dest = h.Get<TextBox>("txtDestination").Text;
                 Assert.Matches(@"\\Converted \d{4}-\d\d-\d\d \d\d-\d\d-\d\d$", dest);
                 Assert.StartsWith(h.Root, dest);
                 Assert.True(Directory.Exists(dest));
                 h.Get<ComboBox>("cmbSaveAs").SelectedIndex = 13;
                 h.Get<Button>("btnBrowseDest").PerformClick();
                 Assert.Equal("PDF Files (*.pdf)|*.pdf", h.Get<SaveFileDialog>("saveFileDialog1").Filter);
-                Assert.Equal(h.Get<SaveFileDialog>("saveFileDialog1").FileName, h.Get<TextBox>("textBox1").Text);
+                Assert.Equal(h.Get<SaveFileDialog>("saveFileDialog1").FileName, h.Get<TextBox>("txtDestination").Text);
                 Assert.Equal("Document", h.Get<string>("strCrDestClientType"));
             }
         }
@@ -374,7 +374,7 @@ namespace QuadeRio.Tests
             {
                 string dest = Path.Combine(h.Root, "out");
                 h.Choose(h.MakeSource(), 2, dest);
-                ComboxExtended.ImagedComboBox patterns = h.Get<ComboxExtended.ImagedComboBox>("cmbLogs");
+                ComboxExtended.ImagedComboBox patterns = h.Get<ComboxExtended.ImagedComboBox>("cmbFileNameFormat");
                 h.Get<CheckBox>("chkIsChoose").Checked = true;
                 Assert.True(patterns.Enabled);
                 patterns.SelectedIndex = 1;
@@ -429,7 +429,7 @@ namespace QuadeRio.Tests
             using (FormHarness h = new FormHarness())
             {
                 LinkLabel link = h.Get<LinkLabel>("lnklbl_365Option");
-                Panel panel = h.Get<Panel>("panel1");
+                Panel panel = h.Get<Panel>("pnl365Option");
                 h.Call("lnklbl_365Option_Click", link, EventArgs.Empty);
                 Assert.True(panel.Visible);
                 h.Call("lnklbl_365Option_Click", link, EventArgs.Empty);

@@ -38,7 +38,7 @@ namespace QuadeRio.Tests
                 Func<int, string, string> name = (format, source) =>
                 {
                     h.Set("intFileNameFormat", format);
-                    return (string)h.Call("GenerateSendOptions", m, 7, source);
+                    return (string)h.Call("GetOutputFileName", m, 7, source);
                 };
                 Assert.Equal("a.b", name(0, "C:\\in\\a.b.eml"));
                 Assert.Equal("", name(0, "a.b.eml"));
@@ -75,7 +75,7 @@ namespace QuadeRio.Tests
                 File.WriteAllText(Path.Combine(Directory.CreateDirectory(Path.Combine(dir, ".d\u00E9")).FullName, "\u00DF.txt"), "x");
                 File.WriteAllBytes(Path.Combine(dir, "top.bin"), binary);
                 string zip = Path.Combine(h.Root, "out.zip");
-                h.Call("CreateApkFileCurrent", dir, zip);
+                h.Call("CreateZipFile", dir, zip);
 
                 byte[] z = File.ReadAllBytes(zip);
                 var contents = new Dictionary<string, byte[]>();
@@ -113,7 +113,7 @@ namespace QuadeRio.Tests
 
                 // A file that cannot be read fails the archive: none is left, and the error is shown.
                 using (new FileStream(Path.Combine(dir, "top.bin"), FileMode.Open, FileAccess.ReadWrite, FileShare.None))
-                    h.Call("CreateApkFileCurrent", dir, zip);
+                    h.Call("CreateZipFile", dir, zip);
                 Assert.False(File.Exists(zip));
                 Assert.NotEmpty(h.Messages);
             }
@@ -127,7 +127,7 @@ namespace QuadeRio.Tests
                 h.Form.srcMboxFiles.Add(Back(source) + "\\" + file);
             if (!fixedSource)
                 h.Set("strFixedSourceDirectory", "");
-            h.Get<TextBox>("textBox1").Text = dest;
+            h.Get<TextBox>("txtDestination").Text = dest;
             h.Set("nSelectedIndex", 2);
             h.Set("intFileNameFormat", 10);
             h.Call("BrowseFilesReadFolderStructureEml");
@@ -170,7 +170,7 @@ namespace QuadeRio.Tests
                 string src = h.MakeSource(), outHtml = Path.Combine(h.Root, "html"), outText = Path.Combine(h.Root, "text");
                 Directory.CreateDirectory(outHtml);
                 Directory.CreateDirectory(outText);
-                h.Get<TextBox>("textBox1").Text = outHtml;
+                h.Get<TextBox>("txtDestination").Text = outHtml;
                 MapiMessage mapi = MapiMessage.LoadFromTnef(Path.Combine(src, "Inbox", "1.dat"));
                 h.Call("ExportMessageToFile", Mail(mapi), mapi, Path.Combine(outHtml, "m.xml"), outHtml);
                 string x = File.ReadAllText(Path.Combine(outHtml, "m.xml"));
@@ -188,7 +188,7 @@ namespace QuadeRio.Tests
                 Assert.Contains("  <content-location>>report.txt>\n  <embedded-data>>\u264F\u237Freport.txt>\n</attachment>\u24CE\u25B8", x);
                 Assert.Equal("ABC", File.ReadAllText(Path.Combine(outHtml, "\u264F", "report.txt")));
 
-                h.Get<TextBox>("textBox1").Text = outText;
+                h.Get<TextBox>("txtDestination").Text = outText;
                 mapi = MapiMessage.LoadFromTnef(Path.Combine(src, "Inbox", "2.dat"));
                 h.Call("ExportMessageToFile", Mail(mapi), mapi, Path.Combine(outText, "m.xml"), outText);
                 x = File.ReadAllText(Path.Combine(outText, "m.xml"));
@@ -273,7 +273,7 @@ namespace QuadeRio.Tests
                 string src = h.MakeSource(), gone = Path.Combine(src, "Inbox", "0.dat"), dest = Path.Combine(h.Root, "out");
                 File.WriteAllText(gone, "This is not a winmail.dat file.");
                 Directory.CreateDirectory(dest);
-                h.Get<TextBox>("textBox1").Text = dest;
+                h.Get<TextBox>("txtDestination").Text = dest;
                 foreach (int type in new[] { 1, 2, 3, 5, 13 })
                     Assert.ThrowsAny<Exception>(() => h.Form.ReadFolderStructure(1, type, null, Back(dest), Back(gone), ""));
                 Assert.Equal(new[] { dest, src }, Directory.GetFileSystemEntries(h.Root).OrderBy(e => e, StringComparer.Ordinal));
