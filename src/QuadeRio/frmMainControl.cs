@@ -250,8 +250,8 @@ namespace QuadeRio
         private string GetOutputFileName(Aspose.Email.MailMessage mailMsg, int intItemSaveAs, string strFileName)
         {
             string strSaveOptionPath = string.Empty;
-            string strToonp = string.Empty;
-            string strFromonp = string.Empty;
+            string strSubject = string.Empty;
+            string strSender = string.Empty;
             string strDay = string.Empty;
             string strMonth = string.Empty;
             string strYear = string.Empty;
@@ -265,20 +265,20 @@ namespace QuadeRio
                 
                 if (mailMsg.Subject.ToString().Length > 0)
                 {
-                    strToonp = mailMsg.Subject.ToString();
+                    strSubject = mailMsg.Subject.ToString();
                     // Replaces the characters that Windows forbids in file names, plus tab and
                     // newline, with '_'.
-                    strToonp = strToonp.Replace(':', '_');
-                    strToonp = strToonp.Replace('*', '_');
-                    strToonp = strToonp.Replace('?', '_');
-                    strToonp = strToonp.Replace('>', '_');
-                    strToonp = strToonp.Replace('<', '_');
-                    strToonp = strToonp.Replace('|', '_');
-                    strToonp = strToonp.Replace('"', '_');
-                    strToonp = strToonp.Replace('\\', '_');
-                    strToonp = strToonp.Replace('/', '_');
-                    strToonp = strToonp.Replace('\t', '_');
-                    strToonp = strToonp.Replace('\n', '_');
+                    strSubject = strSubject.Replace(':', '_');
+                    strSubject = strSubject.Replace('*', '_');
+                    strSubject = strSubject.Replace('?', '_');
+                    strSubject = strSubject.Replace('>', '_');
+                    strSubject = strSubject.Replace('<', '_');
+                    strSubject = strSubject.Replace('|', '_');
+                    strSubject = strSubject.Replace('"', '_');
+                    strSubject = strSubject.Replace('\\', '_');
+                    strSubject = strSubject.Replace('/', '_');
+                    strSubject = strSubject.Replace('\t', '_');
+                    strSubject = strSubject.Replace('\n', '_');
                 }
 
             }
@@ -291,18 +291,18 @@ namespace QuadeRio
                 // sender part stays empty.
                 if (((object)mailMsg.From).ToString().Length > 0)
                 {
-                    strFromonp = ((object)mailMsg.From).ToString();
-                    strFromonp = strFromonp.Replace(':', '_');
-                    strFromonp = strFromonp.Replace('*', '_');
-                    strFromonp = strFromonp.Replace('?', '_');
-                    strFromonp = strFromonp.Replace('>', '_');
-                    strFromonp = strFromonp.Replace('<', '_');
-                    strFromonp = strFromonp.Replace('|', '_');
-                    strFromonp = strFromonp.Replace('"', '_');
-                    strFromonp = strFromonp.Replace('\\', '_');
-                    strFromonp = strFromonp.Replace('/', '_');
-                    strFromonp = strFromonp.Replace('\t', '_');
-                    strFromonp = strFromonp.Replace('\n', '_');
+                    strSender = ((object)mailMsg.From).ToString();
+                    strSender = strSender.Replace(':', '_');
+                    strSender = strSender.Replace('*', '_');
+                    strSender = strSender.Replace('?', '_');
+                    strSender = strSender.Replace('>', '_');
+                    strSender = strSender.Replace('<', '_');
+                    strSender = strSender.Replace('|', '_');
+                    strSender = strSender.Replace('"', '_');
+                    strSender = strSender.Replace('\\', '_');
+                    strSender = strSender.Replace('/', '_');
+                    strSender = strSender.Replace('\t', '_');
+                    strSender = strSender.Replace('\n', '_');
                 }
             }
             catch
@@ -338,23 +338,23 @@ namespace QuadeRio
             }
             else if (intFileNameFormat == 1)
             {
-                strSaveOptionPath = strToonp + StringTable.Get(7711) + strDay + StringTable.Get(7714) + strMonth + StringTable.Get(7714) + strYear;
+                strSaveOptionPath = strSubject + StringTable.Get(7711) + strDay + StringTable.Get(7714) + strMonth + StringTable.Get(7714) + strYear;
             }
             else if (intFileNameFormat == 2)
             {
-                strSaveOptionPath = strFromonp + StringTable.Get(7711) + strToonp + StringTable.Get(7711) + strYear + StringTable.Get(7714) + strMonth + StringTable.Get(7714) + strDay;
+                strSaveOptionPath = strSender + StringTable.Get(7711) + strSubject + StringTable.Get(7711) + strYear + StringTable.Get(7714) + strMonth + StringTable.Get(7714) + strDay;
             }
             else if (intFileNameFormat == 3)
             {
-                strSaveOptionPath = strFromonp + StringTable.Get(7711) + strToonp + StringTable.Get(7711) + strDay + StringTable.Get(7714) + strMonth + StringTable.Get(7714) + strYear;
+                strSaveOptionPath = strSender + StringTable.Get(7711) + strSubject + StringTable.Get(7711) + strDay + StringTable.Get(7714) + strMonth + StringTable.Get(7714) + strYear;
             }
             else if (intFileNameFormat == 4)
             {
-                strSaveOptionPath = strDay + StringTable.Get(7714) + strMonth + StringTable.Get(7714) + strYear + StringTable.Get(7711) + strFromonp + StringTable.Get(7711) + strToonp;
+                strSaveOptionPath = strDay + StringTable.Get(7714) + strMonth + StringTable.Get(7714) + strYear + StringTable.Get(7711) + strSender + StringTable.Get(7711) + strSubject;
             }
             else if (intFileNameFormat == 5)
             {
-                strSaveOptionPath = strYear + StringTable.Get(7714) + strMonth + StringTable.Get(7714) + strDay + StringTable.Get(5738) + strHour + StringTable.Get(7711) + strMin + StringTable.Get(7711) + strSec + StringTable.Get(7711) + strFromonp + StringTable.Get(7711) + strToonp;
+                strSaveOptionPath = strYear + StringTable.Get(7714) + strMonth + StringTable.Get(7714) + strDay + StringTable.Get(5738) + strHour + StringTable.Get(7711) + strMin + StringTable.Get(7711) + strSec + StringTable.Get(7711) + strSender + StringTable.Get(7711) + strSubject;
             }
             else if (intFileNameFormat == 6)
             {
@@ -364,15 +364,15 @@ namespace QuadeRio
             }
             else if (intFileNameFormat == 7)
             {
-                strSaveOptionPath = strFromonp + StringTable.Get(7711) + strYear + StringTable.Get(7714) + strMonth + StringTable.Get(7714) + strDay + StringTable.Get(7714) + strHour + strMin;
+                strSaveOptionPath = strSender + StringTable.Get(7711) + strYear + StringTable.Get(7714) + strMonth + StringTable.Get(7714) + strDay + StringTable.Get(7714) + strHour + strMin;
             }
             else if (intFileNameFormat == 8)
             {
-                strSaveOptionPath = strMonth + StringTable.Get(7714) + strDay + StringTable.Get(7714) + strYear + StringTable.Get(7711) + strToonp + StringTable.Get(7711) + strFromonp;
+                strSaveOptionPath = strMonth + StringTable.Get(7714) + strDay + StringTable.Get(7714) + strYear + StringTable.Get(7711) + strSubject + StringTable.Get(7711) + strSender;
             }
             else if (intFileNameFormat == 9)
             {
-                strSaveOptionPath = strYear + StringTable.Get(7714) + strMonth + StringTable.Get(7714) + strDay + StringTable.Get(7711) + strFromonp + StringTable.Get(7711) + strToonp;
+                strSaveOptionPath = strYear + StringTable.Get(7714) + strMonth + StringTable.Get(7714) + strDay + StringTable.Get(7711) + strSender + StringTable.Get(7711) + strSubject;
             }
             else if (intFileNameFormat == 10)
                 strSaveOptionPath = intItemSaveAs.ToString();
