@@ -240,7 +240,7 @@ namespace QuadeRio
                             // not a folder.
                             if (!Directory.Exists(txtDestination.Text) && nSelectedIndex != 15)
                             {
-                                DirectoryInfo dirs = Directory.CreateDirectory(txtDestination.Text);
+                                Directory.CreateDirectory(txtDestination.Text);
                             }
                             // Maps each conversion index to its worker method. Indexes 2 and 3
                             // share one method, and so do 6 and 7.
@@ -271,7 +271,7 @@ namespace QuadeRio
                                 strTarGzPath = txtDestination.Text;
                                 strTarGzPath = strTarGzPath + @"\" + mDatestr + "_output";
                                 txtDestination.Text = txtDestination.Text + @"\output";
-                                DirectoryInfo dirs = Directory.CreateDirectory(txtDestination.Text);
+                                Directory.CreateDirectory(txtDestination.Text);
                                 myThread = new Thread(new ThreadStart(this.startTarGz));
                             }
                             else if (nSelectedIndex == 15)
@@ -292,7 +292,7 @@ namespace QuadeRio
                                
                                 // The new folder goes beside Outlook's own Outlook.pst, not below it.
                                 strChkDestPSTOLK = strDestPSTOLK.Substring(0, strDestPSTOLK.LastIndexOf('\\')) + @"\" + "New-PST-File-" + date_ + @"\Outlook.pst";
-                                DirectoryInfo dirs = Directory.CreateDirectory(strChkDestPSTOLK);
+                                Directory.CreateDirectory(strChkDestPSTOLK);
                                 txtDestination.Text = strChkDestPSTOLK;
                                 myThread = new Thread(new ThreadStart(this.BrowseFilesReadFolderStructurePST));
                             }

@@ -219,7 +219,7 @@ namespace QuadeRio
 
                 try
                 {
-                    System.Diagnostics.Process prc1 = System.Diagnostics.Process.Start(BuildExplorerStartInfo(strSaved.Trim()));
+                    System.Diagnostics.Process.Start(BuildExplorerStartInfo(strSaved.Trim()));
                 }
                 catch
                 {

@@ -224,7 +224,7 @@ namespace QuadeRio
 				// outer message box.
 				try
 				{
-					Process p = Process.Start(BuildExplorerStartInfo(Patha.Trim()));
+					Process.Start(BuildExplorerStartInfo(Patha.Trim()));
 				}
 				catch
 				{
@@ -442,7 +442,7 @@ namespace QuadeRio
 				
 				try
 				{
-					Process p = Process.Start(BuildExplorerStartInfo(DestPath.Trim()));
+					Process.Start(BuildExplorerStartInfo(DestPath.Trim()));
 				}
 				catch
 				{
@@ -633,7 +633,7 @@ namespace QuadeRio
 				}
 				try
 				{
-					Process p = Process.Start(BuildExplorerStartInfo(Path.Trim()));
+					Process.Start(BuildExplorerStartInfo(Path.Trim()));
 				}
 				catch
 				{
@@ -820,7 +820,7 @@ namespace QuadeRio
 				}
 				try
 				{
-					Process p = Process.Start(BuildExplorerStartInfo(Path.Trim()));
+					Process.Start(BuildExplorerStartInfo(Path.Trim()));
 				}
 				catch
 				{
@@ -1005,7 +1005,7 @@ namespace QuadeRio
 				}
 				try
 				{
-					Process p = Process.Start(BuildExplorerStartInfo(Path.Trim()));
+					Process.Start(BuildExplorerStartInfo(Path.Trim()));
 				}
 				catch
 				{

@@ -256,7 +256,7 @@ namespace QuadeRio
                 {
                     // A failure to start this process is ignored so it cannot reach the outer
                     // catch after the report was already shown.
-                    Process process2 = System.Diagnostics.Process.Start(this.BuildExplorerStartInfo(outputDirectory.Trim()));
+                    System.Diagnostics.Process.Start(this.BuildExplorerStartInfo(outputDirectory.Trim()));
                 }
                 catch
                 {
@@ -474,7 +474,7 @@ namespace QuadeRio
                 }
                 try
                 {
-                    Process process = System.Diagnostics.Process.Start(this.BuildExplorerStartInfo(outputDirectory.Trim()));
+                    System.Diagnostics.Process.Start(this.BuildExplorerStartInfo(outputDirectory.Trim()));
                 }
                 catch
                 {
@@ -567,7 +567,7 @@ namespace QuadeRio
                                     {
                                         if (this.writer != null)
                                         {
-                                            ((IDisposable)this.writer).Dispose();
+                                            this.writer.Dispose();
                                             this.writer = null;
                                         }
                                         this.writer = new MboxrdStorageWriter(this.strMboxPath, false);
@@ -610,7 +610,7 @@ namespace QuadeRio
                                     {
                                         if (this.writer != null)
                                         {
-                                            ((IDisposable)this.writer).Dispose();
+                                            this.writer.Dispose();
                                             this.writer = null;
                                         }
                                         this.writer = new MboxrdStorageWriter(this.strMboxPath, false);
@@ -656,7 +656,7 @@ namespace QuadeRio
                 // stop, so the next run starts with the field cleared.
                 if (this.writer != null)
                 {
-                    ((IDisposable)this.writer).Dispose();
+                    this.writer.Dispose();
                     this.writer = null;
                 }
                 string message;
@@ -845,7 +845,7 @@ namespace QuadeRio
                 // start with a leftover writer.
                 if (this.writer != null)
                 {
-                    ((IDisposable)this.writer).Dispose();
+                    this.writer.Dispose();
                     this.writer = null;
                 }
 
@@ -879,7 +879,7 @@ namespace QuadeRio
                 }
                 try
                 {
-                    Process process2 = System.Diagnostics.Process.Start(this.BuildExplorerStartInfo(outputDirectory.Trim()));
+                    System.Diagnostics.Process.Start(this.BuildExplorerStartInfo(outputDirectory.Trim()));
                 }
                 catch
                 {

@@ -299,7 +299,7 @@ namespace QuadeRio
 				{
 					// A failure to open the result is swallowed, because the completion message
 					// has already been shown.
-					Process explorer = Process.Start(BuildExplorerStartInfo(strTarGzPath));
+					Process.Start(BuildExplorerStartInfo(strTarGzPath));
 				}
 				catch
 				{
@@ -501,7 +501,7 @@ namespace QuadeRio
 				#region here we are opening the file because of any localizer we are not shown messages
 				try
 				{
-					Process explorer = Process.Start(BuildExplorerStartInfo(strNSFFileName));
+					Process.Start(BuildExplorerStartInfo(strNSFFileName));
 				}
 				catch
 				{
@@ -868,7 +868,7 @@ namespace QuadeRio
 				#region here we are opening the file because of any localizer we are not shown messages
 				try
 				{
-					Process explorer = Process.Start(BuildExplorerStartInfo(strSaved));
+					Process.Start(BuildExplorerStartInfo(strSaved));
 				}
 				catch
 				{

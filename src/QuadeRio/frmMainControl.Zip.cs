@@ -94,8 +94,7 @@ namespace QuadeRio
                         }
                         catch (Exception ex)
                         {
-                            var centered3 =
-                                MessageBox.Show(ex.Message);
+                            MessageBox.Show(ex.Message);
 
                         }
 
